@@ -1,0 +1,7 @@
+namespace Obviria.BusinessObjects.Interfaces
+{
+    public interface IChartTileUberProvider
+    {
+        bool UseAzureAsSource { get; set; }
+    }
+}

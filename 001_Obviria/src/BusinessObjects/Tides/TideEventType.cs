@@ -1,0 +1,8 @@
+namespace Obviria.BusinessObjects.Tides
+{
+    public enum TideEventType
+    {
+        HighTide,
+        LowTide,
+    };
+}

@@ -1,0 +1,56 @@
+using System;
+namespace Obviria.Core.Data
+{
+    public class LoggerItem
+    {
+        public long Tick
+        {
+            get;
+            set;
+        }
+        public string Text
+        {
+            get;
+            set;
+        }
+        public LoggerType Type
+        {
+            get;
+            set;
+        }
+        public enum LoggerType
+        {
+            Verbose = 0,
+            Debug,
+            Info,
+            Warning,
+            Error,
+        }
+        public LoggerItem(string text, LoggerType type)
+        {
+            this.Type = type;
+            this.Text = text;
+            this.Tick = Environment.TickCount & int.MaxValue;
+        }
+        public override string ToString()
+        {
+            // This uses the same masked tick as TickAtStart. After a wrap, nbMs can become
+            // negative and the printed time is then wrong.
+            var nbMs = Tick - Logger.TickAtStart;
+            var span = new TimeSpan(nbMs * TimeSpan.TicksPerMillisecond);
+            var tick = $"{span.Minutes:00}:{span.Seconds:00}:{span.Milliseconds:000}";
+            // Hours are printed only past one hour. Minutes wrap at 60 within the hour part.
+            if (span.TotalHours >= 1)
+                tick = ((int)span.TotalHours) + " " + tick;
+
+            var text = Text;
+            // The progress '#' is stripped, and padding is added so that a shorter line fully
+            // overwrites a longer one on the same console row.
+            if (text.Length > 1 && text[0] == '#')
+                text = text.Substring(1, text.Length - 1) + "    ";
+
+            var res = String.Format("{0} {1}", tick, text);
+            return res;
+        }
+    }
+}

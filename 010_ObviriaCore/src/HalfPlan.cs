@@ -1,0 +1,46 @@
+using System;
+
+namespace Obviria.Core
+{
+    /// <summary>
+    /// Half plan
+    /// </summary>
+    public class HalfPlan
+    {
+        private double _a;
+        private double _b;
+        private Point2DF _P;
+        private Point2DF _Dir;
+        private int _AheadSign;
+
+        /// <summary>
+        /// The line passes through p with direction dirLine, stored as y = a*x + b; a vertical
+        /// direction (X = 0) makes a infinite.
+        /// </summary>
+        public HalfPlan(Point2DF p, Point2DF dirLine, Point2DF pointWhichIsInside)
+        {
+            _P = p;
+            _Dir = dirLine;
+            _a = dirLine.Y / dirLine.X;
+            _b = _P.Y - _a * _P.X;
+            // The side holding pointWhichIsInside fixes the sign that IsAhead compares against.
+            _AheadSign = AheadSign(pointWhichIsInside);
+        }
+
+        /// <summary>
+        /// Returns the sign of the position with respect to the infinite emanating vector in which this half plane defines. 
+        /// </summary>
+        private int AheadSign(Point2DF pt)
+        {
+            // half plane defining in 2D: https://math.stackexchange.com/a/274728/289706
+            double res = _a * pt.X - pt.Y + _b;
+            // Points on the line give 0, so they never match a nonzero inside sign.
+            return Math.Sign(res);
+        }
+
+        public bool IsAhead(Point2DF pt)
+        {
+            return AheadSign(pt) == _AheadSign;
+        }
+    }
+}
