@@ -193,7 +193,7 @@ namespace Obviria.Core
                 var find = other.Where(p => p.Type == dta && p.Date == matrix.Date);
                 DataMatrix otherMatrix = find.FirstOrDefault();
                 if (otherMatrix == null) return false;
-                if (!otherMatrix.IsSame(matrix)) return false;
+                if (!otherMatrix.IsSame(matrix, true)) return false;
             }
             return true;
         }
