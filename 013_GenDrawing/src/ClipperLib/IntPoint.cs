@@ -8,6 +8,18 @@ namespace ClipperLib
 		public long X;
 		public long Y;
 
+		public IntPoint(long x, long y)
+		{
+			X = x;
+			Y = y;
+		}
+
+		public IntPoint(double x, double y)
+		{
+			X = (long)x;
+			Y = (long)y;
+		}
+
 		public override bool Equals(object obj)
 		{
 			if (obj == null)

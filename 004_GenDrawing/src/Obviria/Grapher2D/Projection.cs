@@ -13,6 +13,7 @@ namespace Obviria.Grapher2D
 		Point2DF FromScreen(Point2DF screenPt);
 		Rectangle2D ClientRectangle { get; set; }
 		Point2DF Origin { get; set; }
+		Rectangle2DF ViewBounds { get; }
 	}
 
 	/// <summary>
