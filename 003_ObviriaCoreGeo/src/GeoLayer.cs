@@ -111,7 +111,7 @@ namespace Obviria.CoreGeo
         /// GeoView draws the returned bitmap at the bottom-left of the canvas and disposes it right
         /// after, so a new bitmap is needed on each call.
         /// </summary>
-        public virtual GenDrawing.GenBitmap? GetNavDataBitmap()
+        public virtual global::GenDrawing.GenBitmap? GetNavDataBitmap()
         {
             return null;
         }
@@ -175,7 +175,7 @@ namespace Obviria.CoreGeo
         /// <summary>
         /// Draws the legend if any, in the top left corner of the window. yPixel is a reference to the last drawn position.
         /// </summary>
-        public virtual void DrawLegendTopLeft(GenDrawing.GenGraphics graphics, ref int yPixel)
+        public virtual void DrawLegendTopLeft(global::GenDrawing.GenGraphics graphics, ref int yPixel)
         {
         }
         #endregion

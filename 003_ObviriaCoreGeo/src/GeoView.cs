@@ -45,7 +45,7 @@ namespace Obviria.CoreGeo
         /// <summary>
         /// The color to erase the background, the GL views will use. Setting Alpha to zero disables it.
         /// </summary>
-        public GenDrawing.GenColor BackgroundColor { get; set; }
+        public global::GenDrawing.GenColor BackgroundColor { get; set; }
 
 
         List<IShape>? _HoveredShapes;
@@ -65,7 +65,7 @@ namespace Obviria.CoreGeo
             _DrawDebugInfos = true;
             _HoveredShapes = null;
             DisableThreading = true;
-            BackgroundColor = GenDrawing.GenColor.Transparent;
+            BackgroundColor = global::GenDrawing.GenColor.Transparent;
         }
 
         #endregion
@@ -134,7 +134,7 @@ namespace Obviria.CoreGeo
 
         #region Drawing
 
-        void DrawShapes(GenDrawing.GenGraphics genGraphics, List<IShape>? shapes)
+        void DrawShapes(global::GenDrawing.GenGraphics genGraphics, List<IShape>? shapes)
         {
             if (shapes != null)
             {
@@ -223,7 +223,7 @@ namespace Obviria.CoreGeo
         /// <summary>
         /// Draws the current geo view using the given objects
         /// </summary>
-        public void Draw(GenDrawing.GenGraphics genGraphics)
+        public void Draw(global::GenDrawing.GenGraphics genGraphics)
         {
             List<TypedData> dataAtCursor;
             // Uses the position from the last mouse move, which is Empty before any move.
@@ -360,7 +360,7 @@ namespace Obviria.CoreGeo
                     {
                         var temporaryPoint = new PointShape((shape as PointShape)!.Position);
                         temporaryPoint.BusinessObject = null;
-                        temporaryPoint.Color = GenDrawing.GenColor.FromArgb(100, GenDrawing.GenColor.White);
+                        temporaryPoint.Color = global::GenDrawing.GenColor.FromArgb(100, global::GenDrawing.GenColor.White);
                         temporaryPoint.SizePixel = 15;
                         DrawShapes(genGraphics, new List<IShape> { temporaryPoint });
                     }
@@ -374,7 +374,7 @@ namespace Obviria.CoreGeo
             {
                 if (!layer.Visible) continue;
 
-                GenDrawing.GenBitmap? bmp = layer.GetNavDataBitmap();
+                global::GenDrawing.GenBitmap? bmp = layer.GetNavDataBitmap();
                 if (bmp != null)
                 {
                     Size2D bmpSize = bmp.Size;
@@ -402,7 +402,7 @@ namespace Obviria.CoreGeo
                 y = CanvasSize.Width - 100;
 
                 // Panel height is 8 pixels plus 10 per row, e.g. 3 rows give 38.
-                genGraphics.FillRectangle(new Rectangle2DF(x, 0, 200, 8 + dataAtCursor.Count * 10), GenDrawing.GenColor.FromArgb(180, GenDrawing.GenColor.Black));
+                genGraphics.FillRectangle(new Rectangle2DF(x, 0, 200, 8 + dataAtCursor.Count * 10), global::GenDrawing.GenColor.FromArgb(180, global::GenDrawing.GenColor.Black));
                 foreach (TypedData info in dataAtCursor)
                 {
                     string title = info.Title;
@@ -410,8 +410,8 @@ namespace Obviria.CoreGeo
                     if (title.Length > 15)
                         title = title.Substring(0, 15) + "...";
 
-                    genGraphics.DrawText(title, "Tahoma", 8, GenDrawing.GenColor.FromArgb(255, GenDrawing.GenColor.White), new Point2DF(x + 4, lineLeft), true, GenDrawing.GenStringAlignment.Near, GenDrawing.GenStringAlignment.Near);
-                    genGraphics.DrawText(info.Value, "Tahoma", 8, GenDrawing.GenColor.FromArgb(255, GenDrawing.GenColor.White), new Point2DF(y, lineLeft), true, GenDrawing.GenStringAlignment.Near, GenDrawing.GenStringAlignment.Near);
+                    genGraphics.DrawText(title, "Tahoma", 8, global::GenDrawing.GenColor.FromArgb(255, global::GenDrawing.GenColor.White), new Point2DF(x + 4, lineLeft), true, global::GenDrawing.GenStringAlignment.Near, global::GenDrawing.GenStringAlignment.Near);
+                    genGraphics.DrawText(info.Value, "Tahoma", 8, global::GenDrawing.GenColor.FromArgb(255, global::GenDrawing.GenColor.White), new Point2DF(y, lineLeft), true, global::GenDrawing.GenStringAlignment.Near, global::GenDrawing.GenStringAlignment.Near);
 
                     lineLeft += 10;
                 }

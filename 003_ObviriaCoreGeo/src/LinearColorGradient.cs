@@ -36,11 +36,11 @@ namespace Obviria.CoreGeo
         public static LinearColorGradient CreateForDepth()
         {
             return new LinearColorGradient(
-                Obviria.GenDrawing.PalettesManager.GetColors(GenDrawing.PaletteKind.DepthColors),
+                Obviria.GenDrawing.PalettesManager.GetColors(GenDrawing.PaletteKind.NOAADepth),
                 new MinMax(-1000, 0),
                 0);
         }
-        public static LinearColorGradient CreateForDepth(MinMax matrixAltitudeMinMax, PaletteKind palette = PaletteKind.DepthColorsInverted)
+        public static LinearColorGradient CreateForDepth(MinMax matrixAltitudeMinMax, PaletteKind palette = PaletteKind.Deep)
         {
             MinMax theMinMax;
             float step;

@@ -39,7 +39,7 @@ namespace Obviria.Charting.Application
             }
         }
 
-        public void Draw(IGeoCanvas canvas, GenDrawing.GenGraphics genGraphics)
+        public void Draw(IGeoCanvas canvas, global::GenDrawing.GenGraphics genGraphics)
         {
             foreach (Tin.Triangle t in _Tin.Triangles)
             {
@@ -50,7 +50,7 @@ namespace Obviria.Charting.Application
                 // ptA is repeated at the end to close the outline, since DrawLines only joins
                 // consecutive points.
                 Point2DF[] points = { ptA, ptB, ptC, ptA };
-                genGraphics.DrawLines(points, GenDrawing.GenColor.Red, 1f, false);
+                genGraphics.DrawLines(points, global::GenDrawing.GenColor.Red, 1f, false);
             }
         }
 
