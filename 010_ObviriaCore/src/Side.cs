@@ -8,6 +8,10 @@ namespace Obviria.Core
         North,
         East,
         South,
-        West
+        West,
+        Top = North,
+        Right = East,
+        Bottom = South,
+        Left = West
     }
 }

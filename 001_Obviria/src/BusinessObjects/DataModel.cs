@@ -199,26 +199,26 @@ namespace Obviria.BusinessObjects
             return true;
         }
 
-        public GenDrawing.GenColor Color
+        public global::GenDrawing.GenColor Color
         {
             get
             {
                 switch (this.FID)
                 {
                     case WW3:
-                        return GenDrawing.GenColor.LightBlue;
+                        return global::GenDrawing.GenColor.LightBlue;
                     case FNMOC_MED:
-                        return GenDrawing.GenColor.Violet;
+                        return global::GenDrawing.GenColor.Violet;
                     case GWES:
-                        return GenDrawing.GenColor.Green;
+                        return global::GenDrawing.GenColor.Green;
                     case PREVIMER_MED_6MIN:
                     case PREVIMER_NORGAS_2MIN:
-                        return GenDrawing.GenColor.Red;
+                        return global::GenDrawing.GenColor.Red;
                     case COP_WAVE_MEDSEA:
                     case COP_WAVE_NWSHELF:
-                        return GenDrawing.GenColor.Orange;
+                        return global::GenDrawing.GenColor.Orange;
                     default:
-                        return GenDrawing.GenColor.Lavender;
+                        return global::GenDrawing.GenColor.Lavender;
                 }
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using Evaluateur.Scoring;
 using ReefExplorer;
 using Obviria.Core;
 

@@ -88,15 +88,14 @@ namespace Obviria.BusinessObjects
         }
 
         /// <summary>
-        /// Ad hoc spot with FID -1. The heading argument goes to LocalCoastHeading, not to the
-        /// offshore wind.
+        /// Ad hoc spot with FID -1, whose OffshoreWindHeading is the heading given.
         /// </summary>
         public static SurfSpot CreateMinimal(string spotName, LatLon position, Angle offshoreHeading, string name)
         {
             return new SurfSpot() {
                 SpotName = spotName,
                 Position = position,
-                LocalCoastHeading = offshoreHeading,
+                OffshoreWindFromWhichBlowing = offshoreHeading + Angle.Angle180,
                 FID = -1,
                 ShortZoneName = String.IsNullOrEmpty(name) ? "Custom Spot" : name
             };

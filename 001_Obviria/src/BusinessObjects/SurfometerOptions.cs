@@ -1,6 +1,6 @@
 using System;
 using Obviria.Core;
-using Evaluateur;
+using static Obviria.BusinessObjects.Evaluateur;
 
 namespace Obviria.BusinessObjects
 {

@@ -284,12 +284,12 @@ namespace Obviria.BusinessObjects {
                     }
 
                     switch (minOrMax) {
-                        case MinOrMax.Min:
+                        case MinOrMax.Minimum:
                             if (this[j].Hs < hs) {
                                 inhib = true;
                             }
                             break;
-                        case MinOrMax.Max:
+                        case MinOrMax.Maximum:
                             if (this[j].Hs > hs) {
                                 inhib = true;
                             }

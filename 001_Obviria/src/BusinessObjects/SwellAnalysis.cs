@@ -408,9 +408,9 @@ namespace Obviria.BusinessObjects
 
             var bottomMatrices = new Dictionary<SwanZoneLevel, DataMatrix>();
 
-            // Fills every level from Km001 to Lvl07 through the enum's integer order, so those
+            // Fills every level from Km001 to Km130 through the enum's integer order, so those
             // levels must be contiguous in the enum.
-            for (SwanZoneLevel level = SwanZoneLevel.Km001; level <= SwanZoneLevel.Lvl07; ++level)
+            for (SwanZoneLevel level = SwanZoneLevel.Km001; level <= SwanZoneLevel.Km130; ++level)
             {
                 bottomMatrices.Add(level, DataMatrix.CreateFakeBottomMatrix(BoundingBox.CapbretonToSaintJean, new Size2D(matrixSize, matrixSize), 1, 10));
             }

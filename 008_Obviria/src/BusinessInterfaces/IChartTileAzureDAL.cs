@@ -10,6 +10,6 @@ namespace Obviria.BusinessInterfaces
         /// Fetches one tile bitmap by chart source and tile key, with seaClip also part of the
         /// request.
         /// </summary>
-        GenDrawing.GenBitmap Get(ChartSource chartSource, bool seaClip, VirtualEarthTileKey key);
+        global::GenDrawing.GenBitmap Get(ChartSource chartSource, bool seaClip, VirtualEarthTileKey key);
     }
 }
