@@ -152,7 +152,7 @@ namespace Obviria.WidgetModels
         public String WindDirectionText
         {
             get{
-                return WindDirection.ToText();
+                return WindDirection.ToText(true);
             }
         }
        

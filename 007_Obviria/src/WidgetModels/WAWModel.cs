@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obviria.Core;
 using Obviria.BusinessObjects;
-using ReefExplorer.SwellAnalysis;
 using System.Security.Cryptography;
 using System.IO.Compression;
 using System.IO;
@@ -447,7 +446,7 @@ namespace Obviria.WidgetModels
             
             MultiWeatherItemFlow varmultiweather = new MultiWeatherItemFlow();
             varmultiweather.Add(varweatherdata);
-            Swell varSwellModel = new Swell(-1, Swell.SwellType.SwellSerie);
+            Swell varSwellModel = new Swell(-1, Swell.SwellType.Raw, 0);
             foreach (var x in varitems)
                 if ((object)x.Swell != null)
                     varSwellModel.Add(x.Swell);

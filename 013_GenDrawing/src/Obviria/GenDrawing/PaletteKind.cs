@@ -34,5 +34,6 @@ namespace Obviria.GenDrawing
 		RedToBlue,
 		Rainbow,
 		LegacyGray,
+		Jaune_Rouge_Noir,
 	}
 }

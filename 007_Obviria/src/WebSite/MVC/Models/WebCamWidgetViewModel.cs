@@ -1,4 +1,3 @@
-using Obviria.BusinessObjects.WebCam;
 using Obviria.BusinessInterfaces;
 using System;
 using System.Collections.Generic;
