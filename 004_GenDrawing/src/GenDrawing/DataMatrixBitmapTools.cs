@@ -56,7 +56,7 @@ namespace GenDrawing
 
 		/// <summary>
 		/// A bound exactly equal to 666.666f is replaced by the matrix's own min or max. Any
-		/// exception returns null. Pixels are written in B,G,R,A byte order.
+		/// exception returns null. Pixels are written in the bitmap's own byte order.
 		/// </summary>
 		public static GenBitmap CreateGrayBitmap(DataMatrix dataMatrix, float minValue = 666.666f, float maxValue = 666.666f,
 			GenColor? noDataColor_ = null, bool useless = true,
@@ -77,6 +77,7 @@ namespace GenDrawing
 
 				int stride;
 				var bytes = bmp.GetBytesBGRA(out stride); var bytesLength = bytes.Length;
+				bool rgba = bmp.ColorType == SkiaSharp.SKColorType.Rgba8888;
 				var width = dataMatrix.Size.Width;
 
 				float range = maxValue - minValue;
@@ -170,9 +171,9 @@ namespace GenDrawing
 							}
 						}
 
-						bytes[indexCol++] = b;
+						bytes[indexCol++] = rgba ? r : b;
 						bytes[indexCol++] = g;
-						bytes[indexCol++] = r;
+						bytes[indexCol++] = rgba ? b : r;
 						bytes[indexCol++] = a;
 					}
 				}

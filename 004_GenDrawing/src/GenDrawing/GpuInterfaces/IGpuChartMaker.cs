@@ -44,7 +44,8 @@ namespace GenDrawing.GpuInterfaces
         void SetSourceTexture(Size2D size, float[] values);
 
         /// <summary>
-        /// Draws the cells of source (in grid cells) into destination (in pixels).
+        /// Draws the cells of source (in grid cells, cell i at coordinate i, so 0..Width-1 spans the
+        /// grid) into destination (in pixels; a negative height flips it). NoData cells are not drawn.
         /// </summary>
         void DrawRectangle(Rectangle2DF source, Rectangle2DF destination);
 
