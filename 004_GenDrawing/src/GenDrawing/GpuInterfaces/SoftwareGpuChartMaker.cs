@@ -106,7 +106,7 @@ namespace GenDrawing.GpuInterfaces
 
         float GetNearest(float sx, float sy)
         {
-            return GetCell((int)Math.Round(sx), (int)Math.Round(sy));
+            return GetCell((int)Math.Floor(sx + 0.5f), (int)Math.Floor(sy + 0.5f));
         }
 
         /// <summary>
