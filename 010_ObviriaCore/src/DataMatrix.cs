@@ -301,7 +301,7 @@ namespace Obviria.Core
                             int tx = x + i;
                             int ty = y + j;
 
-                            if (tx > 0 && tx < width && ty > 0 && ty < height)
+                            if (tx >= 0 && tx < width && ty >= 0 && ty < height)
                             {
                                 float val = this.Data[tx + ty * width];
                                 if (val != DataMatrix.NoData)

@@ -93,14 +93,15 @@ namespace Obviria.Core
         }
 
         /// <summary>
-        /// Returns the smallest copy that also contains pt.
+        /// Returns the smallest copy whose corners span pt: (10, 10, 0, 0) grown by (14, 10) gives
+        /// (10, 10, 4, 0), so its centre is the middle of the two points.
         /// </summary>
         public Rectangle2D Inflate(Point2D pt)
         {
             int left = Math.Min(Left, pt.X);
             int top = Math.Min(Top, pt.Y);
-            int right = Math.Max(Right, pt.X + 1);
-            int bottom = Math.Max(Bottom, pt.Y + 1);
+            int right = Math.Max(Right, pt.X);
+            int bottom = Math.Max(Bottom, pt.Y);
             return new Rectangle2D(left, top, right - left, bottom - top);
         }
 

@@ -463,9 +463,7 @@ namespace Obviria.Core.Data
 
             for (int i = 0; i < 6; i++)
             {
-                // Values are parsed as float, so coefficients lose precision beyond single
-                // precision on reload.
-                coefs[i] = float.Parse(full[i], CultureInfo.InvariantCulture);
+                coefs[i] = double.Parse(full[i], CultureInfo.InvariantCulture);
             }
             return coefs;
         }

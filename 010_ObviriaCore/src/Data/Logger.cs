@@ -712,7 +712,7 @@ namespace Obviria.Core.Data
         {
             DateTime dt = DateTime.Now;
             // Local time, formatted as yyyyMMdd-HHmm-name.txt. CleanOld reads the date back from
-            // the text after the first '-'.
+            // the first 8 characters of the name.
             var r = dt.Year.ToString("0000") + dt.Month.ToString("00") + dt.Day.ToString("00") + "-" + dt.Hour.ToString("00") + dt.Minute.ToString("00") + "-" + fileName + ".txt";
             return r;
         }
@@ -727,8 +727,8 @@ namespace Obviria.Core.Data
 
         /// <summary>
         /// Only files whose path contains "ObviRiaLog" are considered. The date comes from the
-        /// segment after the first '-' in the full path, so a '-' in a folder name breaks the parse
-        /// and counts as "could not erase".
+        /// yyyyMMdd that starts the file name, as GetFileName writes it; a name that does not
+        /// parse counts as "could not erase".
         /// </summary>
         public static void CleanOld(string folder, int nbDays)
         {
@@ -744,7 +744,7 @@ namespace Obviria.Core.Data
                     try
                     {
                         if (f.Contains("ObviRiaLog") == false) continue;
-                        var fName = f.Split('-')[1];
+                        var fName = Path.GetFileName(f);
                         int year = int.Parse(fName.Substring(0, 4));
                         int month = int.Parse(fName.Substring(4, 2));
                         int day = int.Parse(fName.Substring(6, 2));

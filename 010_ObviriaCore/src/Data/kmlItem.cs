@@ -93,8 +93,8 @@ namespace Obviria.Core.Data
                 sw.WriteLine("</Point>");
                 if (!item.Color.IsEmpty)
                 {
-                    // KML colours are aabbggrr; this writes the colour bytes in A, R, G, B order.
-                    string strColor = item.Color.A.ToString("X2") + item.Color.R.ToString("X2") + item.Color.G.ToString("X2") + item.Color.B.ToString("X2");
+                    // KML colours are aabbggrr.
+                    string strColor = item.Color.A.ToString("X2") + item.Color.B.ToString("X2") + item.Color.G.ToString("X2") + item.Color.R.ToString("X2");
                     sw.WriteLine("<Style id=\"WhateverYouWantHere\"> <IconStyle><color>" + strColor + "</color><scale>1.1</scale><Icon><href>http://maps.google.com/mapfiles/kml/paddle/wht-blank.png</href></Icon></IconStyle></Style>");
                 }
                 sw.WriteLine("</Placemark>");

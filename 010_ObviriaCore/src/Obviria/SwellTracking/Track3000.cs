@@ -291,19 +291,19 @@ namespace Obviria.SwellTracking
                 int n = segs.Length / 6;
 
                 int k = 0;
-                int x, y;
+                float x, y;
                 float v;
                 DateTime d;
                 List<SwellEye> ll = new List<SwellEye>();
                 for (int i = 0; i < n; i++)
                 {
                     d = DateTimeFormatter.DateTimeFromDigits(segs[k++]);
-                    x = int.Parse(segs[k++]);
-                    y = int.Parse(segs[k++]);
+                    x = float.Parse(segs[k++]);
+                    y = float.Parse(segs[k++]);
                     // The fourth and fifth fields are parsed only to check them, and their values
                     // are not used.
-                    int.Parse(segs[k++]);
-                    int.Parse(segs[k++]);
+                    float.Parse(segs[k++]);
+                    float.Parse(segs[k++]);
                     v = float.Parse(segs[k++]);
                     SwellEye pt = new SwellEye(new Point2DF(x, y), v, Rectangle2DF.Empty, 0, d);
                     ll.Add(pt);
