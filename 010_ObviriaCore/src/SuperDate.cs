@@ -59,7 +59,7 @@ namespace Obviria.Core
 
         public static SuperDate Now(SuperTimeZone timeZone)
         {
-            return new SuperDate(DateTime.UtcNow, timeZone);
+            return FromUtcDate(timeZone, DateTime.UtcNow);
         }
 
         public static Int64 ToEpoch(DateTime date)

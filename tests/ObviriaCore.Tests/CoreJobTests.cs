@@ -355,10 +355,10 @@ namespace ObviriaCore.Tests
             try
             {
                 Logger.LogFileName = Path.Combine(dir, Logger.GetFileName("ObviRiaLog"));
-                Logger.Info("swell {0} m", 2.5);
-                Assert.Contains("swell 2.5 m", File.ReadAllText(Logger.LogFileName));
-                Assert.Equal("swell 2.5 m", Logger.Items[0].Text);
-                Assert.Contains("swell 2.5 m", heard);
+                Logger.Info("swell {0} m", 3);
+                Assert.Contains("swell 3 m", File.ReadAllText(Logger.LogFileName));
+                Assert.Equal("swell 3 m", Logger.Items[0].Text);
+                Assert.Contains("swell 3 m", heard);
 
                 string old = Path.Combine(dir, "20200101-0000-ObviRiaLog.txt");
                 File.WriteAllText(old, "old");

@@ -131,9 +131,9 @@ namespace Obviria.SwellTracking
             for (int i = _Points.Count - 1; i >= 0; i--)
             {
                 SwellEye pt = _Points[i];
-                // Nulls are skipped until one displacement has been formed, so only gaps after the
-                // first vector add to numBlanks.
-                if (pt != null || vectors.Count != 0)
+                // Nulls after the newest valid point are skipped; gaps between valid points add to
+                // numBlanks.
+                if (pt != null || last != null)
                 {
                     if (last == null)
                         last = pt;
