@@ -40,7 +40,7 @@ namespace Obviria.Charting
 
             if (dataMatrix != null)
             {
-                var gradient = LinearColorGradient.CreateForDepth(dataMatrix.MinMax, PaletteKind.Bathy);
+                var gradient = LinearColorGradient.CreateForDepth(dataMatrix.MinMax, PaletteKind.NOAADepth);
                 shape = new DataMatrixGradientShape(dataMatrix, gradient);
                 _DrawnColorGradient = gradient;
             }

@@ -219,7 +219,7 @@ internal class Chart:IDisposable
     public GenBitmap DrawLoadedTiles()
     {
         CleanOutTiles();
-        GenBitmap genBmp = GenBitmap.FromSize(_GeoView.CanvasSize, GenPixelFormat.RGB);
+        GenBitmap genBmp = GenBitmap.FromSize(_GeoView.CanvasSize, GenPixelFormat.RGB24);
         GenGraphics gr = GenGraphics.FromImage(genBmp);
         foreach (var bitId in _LoadedTiles.Tiles)
         {
@@ -232,7 +232,7 @@ internal class Chart:IDisposable
             var boundingBox = BoundingBox.CreateFromRawPositions(topLeftPos, bottomRightPos);
 
             Rectangle2DF rect = new();
-            _GeoView.PosToPixel(boundingBox, ref rect);
+            _GeoView.PosToPixel(boundingBox, out rect);
 
             var topLeftXYF = _GeoView.PosToPixel(topLeftPos);
             // Corners are truncated to whole pixels so that neighbouring tiles share exact edges.

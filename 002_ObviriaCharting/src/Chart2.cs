@@ -256,7 +256,7 @@ internal class Chart2 : IDisposable
     public GenBitmap DrawLoadedTiles()
     {
         CleanOutTiles();
-        GenBitmap genBmp = GenBitmap.FromSize(_GeoView.CanvasSize, GenPixelFormat.RGB);
+        GenBitmap genBmp = GenBitmap.FromSize(_GeoView.CanvasSize, GenPixelFormat.RGB24);
         GenGraphics gr = GenGraphics.FromImage(genBmp);
         foreach (var bitId in _LoadedTiles.Tiles)
         {
@@ -269,7 +269,7 @@ internal class Chart2 : IDisposable
             var boundingBox = BoundingBox.CreateFromRawPositions(topLeftPos, bottomRightPos);
 
             Rectangle2DF rect = new();
-            _GeoView.PosToPixel(boundingBox, ref rect);
+            _GeoView.PosToPixel(boundingBox, out rect);
 
             var topLeftXYF = _GeoView.PosToPixel(topLeftPos);
             // Corners are truncated to whole pixels so that neighbouring tiles meet exactly.

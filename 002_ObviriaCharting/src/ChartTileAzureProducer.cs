@@ -53,7 +53,7 @@ namespace Obviria.Charting
                 };
                 // Fits the box into a 900x510 canvas to find the zoom level that shows the whole
                 // zone.
-                topLeftView.CenterOnFitXY(zoneBox, LittleGeoView.ZoomType.ZoomOutIn);
+                topLeftView.CenterOnFitXY(zoneBox, LittleGeoView.ZoomType.ScaleToFit);
 
                 int zoneLevel = (int)Math.Floor(topLeftView.Level);
 

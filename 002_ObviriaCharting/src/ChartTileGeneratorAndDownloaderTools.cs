@@ -91,23 +91,23 @@ namespace Obviria.Charting
                 string url = "";
                 switch (chartTileId.Source)
                 {
-                    case ChartSource.ChartBing_J5_2019:
+                    case ChartSource.VirtualEarth_Photo:
                         url = "http://tiles.virtualearth.net/tiles/a" + chartTileId.Key.VirtualEarthKeyString + "?g=117";
                         break;
 
-                    case ChartSource.RoadBing:
+                    case ChartSource.VirtualEarth_Map:
                         url = "http://tiles.virtualearth.net/tiles/r" + chartTileId.Key.VirtualEarthKeyString + "?g=117";
                         break;
 
-                    case ChartSource.HybridBing:
+                    case ChartSource.VirtualEarth_Hybrid:
                         url = "http://tiles.virtualearth.net/tiles/h" + chartTileId.Key.VirtualEarthKeyString + "?g=117";
                         break;
 
-                    case ChartSource.SatellitaireYahoo:
+                    case ChartSource.YahooMaps_Photo:
                         url = "http://us.maps3.yimg.com/aerial.maps.yimg.com/ximg?v=1.7&t=p&" + chartTileId.Key.YahooKeyString; ;
                         break;
 
-                    case ChartSource.StyleGrey:
+                    case ChartSource.Esri_Grey:
                         url = $"http://services.arcgisonline.com/ArcGIS/rest/services/Canvas/World_Light_Gray_Base/MapServer/tile/{chartTileId.Key.Level}/{chartTileId.Key.TileY}/{chartTileId.Key.TileX}.jpg";
                         break;
 

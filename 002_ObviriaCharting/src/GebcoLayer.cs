@@ -32,7 +32,7 @@ namespace Obviria.Charting
             {
                 // Colours span depths from -50 to 0; values outside this range fall at the
                 // gradient ends.
-                var gradient = LinearColorGradient.CreateForDepth(new MinMax(-50, 0), PaletteKind.Blaze);
+                var gradient = LinearColorGradient.CreateForDepth(new MinMax(-50, 0), PaletteKind.Solar);
                 IShape shape = new DataMatrixGradientShape(matrix, gradient);
                 return new List<IShape>() { shape };
             }

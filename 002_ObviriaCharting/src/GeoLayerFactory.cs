@@ -9,7 +9,6 @@ using Obviria.Core;
 using Obviria.CoreGeo;
 using Obviria.CoreGeo.Shapes;
 using Obviria.CoreUnits;
-using Obviria.CoreUnits.Metric;
 using Obviria.GenDrawing;
 
 namespace Obviria.Charting
@@ -177,7 +176,7 @@ namespace Obviria.Charting
                     return null;
                 var layer = new GenericGeoLayer(new DataMatrixJustGridShape(
                     new DataMatrix(projection,
-                        new float[1], new Size2D(nX, nY)), GenColor.FromArgb((byte)100, GenColor.White))
+                        new float[1], new Size2D(nX, nY), System.DateTime.MinValue, DataTypeAlternatives.Unknown), GenColor.FromArgb((byte)100, GenColor.White))
                 { DrawAxisValues = true }, "ModelGrids//" + dataModel.ModelName);
                 layer.Priority = ChartLayerPriority.LowChartPriority;
                 return layer;

@@ -4,6 +4,7 @@ using Obviria.Grapher2D;
 using System.Collections.Generic;
 using GenDrawing;
 using Obviria.BusinessInterfaces;
+using ReefExplorer;
 
 namespace Obviria.Charting
 {
@@ -16,7 +17,7 @@ namespace Obviria.Charting
         public GenBitmap CreatePolarBitmap(SwellPolar swellPolar, Size2D bitmapSize)
         {
             GenBitmap bitmap = null;
-            using (GenGraphics graphic = new GenGraphics(bitmapSize, withAlpha:false, drawSmooth:true))
+            using (GenGraphics graphic = new GenGraphics(bitmapSize, isOpaque: true, highQuality: true))
             {
                 Rectangle2D r = new Rectangle2D(0, 0, bitmapSize.Width, bitmapSize.Height);
                 ProjectionAdaptative projection = new ProjectionAdaptative(r);

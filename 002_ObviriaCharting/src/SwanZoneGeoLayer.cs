@@ -101,7 +101,7 @@ namespace Obviria.Charting
                 _AppliedMinMax=new MinMax(-20,0);
             }
 
-            var gradient = LinearColorGradient.CreateForDepth(_AppliedMinMax, PaletteKind.Blaze);
+            var gradient = LinearColorGradient.CreateForDepth(_AppliedMinMax, PaletteKind.Solar);
 
             var mostRefinedShape= new DataMatrixGradientShape(_BottomMatrices,gradient);
             mostRefinedShape.MinimalColor=GenColor.Red;
@@ -182,7 +182,7 @@ namespace Obviria.Charting
 
             // The gradient range is a placeholder; the shape's MinMax below sets the range
             // actually used.
-            var gradient = new LinearColorGradient( PaletteKind.Original,new MinMax(0,0),0.05F);
+            var gradient = new LinearColorGradient( PaletteKind.LegacyWave,new MinMax(0,0),0.05F);
             var mostSizedGradientShape = new DataMatrixGradientShape(_NestedHeight, gradient,false);
             mostSizedGradientShape.MinMax =_MinMax;
 

@@ -114,9 +114,8 @@ namespace Obviria.Charting
 
             _Shapes = new List<IShape>();
             NestedSwellGeoLayer nsgl = new NestedSwellGeoLayer(
-                swellDirectionMatrix: matrixSwellDirection,
-                swellHeightMatrix: _CurrentSwellHeightMatrices,
-                swellPeriodMatrix: null);
+                nestedDirection: matrixSwellDirection,
+                nestedHeight: _CurrentSwellHeightMatrices);
             nsgl.ShowGrid = ShowMatrixGrid;
             nsgl.ShowHeightAsText = ShowSwellHeightAsText;
             nsgl.Visible = true;
@@ -216,7 +215,7 @@ namespace Obviria.Charting
                     ss = this._SurfSpotDAL.Get((int)_SwellAnalysis360.SpotFID);
                 }
 
-                bitmap = GenBitmap.FromSize(new Size2D(400, 200), GenPixelFormat.FORMAT32);
+                bitmap = GenBitmap.FromSize(new Size2D(400, 200), GenPixelFormat.RGBA32);
                 using (GenGraphics graphic = GenGraphics.FromImage(bitmap))
                 {
                     Rectangle2D r = new Rectangle2D(new Point2D(0, 0), bitmap.Size);

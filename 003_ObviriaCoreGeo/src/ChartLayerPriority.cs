@@ -10,5 +10,13 @@ public enum ChartLayerPriority
     Medium,
     Chart,
     High,
-    SuperHigh
+    SuperHigh,
+    Background = SuperLow,
+    LowChartPriority = Low,
+    BlockWave = High,
+    MIDLEARTH = High,
+    Data = High,
+    AfterAll = SuperHigh,
+    Debug = SuperHigh,
+    VeryOver = SuperHigh
 }

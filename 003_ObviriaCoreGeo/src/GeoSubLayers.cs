@@ -27,7 +27,10 @@ namespace Obviria.CoreGeo
             /// <summary>
             /// The state of a sub-layer that is hidden, even when its parent is shown
             /// </summary>
-            Hidden
+            Hidden,
+
+            SHOW = Shown,
+            HIDDEN = Hidden
         };
 
         Dictionary<string, State> _Map;

@@ -41,6 +41,9 @@ namespace Obviria.BusinessObjects
         YahooMaps_Photo,
         
         Esri_Grey,
+
+        OpenStreetMap,
+        VirtualEarth5Modern,
     }
 
     public enum TypeReport

@@ -16,6 +16,6 @@ namespace Obviria.BusinessObjects
         /// both.
         /// </summary>
         [Flags]
-        public enum BeyondProvider { None = 0, MSW = 1, WS = 2, OSR = 3 };
+        public enum BeyondProvider { None = 0, MSW = 1, WS = 2, OSR = 3, Allosurf = 4 };
     }
 }

@@ -20,6 +20,11 @@ namespace Obviria.DAL
         SurfSpot DefaultSurfSpot { get; }
 
         /// <summary>
+        /// Dossier où sont rangés les fichiers des spots ; vide s'il n'y en a pas.
+        /// </summary>
+        string SpotDirectoryName { get; }
+
+        /// <summary>
         /// Raised when the spot set changes; subscribers should re-read All rather than keep their
         /// own copy, and must unsubscribe or they stay referenced by the DAL.
         /// </summary>

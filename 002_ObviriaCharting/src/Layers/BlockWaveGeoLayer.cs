@@ -41,7 +41,7 @@ public class BlockWaveGeoLayer : GeoLayer
         // equal a matrix Date exactly.
         var now = DateTime.UtcNow.Date.AddHours(DateTime.UtcNow.Hour);
         var pointCloudShape = new DataMatrixPointCloudShape(blockDataAccessor
-            .GetDayBlock(dm.FID, canvas.BoundingBox.Center, now.Date, projection, columnIndex, ref blockInfo)
+            .GetDayBlock(dm.FID, canvas.BoundingBox.Center, now.Date, projection, columnIndex, out blockInfo)
             .Where(mat=>mat.Type == DataTypeAlternatives.GlobalWaveHeight && mat.Date== now).FirstOrDefault(), GenColor.White);
 
         shapes.Add(pointCloudShape);

@@ -112,7 +112,7 @@ internal class ChartLayer2 : GeoLayer, IGeoLayerObsoletDrawing
             var boundingBox = BoundingBox.CreateFromRawPositions(topLeftPos, bottomRightPos);
 
             Rectangle2DF rect = new();
-            _GeoView.PosToPixel(boundingBox, ref rect);
+            _GeoView.PosToPixel(boundingBox, out rect);
 
             var topLeftXYF = _GeoView.PosToPixel(topLeftPos);
             var topLeftXY = new Point2DF((float)(int)topLeftXYF.X, (float)(int)topLeftXYF.Y);

@@ -1,17 +1,13 @@
-using Obviria.Core.DNS;
 using Obviria.BusinessObjects;
-using Obviria.BusinessObjects.DNS;
-using Obviria.BusinessInterfaces.DNS;
 using Obviria.Core;
 using Obviria.CoreGeo;
 using Obviria.CoreGeo.DNS;
 using Obviria.DAL;
 using Obviria.GenDrawing;
+using GenDrawing;
 using Obviria.CoreGeo.Shapes;
 using ReefExplorer;
-using Obviria.CoreUnits.DNS;
 using Newtonsoft.Json;
-using Obviria.DAL.DNS;
 
 namespace Obviria.Charting.Layers
 {

@@ -1,20 +1,15 @@
 using System;
-using Obviria.Core.DNS;
 using Obviria.BusinessObjects;
-using Obviria.BusinessObjects.DNS;
-using Obviria.BusinessInterfaces.DNS;
 using Obviria.Core;
 using Obviria.CoreGeo;
 using Obviria.CoreGeo.DNS;
 using Obviria.DAL;
 using Obviria.GenDrawing;
+using GenDrawing;
 using System.Collections.Generic;
 using Obviria.CoreGeo.Shapes;
 using ReefExplorer;
-using Obviria.CoreUnits.DNS;
 using Newtonsoft.Json;
-using Obviria.CoreGeo.Filters;
-using Obviria.DAL.DNS;
 
 namespace Obviria.Charting.Layers
 {

@@ -4,8 +4,8 @@ using Obviria.Core;
 using Obviria.CoreGeo;
 using Obviria.CoreGeo.Shapes;
 using Obviria.GenDrawing;
+using GenDrawing;
 using System.Collections.Generic;
-using Obviria.Core.DNS;
 
 namespace Obviria.Charting.Layers
 {

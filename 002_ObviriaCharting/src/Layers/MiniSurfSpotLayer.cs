@@ -3,11 +3,10 @@ using Obviria.BusinessObjects;
 using Obviria.Core;
 using Obviria.CoreGeo.Shapes;
 using Obviria.GenDrawing;
+using GenDrawing;
 using System.Collections.Generic;
 using System;
 using System.Reflection;
-using Obviria.DAL.DNS;
-using Obviria.BusinessInterfaces.DNS;
 using Obviria.BusinessInterfaces;
 using Obviria.DAL;
 

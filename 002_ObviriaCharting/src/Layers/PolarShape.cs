@@ -4,8 +4,8 @@ using Obviria.BusinessObjects;
 using System;
 using Obviria.Core;
 using Obviria.CoreGeo;
-using Obviria.CoreUnits.DNS;
 using Obviria.GenDrawing;
+using GenDrawing;
 using System.Collections.Generic;
 
 namespace Obviria.Charting.Layers

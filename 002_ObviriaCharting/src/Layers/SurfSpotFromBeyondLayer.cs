@@ -1,17 +1,14 @@
-using Obviria.Core.DNS;
 using Obviria.BusinessObjects;
-using Obviria.BusinessObjects.DNS;
 using Obviria.BusinessInterfaces;
-using Obviria.BusinessInterfaces.DNS;
 using Obviria.Core;
 using Obviria.CoreGeo;
 using Obviria.CoreGeo.DNS;
 using Obviria.DAL;
 using Obviria.GenDrawing;
+using GenDrawing;
 using System.Collections.Generic;
 using Obviria.CoreGeo.Shapes;
 using ReefExplorer;
-using Obviria.CoreUnits.DNS;
 
 namespace Obviria.Charting.Layers
 {

@@ -100,7 +100,7 @@ namespace Obviria.Charting.Layers
                             float? dir = swellList?.First()?.First()?.Dir;
                             string dirStr = "-";
                             if (dir.HasValue )
-                                dirStr = Angle.FromDeg(dir.Value + 180.0).ToText();
+                                dirStr = Angle.FromDeg(dir.Value + 180.0).ToText(true);
                             
                             TextShape textShape = new TextShape(spot.Position, $"{hs:0.00} {dirStr}");
                             textShape.TextHeightPixel = 15;

@@ -44,7 +44,7 @@ namespace Obviria.CoreGeo.Shapes
         /// The constructor logs and swallows any exception, so a failure can leave the shape half
         /// built; an empty gradient range falls back to the first matrix's range.
         /// </summary>
-        public DataMatrixGradientShape(DataMatrixList matrices, LinearColorGradient gradient, bool smooth)
+        public DataMatrixGradientShape(DataMatrixList matrices, LinearColorGradient gradient, bool smooth = false)
         {
             try
             {
@@ -82,6 +82,11 @@ namespace Obviria.CoreGeo.Shapes
             {
                 Logger.Error("DataMatrixGradientShape.ctor()", exception);
             }
+        }
+
+        public DataMatrixGradientShape(DataMatrix matrix, LinearColorGradient gradient, bool smooth = false)
+            : this(new DataMatrixList() { matrix }, gradient, smooth)
+        {
         }
 
         /// <summary>

@@ -601,7 +601,9 @@ namespace GenDrawing
         public enum FillType
         {
             Alternate,
-            Windings
+            Windings,
+            ALTERNATE = Alternate,
+            Nonzero = Windings
         }
 
         public void FillPolygon(Point2DF[] points, GenColor color, FillType fillType = FillType.Windings)

@@ -22,6 +22,8 @@ namespace GenDrawing
 		// Summary:
 		//     Specifies that the text is aligned far from the origin position of the layout
 		//     rectangle (down and right).
-		Far = 2
+		Far = 2,
+		NEAR = Near,
+		CENTER = Center
 	}
 }
