@@ -42,7 +42,7 @@ namespace Obviria.WidgetImageFactory
 
             GeoLayerCollection lc = new GeoLayerCollection();
             var cs = MelnerioNinject.Get<IGeoLayerFactory>();
-            var chart = cs.CreateChartLayer(ChartSource.Default, true, true);
+            var chart = cs.CreateChartLayer(ChartSource.None, true, true);
             chart.Visible = true;
             lc.Add(chart);
             var ls = new List<GeoLayer>();
@@ -69,7 +69,7 @@ namespace Obviria.WidgetImageFactory
         public GenBitmap CreateBathymetryImage(DataMatrix matrix, BoundingBox bb, Size2D canvasSize, float minValue)
 
         {
-            return this.CreateImage(matrix, bb, canvasSize, -150, 0, 0, PaletteKind.VerySimple, true, GenColor.LandBrown, null, true);
+            return this.CreateImage(matrix, bb, canvasSize, -150, 0, 0, PaletteKind.Blue, true, GenColor.LandBrown, null, true);
         }
 
         public GenBitmap CreateImage(
@@ -84,7 +84,7 @@ namespace Obviria.WidgetImageFactory
             GenColor? colorWhenOver = null, 
             GenColor? colorWhenUnder = null, 
             bool addLegend = false, 
-            ChartSource chartSource = ChartSource.Default, 
+            ChartSource chartSource = ChartSource.None, 
             bool matrixUnderChart = true, 
             DataMatrixList additionalMatrices = null)
         {
@@ -120,7 +120,7 @@ namespace Obviria.WidgetImageFactory
             GeoView1.CanvasSize = canvasSize;
             GeoView1.DrawDebugInfos = false;
 
-            GeoView1.CenterOnFitXY(bb, GeoView.ZoomType.FullVisibility);
+            GeoView1.CenterOnFitXY(bb, GeoView.ZoomType.ScaleToFit);
 
             GeoLayerCollection lc = new GeoLayerCollection();
             var cs = MelnerioNinject.Get<IGeoLayerFactory>();
@@ -194,7 +194,7 @@ namespace Obviria.WidgetImageFactory
             DataMatrix waveHeightMatrixIn, 
             BoundingBox bb, 
             Size2D canvasSize, 
-            ChartSource chartSource = ChartSource.Default,
+            ChartSource chartSource = ChartSource.None,
             bool addLegend = false)
         {
          var   waveHeightMatrix = waveHeightMatrixIn.FillHoles().FillHoles();
@@ -204,7 +204,7 @@ namespace Obviria.WidgetImageFactory
             GeoView1.CanvasSize = canvasSize;
             GeoView1.DrawDebugInfos = false;
 
-            GeoView1.CenterOnFitXY(bb, GeoView.ZoomType.FullVisibility);
+            GeoView1.CenterOnFitXY(bb, GeoView.ZoomType.ScaleToFit);
 
             GeoLayerCollection lc = new GeoLayerCollection();
             var cs = MelnerioNinject.Get<IGeoLayerFactory>();
@@ -213,7 +213,7 @@ namespace Obviria.WidgetImageFactory
             chart.Visible = true;
             lc.Add(chart);
 
-            var layerGradient = new LinearColorGradient(PaletteKind.Sept_Couleurs, new MinMax(0, 10), 0);
+            var layerGradient = new LinearColorGradient(PaletteKind.Rainbow, new MinMax(0, 10), 0);
 
            
             layerGradient.InvertColors();

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using Obviria.BusinessObjects;
 using Obviria.Core;
-using GenDrawing;
+using global::GenDrawing;
 using Obviria.CoreGeo;
 using Obviria.CoreUnits;
 
@@ -104,7 +104,7 @@ class LayerClouds : SurfoLayer
 
         try
         {
-            bool pleut = pluieIntensity.Kind != ReefExplorer.PrecipitationKind.None ? true : false;
+            bool pleut = pluieIntensity.Kind != ReefExplorer.PrecipitationRate.Kinds.None ? true : false;
             
             // Buckets of 20%: 45% cover gives index 2; 100% gives 5; anything from 120% or
             // negative falls to the default and draws nothing.

@@ -447,7 +447,7 @@ public class LayerSwell : SurfoLayer
                             num4,
                             color3,
                             point2DF,
-                            centered: false,
+                            bold: false,
                             GenStringAlignment.Far,
                             GenStringAlignment.Center);
                         _SurfoLayerGraphics.GenGraphics.DrawText(
@@ -456,7 +456,7 @@ public class LayerSwell : SurfoLayer
                             num5,
                             color3,
                             location,
-                            centered: false,
+                            bold: false,
                             GenStringAlignment.Near,
                             GenStringAlignment.Center);
                         _SurfoLayerGraphics.GenGraphics.DrawText(
@@ -465,7 +465,7 @@ public class LayerSwell : SurfoLayer
                             num4,
                             color3,
                             point2DF,
-                            centered: false,
+                            bold: false,
                             GenStringAlignment.Center,
                             GenStringAlignment.Center);
                         var text = $"{num2}.{num3}";
@@ -521,12 +521,12 @@ public class LayerSwell : SurfoLayer
                 if (WebSiteFeatures.Instance.IsLocalSite)
                 {
                     UnfinishedCode.Danger("Je suis pas sur qu'il y ait un danger");
-                    var date = SuperDate.FromNow(Projection.TimeZoneInfo).AddHours(12.0);
+                    var date = SuperDate.FromNow(Projection.TimeZoneInfo).AddHours(12);
                     var point2DF = Projection.ToScreen(date, 0f);
                     Graphics.FillEllipse(new Rectangle2DF((int)point2DF.X - 3, (int)point2DF.Y - 10, 6f, 6f),
                         GenColor.Black);
 
-                    date = date.AddHours(12.0);
+                    date = date.AddHours(12);
                     point2DF = Projection.ToScreen(date, 0f);
                     Graphics.FillEllipse(new Rectangle2DF((int)point2DF.X - 3, (int)point2DF.Y - 10, 6f, 6f),
                         GenColor.Black);
@@ -626,7 +626,7 @@ public class LayerSwell : SurfoLayer
             genGraphics.FillEllipse(rectangle, genColor2);
             // The arrow path is rotated by the direction plus 180°.
             genGraphics.PushTransformTranslateRotateScale(position, angleDeg + 180f, offset);
-            genGraphics.FillPolygon(genPath, genColor2, GenGraphics.FillType.Relative);
+            genGraphics.FillPolygon(genPath, genColor2, GenGraphics.FillType.Windings);
             genGraphics.PopTransform();
             num = (int)(9f * ratio);
             color = GenColor.White;

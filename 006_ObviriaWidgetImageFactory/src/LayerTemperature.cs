@@ -1,14 +1,10 @@
 using System;
-using Obviria.BusinessObjects.Contours;
 using Obviria.BusinessObjects;
 using GenDrawing;
 
 using Color = GenDrawing.GenColor;
-using Obviria.BusinessObjects.UnfinishedCode;
 using Obviria.Core;
 using ReefExplorer;
-using Obviria.UnfinishedCode;
-using Obviria.Data.OGCWMS;
 
 namespace Obviria.WidgetImageFactory
 {

@@ -1,10 +1,8 @@
 using Obviria.BusinessObjects;
-using Obviria.BusinessObjects.Contours;
 using GenDrawing;
 using SkiaSharp;
 using Color = GenDrawing.GenColor;
 using Obviria.Core.Data;
-using Obviria.Core.Geo;
 using Obviria.Core;
 
 namespace Obviria.WidgetImageFactory

@@ -5,7 +5,6 @@ using GenDrawing;
 using Obviria.Core;
 using SkiaSharp;
 using Color = GenDrawing.GenColor;
-using Obviria.Core.Geo;
 
 namespace Obviria.WidgetImageFactory
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using GenDrawing;
 using System.Linq;
+using Obviria.Core;
 
 namespace Obviria.WidgetImageFactory
 {

@@ -1,22 +1,17 @@
 using System;
-using Obviria.BusinessObjects.Contours;
 using GenDrawing;
 using GenDrawing;
 using SkiaSharp;
 using Obviria.BusinessObjects;
-using Obviria.BusinessObjects.Contours;
 using GenDrawing;
 using ReefExplorer;
 
 namespace Obviria.WidgetImageFactory
 {
-    using Color = GenDrawing.GenColor;
+    using Color = global::GenDrawing.GenColor;
     using System;
     using Obviria.Core;
     using Obviria.Core;
-    using Obviria.Core.Geo;
-    using Obviria.UnfinishedCode;
-    using Obviria.Data.OGCWMS;
 
 
     class LayerWaveHeightLegendValues : SurfoLayer

@@ -1,16 +1,13 @@
 using System;
 using GenDrawing;
 using Obviria.BusinessObjects;
-using Obviria.BusinessObjects.Contours;
 using System.Linq;
 using Obviria.CoreUnits;
 using Obviria.Core;
 using ReefExplorer;
-using Obviria.UnfinishedCode;
 using SkiaSharp;
 using Color = GenDrawing.GenColor;
 using Obviria.Core.Data;
-using Obviria.Core.Geo;
 
 namespace Obviria.WidgetImageFactory
 {
@@ -56,7 +53,7 @@ namespace Obviria.WidgetImageFactory
         public void DrawFlecheArrowInTempBitmap()
         {
             GenBitmap temp = GenBitmap.FromSize(new Size2D(1024, 1024), true);
-            GenDrawing.GenGraphics g = GenDrawing.GenGraphics.FromBitmap(temp);
+            global::GenDrawing.GenGraphics g = global::GenDrawing.GenGraphics.FromBitmap(temp);
 
             g.ClearTransparent();
 
@@ -222,7 +219,7 @@ namespace Obviria.WidgetImageFactory
             // PushTransform must be matched by PopTransform in both branches before drawing text,
             // so that the Beaufort number is not rotated.
             graphics.PushTransformTranslateRotateScale(positionPixel, angleInDegree, new Point2DF(scale, scale));
-            graphics.FillPolygon(ArrowPath, colorWind, GenGraphics.FillType.Textured);
+            graphics.FillPolygon(ArrowPath, colorWind, GenGraphics.FillType.Windings);
             // Computed but not used below.
             bool colorIsIntensive = colorWind.R > colorWind.B * 5 && colorWind.R > colorWind.G * 5;
 

@@ -27,5 +27,11 @@ namespace Obviria.WidgetImageFactory
                 return Options.Has(SurfometerOptions.BRATAVAN_GALDETRA_DESIGN);
 			}
 		}
+
+		/// <summary>
+		/// The same designer flag, as the layers name it.
+		/// </summary>
+		public bool MeldeTiaDesign => BratavanGaldetraDesign;
+		public bool BratavanMarquesDesign => BratavanGaldetraDesign;
 	}
 }

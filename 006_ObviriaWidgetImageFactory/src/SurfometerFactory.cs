@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Obviria.BusinessInterfaces;
 using GenDrawing;
 using Obviria.Core;
-using Obviria.Core.Drawing;
 using Obviria.BusinessObjects;
 using ReefExplorer;
 using System.Diagnostics;
@@ -165,14 +164,14 @@ namespace Obviria.WidgetImageFactory
 
 			switch (legendType)
 			{
-				case SurfometerLegendType.NONE:
+				case SurfometerLegendType.NoLegend:
 					legendWidth = 0;
 					break;
-				case SurfometerLegendType.VERTICAL:
+				case SurfometerLegendType.Large:
 					// Vertical legend width is about one sixth of the height (866/5196).
 					legendWidth = (int)(bitmapSize.Height * 0.1666);// The ratio is 866/5196 , the legend is written height horizontal so its width is the height of the globe
 					break;
-				case SurfometerLegendType.HORIZONTAL:
+				case SurfometerLegendType.Thin:
 				default:
 					legendWidth = (int)(bitmapSize.Height * 0.085);
 					break;
@@ -188,7 +187,7 @@ namespace Obviria.WidgetImageFactory
 			Size2D thisSurfometerSize = new Size2D(calendarPixelWidth / nbDays, bitmapSize.Height);
 
 
-            GenBitmap superBitmap = GenBitmap.FromSize(bitmapSize, GenPixelFormat.Format16bppRgb555);
+            GenBitmap superBitmap = GenBitmap.FromSize(bitmapSize, GenPixelFormat.RGB24);
             GenGraphics gr = GenGraphics.FromImage(superBitmap);
 
             int currentX = 0;

@@ -17,7 +17,8 @@ namespace Obviria.BusinessObjects
         public enum EvaluateurStyle
         {
             Normal,
-            BigWaveRider
+            BigWaveRider,
+            Flame
         }
 
         private Angle _OffshoreWindHeading;

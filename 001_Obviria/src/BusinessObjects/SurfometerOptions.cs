@@ -9,7 +9,7 @@ namespace Obviria.BusinessObjects
     /// </summary>
     public class SurfometerOptions : OptionSet
     {
-        public enum SiteKinds { WebSite, App }
+        public enum SiteKinds { WebSite, App, Clouds }
 
         /// <summary>
         /// These key strings are stored as they are, so changing one orphans flags already saved
@@ -18,6 +18,13 @@ namespace Obviria.BusinessObjects
         public static readonly string MELDETIA_DESIGN_COOL_PERIOD = "JeanDupontDesign_CoolPeriod";
 
         public static readonly string MELDETIA_DESIGN = "JeanDupontDesign";
+
+        /// <summary>
+        /// The same designer flag under the names the drawing layers and the app use.
+        /// </summary>
+        public static readonly string BRATAVAN_GALDETRA_DESIGN = MELDETIA_DESIGN;
+        public static readonly string BRATAVAN_MARQUES_DESIGN = MELDETIA_DESIGN;
+        public static readonly string VINCENT_MARQUES_DESIGN = MELDETIA_DESIGN;
 
         public static readonly string FIXED_WHITE_HOURS_BAR = "FixedWhiteHoursBar";
 

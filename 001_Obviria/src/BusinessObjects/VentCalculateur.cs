@@ -14,7 +14,8 @@ public class VentCalculateur {
         Yellow,
         Orange,
         Red,
-        White
+        White,
+        GreenAllGood
     }
 
     private Angle _OffshoreWindHeading;
@@ -104,6 +105,7 @@ public class VentCalculateur {
             case WindColor.Orange: return GenColor.FromArgb(255, 255, 128, 38); // FFFF8026
             case WindColor.Red: return GenColor.FromArgb(255, 252, 27, 43); // FFFC1B2B
             case WindColor.White: return GenColor.FromArgb(255, 252, 252, 252); // FFFCFCFC
+            case WindColor.GreenAllGood: return GenColor.Green;
         }
 
         return GenColor.Black;

@@ -162,7 +162,7 @@ public class WeatherItemFlow {
     /// 9999 marks a missing value, and a min or max of exactly 0 is skipped. Returns (666, 666)
     /// when no usable value falls in range.
     /// </summary>
-    public (double min, double max) GetTemperatureMinMax(DateTime? minDate, DateTime? maxDate) {
+    public (double MinAirTemp, double MaxAirTemp) GetTemperatureMinMax(DateTime? minDate, DateTime? maxDate) {
         double tempMin = 999999;
         double tempMax = -999999;
 

@@ -23,6 +23,9 @@ namespace GenDrawing
 		// Summary:
 		//     Specifies that the format is 48 bits per pixel. The red, green, and blue color
 		//     components each use 16 bits.
-		RGB48 = 3
+		RGB48 = 3,
+		Format24bppRgb = RGB24,
+		Format32bppArgb = RGBA32,
+		Format32bppPArgb = RGBA32
 	}
 }
