@@ -201,8 +201,8 @@ namespace Obviria.BusinessObjects
             int num2;
             // Joins with the strictest threshold first, 5, 10 … 50 for MAX_DISTANCE 50, so the
             // closest continuations are chosen before looser ones; each pass repeats until nothing
-            // joins.
-            for (float factor = 0.1f; factor <= 1.0f; factor += 0.1f) {
+            // joins. The float steps reach 1.0000001, hence the 1.05 bound for the last pass.
+            for (float factor = 0.1f; factor <= 1.05f; factor += 0.1f) {
                 while ((num2 = ret.Raccomode(new TimeSpan(1, 0, 0), factor * MAX_DISTANCE)) > 0) {
                     num1 += num2;
                 }
