@@ -446,7 +446,7 @@ namespace Obviria.WidgetModels
             
             MultiWeatherItemFlow varmultiweather = new MultiWeatherItemFlow();
             varmultiweather.Add(varweatherdata);
-            Swell varSwellModel = new Swell(-1, Swell.SwellType.Raw, 0);
+            Swell varSwellModel = new Swell(-1, Swell.SwellType.Filtered, 0);
             foreach (var x in varitems)
                 if ((object)x.Swell != null)
                     varSwellModel.Add(x.Swell);
