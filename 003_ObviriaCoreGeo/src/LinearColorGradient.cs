@@ -175,10 +175,9 @@ namespace Obviria.CoreGeo
                 }
                 else
                 {
-                    // The fraction is value divided by range size, not offset from Min, so it
-                    // lands in 0..1 only for ranges ending at 0 such as -1000..0, where both value
-                    // and size carry the sign rules of the ranges built here.
-                    dataPerCent = value / _MinMax.Size;
+                    // The fraction is the offset from Min over the range size, e.g. -250 in
+                    // -1000..0 gives 0.75.
+                    dataPerCent = (value - _MinMax.Min) / _MinMax.Size;
                 }
             }
             if (dataPerCent < 0.0 || dataPerCent > 1)
