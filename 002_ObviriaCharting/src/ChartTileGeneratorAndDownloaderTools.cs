@@ -16,8 +16,8 @@ namespace Obviria.Charting
         private static Mutex _Mutex = new Mutex();
 
         /// <summary>
-        /// Always returns a 256x256 tile. The None source has no download, so it needs a land
-        /// masker to draw white land through.
+        /// Returns a 256x256 tile, or null when the download brings nothing. The None source has
+        /// no download, so it needs a land masker to draw white land through.
         /// </summary>
         internal static GenBitmap GenerateTileBitmap(ChartTileId chartTileId, IChartLandMasker chartLandMasker)
         {
@@ -29,9 +29,13 @@ namespace Obviria.Charting
             GenBitmap chartBitmap;
             if (chartTileId.Source != ChartSource.None)
             {
-                // The download can return null. In that case compositing fails inside the guarded
-                // block, which leaves the tile blank.
+                // The download can return null (no URL for the source, or a failure): no tile.
                 chartBitmap = DownloadTileBitmap(chartTileId);
+                if (chartBitmap == null)
+                {
+                    tileBitmap.Dispose();
+                    return null;
+                }
             }
             else
             {
