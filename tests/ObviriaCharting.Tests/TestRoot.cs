@@ -24,6 +24,7 @@ namespace ObviriaCharting.Tests
         {
             Directory.CreateDirectory(Path);
             LocalFilesAndFolders.Initialize(Path);
+            System.AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(Path, true); } catch { } };
         }
 
         /// <summary>
