@@ -1,4 +1,5 @@
 using Obviria.Maui.Services;
+using Platform = Obviria.Maui.Services.Platform;
 
 namespace Obviria.Maui;
 

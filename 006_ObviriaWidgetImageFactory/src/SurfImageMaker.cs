@@ -36,7 +36,7 @@ namespace Obviria.WidgetImageFactory
 
 		private const int WindBarHeight = 30;
 
-		public SurfImageMaker(SurfSpotData surfSpotData , Rectangle2D clientRectangle, SuperDate day , HourMinMax hours , SurfometerOptions options , float zoomX , float leftDeadBandWidth)
+		public SurfImageMaker(SurfSpotData surfSpotData , Rectangle2D clientRectangle, SuperDate firstDay , HourMinMax hours , SurfometerOptions options , float zoomX , float leftDeadBandWidth)
 		{
 			SurfSpotData = surfSpotData;
 			Options = options;
@@ -60,7 +60,7 @@ namespace Obviria.WidgetImageFactory
 			// smaller than the pixel area once scaled.
 			Rectangle2D r = new Rectangle2D((int)r2.X , (int)r2.Y , (int)r2.Width+1 , (int)r2.Height+1);
 
-            _Projection = new SurfProjection(r , day , hours);
+            _Projection = new SurfProjection(r , firstDay , hours);
 			// The header stacks date bar, star bar, then wind bar from the top; WindBarTop and
 			// GraphTop must stay in step with this sum.
 			if (options.DisplayDateAndStarsInBitmap)

@@ -54,6 +54,16 @@ namespace Obviria.Core
             this.EndHour = endHour;
         }
 
+        public HourMinMax WithNewStartHour(double startHour)
+        {
+            return new HourMinMax((float)startHour, EndHour);
+        }
+
+        public HourMinMax WithNewEndHour(double endHour)
+        {
+            return new HourMinMax(StartHour, (float)endHour);
+        }
+
         public bool IsEmpty => StartHour == 0 && EndHour == 0;
     }
 

@@ -15,5 +15,6 @@ namespace MELNERIO.Mobile.Business
         public static readonly string ZoneListTitle_Others = "Autres";
         public static readonly string ZoneListTitle_Favorites = "Favoris";
         public static readonly string PageZoneTitle = "Ya du surf ?";
+        public static readonly string MapRowTitle = "Map";
     }
 }

@@ -26,6 +26,10 @@ namespace MELNERIO.Mobile.Business
         public static List<SurfSpot> Favorites { get; private set; }
         public static Preferences Preferences { get; private set; }
         public static AdvertisingManager AdvertisingManager { get; private set; }
+        /// <summary>
+        /// Set by the app's start.
+        /// </summary>
+        public static ExperimentalFeatures ExperimentalFeatures { get; set; }
         #endregion
 
         #region Private fields
@@ -305,6 +309,11 @@ namespace MELNERIO.Mobile.Business
                         FavoriteSpotsDAL.WriteFavorites(Favorites);
             }
             }
+        }
+
+        public static void WriteFavorites()
+        {
+            FavoriteSpotsDAL.WriteFavorites(Favorites);
         }
 
         public static void LoadFavoritesFromCache()

@@ -200,6 +200,8 @@ namespace MELNERIO.Mobile.Business
                             }
                         }
                         while (_ItemsForFile.Count > 0);
+                        // Waits a little before looking at the queue again, rather than spinning.
+                        System.Threading.Thread.Sleep(20);
                     }
                     catch
                     {

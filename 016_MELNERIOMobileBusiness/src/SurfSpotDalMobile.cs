@@ -13,7 +13,7 @@ namespace MELNERIO.Mobile.Business
     /// </summary>
     public class SurfSpotDalMobile : Obviria.DAL.ISurfSpotDAL, ISurfZoneDAL
     {
-        Action Changed;
+        public event Action Changed;
 
         List<Obviria.BusinessObjects.SurfSpot> _Spots;
         List<Obviria.BusinessObjects.SurfZone> _Zones;
@@ -71,7 +71,8 @@ namespace MELNERIO.Mobile.Business
                         bigZones.Add(new Obviria.BusinessObjects.SurfZone()
                         {
                             FID = zone.FID,
-                            Name = zone.Name
+                            Name = zone.Name,
+                            DefaultSurfSpotFID = zone.DefaultSurfSpotFID
                         });
                     }
 
@@ -105,6 +106,41 @@ namespace MELNERIO.Mobile.Business
         public List<Obviria.BusinessObjects.SurfSpot> All
         {
             get { return _Spots; }
+        }
+
+        List<Obviria.BusinessObjects.SurfZone> ISurfZoneDAL.All => _Zones;
+
+        /// <summary>
+        /// The default spot of the Landes zone (FID 11), as the app's first favourite.
+        /// </summary>
+        public Obviria.BusinessObjects.SurfSpot DefaultSurfSpot => Get(GetSurfZone(11)?.DefaultSurfSpotFID ?? -1);
+
+        /// <summary>
+        /// The app keeps no spot files.
+        /// </summary>
+        public string SpotDirectoryName => "";
+
+        public Obviria.BusinessObjects.SurfSpot Get(int FID)
+        {
+            return _Spots.FirstOrDefault(spot => spot.FID == FID);
+        }
+
+        public Obviria.BusinessObjects.SurfSpot Get(string shortZoneName)
+        {
+            return _Spots.FirstOrDefault(spot => spot.ShortZoneName == shortZoneName);
+        }
+
+        /// <summary>
+        /// shortZoneName is compared with the upper-cased short names.
+        /// </summary>
+        public Obviria.BusinessObjects.SurfSpot GetUppered(string shortZoneName)
+        {
+            return _Spots.FirstOrDefault(spot => spot.ShortZoneName?.ToUpper() == shortZoneName);
+        }
+
+        public Obviria.BusinessObjects.SurfZone GetSurfZone(int surfZoneFID)
+        {
+            return _Zones.FirstOrDefault(zone => zone.FID == surfZoneFID);
         }
 
     }

@@ -48,6 +48,11 @@ namespace MELNERIO.Mobile.Business
             _Data = data;
         }
 
+        public void SetFirstDay(SuperDate firstDay)
+        {
+            _FirstDay = firstDay;
+        }
+
         /// <summary>
         /// Keeps the view at the same fraction of the document across a zoom: at 25% of the width
         /// before, it stays at 25% after.
@@ -192,7 +197,7 @@ namespace MELNERIO.Mobile.Business
         #region Drawing
 
         /// <param name="grContext">Must be grContext, as we are Hardware Accelerated</param>
-        public GenBitmap Draw(GenGraphics graphicsFromView, object grContext, bool DoSnapshot)
+        public GenBitmap Draw(GenGraphics graphicsFromView, object grContext, bool DoSnapshot = false)
         {
             GenBitmap bmp = null;
 
@@ -348,7 +353,7 @@ namespace MELNERIO.Mobile.Business
         {
             var options = SurfometerOptions.Default();
 
-            options.Site = SiteKinds.RalraRa;
+            options.Site = SiteKinds.App;
             options.Set(VINCENT_MARQUES_DESIGN, true);
             options.DisplayDateAndStarsInBitmap = true;
 

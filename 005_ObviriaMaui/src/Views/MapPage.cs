@@ -16,7 +16,7 @@ class MapPageLayer : GeoLayer, IGeoLayerObsoletDrawing
     LatLon _Position;
     TimeSpan _Duration;
 
-    public void ObsoletDraw(IGeoCanvas canvas, GenDrawing.GenGraphics graphics)
+    public void ObsoletDraw(IGeoCanvas canvas, global::GenDrawing.GenGraphics graphics)
     {
         // A null stopwatch gives a null elapsed value, so the comparison is false and nothing is
         // reset.

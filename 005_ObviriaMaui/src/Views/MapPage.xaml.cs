@@ -135,7 +135,7 @@ public partial class MapPage : Microsoft.Maui.Controls.ContentPage
             Size = 20
         };
 
-        args.Surface.Canvas.DrawText(str, new SKPoint(5, 20), textFont, txtPaint);
+        args.Surface.Canvas.DrawText(str, 5, 20, textFont, txtPaint);
 
     }
 
@@ -330,7 +330,7 @@ public partial class MapPage : Microsoft.Maui.Controls.ContentPage
 
     private void ClickTheMap(Obviria.Core.Point2D pt2D)
     {
-        chart.GeoView.OnMousePosition(pt2D);
+        chart.GeoView.OnMousePosition(pt2D, false);
 
         var list = chart.GeoView.HoveredShapes;
         // Exactly one hovered shape opens that spot; several overlapping shapes zoom in around the

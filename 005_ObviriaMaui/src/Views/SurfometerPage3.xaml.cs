@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using CommunityToolkit.Maui.Extensions;
 using GenDrawing;
 using Microsoft.ApplicationInsights.DataContracts;
 using Microsoft.Extensions.DependencyInjection;
@@ -12,20 +11,13 @@ using SkiaSharp.Views.Maui.Controls;
 using Obviria.BusinessObjects;
 using Obviria.Core;
 using Obviria.Core.Data;
-using Obviria.Core.DNS;
-using Obviria.Core.Net;
-using Obviria.Core.Net.Files;
 using Obviria.Maui.Services;
 using Obviria.Maui.Views.Controls;
 using Obviria.WidgetImageFactory;
 using Point = Microsoft.Maui.Graphics.Point;
 using Size = Microsoft.Maui.Graphics.Size;
-using Obviria.Core.Geometry;
 using Rectangle = System.Drawing.Rectangle;
-using Obviria.Maui.Views.Controls.Mopups;
-using Obviria.Maui.Models;
 using MELNERIO.Mobile.Business;
-using MELNERIO.Mobile.Business.Magma;
 using MELNERIO.Mobile.Business.Pages;
 using Path = System.IO.Path;
 
@@ -92,15 +84,15 @@ public partial class SurfometerPage3 : ContentPage
 		_SuperCanvas = new SurfometerSuperCanvas(null, todayDate, clientSize, _DpiMultiplicator, 7, new HourMinMax(7, 21));
 
 		_FpsStuff = new FpsStuff();
-		this.InfoDayPopup.Tapped += InfoSpot_Tapped;
-		this.InfoDayPopup.ButtonCloseClicked += InfoSpot_ButtonCloseClicked;
+		InfoDayPopup.Tapped += InfoSpot_Tapped;
+		InfoDayPopup.ButtonCloseClicked += InfoSpot_ButtonCloseClicked;
 
 		NoConnectionMopup.RetryButtonClicked += NoConnectionPopup_RetryButtonClicked;
 		NoConnectionMopup.LaterButtonClicked += NoConnectionPopup_LaterButtonClicked;
 
 		LayerSwell._SW = null;
 
-        if (Preferences.IsDebugLaunch == true)
+        if (Magma.Preferences.IsDebugLaunch == true)
         {
             var debugSettingToolbar = new ToolbarItem()
             {
@@ -419,7 +411,7 @@ public partial class SurfometerPage3 : ContentPage
             offshoreo = _PageWaw.SurfSpotData.SurfSpot.OffshoreWindHeading;
         }
 
-        this.InfoDayPopup.Show(wavDay, surfDay, _PageWaw.Sunsetrise, offshoreo);
+        InfoDayPopup.Show(wavDay, surfDay, _PageWaw.Sunsetrise, offshoreo);
 	}
 
 	private async Task HideInfoSpot()
@@ -571,7 +563,7 @@ public partial class SurfometerPage3 : ContentPage
 
 			using (var gg = new GenGraphics(surface, pointeurSize))
 			{
-    			gg.Clear(GenDrawing.GenColor.Black);
+    			gg.Clear(global::GenDrawing.GenColor.Black);
 
 				// appel du Draw (canvasview.cs)
 				var newBlurrySnapshot = _SuperCanvas.Draw(gg, grcontext, _OrderNewBlurrySnapshot);
@@ -593,7 +585,7 @@ public partial class SurfometerPage3 : ContentPage
 						gg.DrawImage(_FadingOffscreen, alpha);
 				}
 
-				if(Preferences.IsDebugLaunch)
+				if(Magma.Preferences.IsDebugLaunch)
 				{
                     var messageDown = _IsTouchDown ? " [DOWN]" : "";
                     var messageDownMr = _IsTouchDownMr ? " [DOWN MR]" : "";
@@ -602,20 +594,20 @@ public partial class SurfometerPage3 : ContentPage
                     int textY = (int)(30 * _DpiMultiplicator);
 					float size = 8 * _DpiMultiplicator;
 					float linePitch = size * 1.3f;
-					if(Preferences.DebugLayerMomentumInformations)
+					if(Magma.Preferences.DebugLayerMomentumInformations)
 					{
-						gg.DrawText(messageDown + messageDownMr + messagePanningMr, "arial", size, GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
+						gg.DrawText(messageDown + messageDownMr + messagePanningMr, "arial", size, global::GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
 						textY += (int)(linePitch);
-						gg.DrawText($"xDay={CurrentDay:0.00}", "arial", size, GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
+						gg.DrawText($"xDay={CurrentDay:0.00}", "arial", size, global::GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
 						textY += (int)(linePitch);
-                        gg.DrawText($"X={_MomentumManager.X:0.0} Right={(_MomentumManager.X+_SuperCanvas.ZoomedDayWidth):0.0} Bounds={_MomentumManager.Bounds.Min:0.0},{_MomentumManager.Bounds.Max:0.0}", "arial", size, GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
+                        gg.DrawText($"X={_MomentumManager.X:0.0} Right={(_MomentumManager.X+_SuperCanvas.ZoomedDayWidth):0.0} Bounds={_MomentumManager.Bounds.Min:0.0},{_MomentumManager.Bounds.Max:0.0}", "arial", size, global::GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
 						textY += (int)(linePitch);
                     }
-					if(Preferences.DebugLayerFPS)
+					if(Magma.Preferences.DebugLayerFPS)
 					{
 						// The tiny epsilon avoids dividing by zero before any FPS has been
 						// measured.
-						gg.DrawText($"{_FpsStuff.FPS:0.0} ({1000/(_FpsStuff.FPS + 0.00001):0.0}ms)", "arial", size*2, GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
+						gg.DrawText($"{_FpsStuff.FPS:0.0} ({1000/(_FpsStuff.FPS + 0.00001):0.0}ms)", "arial", size*2, global::GenDrawing.GenColor.Black, new Point2DF(2 * _DpiMultiplicator, textY));
 						textY += (int)(linePitch * 2);
 					}
 				}

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.CodeDom.Compiler;
 using Obviria.Maui.Services;
+using Platform = Obviria.Maui.Services.Platform;
 using GenDrawing;
 using MR.Gestures;
 using ReefExplorer;
@@ -10,9 +11,7 @@ using Obviria.BusinessObjects;
 using Obviria.Core;
 using Obviria.CoreUnits;
 using Obviria.WidgetImageFactory;
-using Obviria.WidgetImageFactory.Skia;
 using Obviria.WidgetModels;
-using MELNERIO.Common;
 using MELNERIO.Mobile.Business;
 
 namespace Obviria.Maui.Views;

@@ -86,7 +86,7 @@ public partial class ZonesPagesItem : ContentView
 
 			Size size = new Microsoft.Maui.Graphics.Size(info.Width, info.Height);
 
-			using (GenDrawing.GenGraphics g = new GenDrawing.GenGraphics(surface, new  Core.Size2D(info.Width, info.Height), true))
+			using (global::GenDrawing.GenGraphics g = new global::GenDrawing.GenGraphics(surface, new  Core.Size2D(info.Width, info.Height), true))
 			{
 				g.ClearTransparent();
 
@@ -108,7 +108,7 @@ public partial class ZonesPagesItem : ContentView
 				{
 					// Without a loaded thumbnail image the tile is filled with a flat colour
 					// instead.
-					g.FillRectangle(rect, GenDrawing.GenColor.FromArgb((byte)150, (byte)170, (byte)200));
+					g.FillRectangle(rect, global::GenDrawing.GenColor.FromArgb((byte)150, (byte)170, (byte)200));
 				}
 
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Xamarin.Essentials;
 using Obviria.Core;
-using ObviriaCodingPolicies;
 namespace MELNERIO.Mobile.Business.Pages
 {
     public class PageSpots : Page

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
-using Xamarin.Essentials;
 using Obviria.Core;
-using ObviriaCodingPolicies;
 using SkiaSharp;
 using Obviria.WebSite.MVC.Models;
 using GenDrawing;

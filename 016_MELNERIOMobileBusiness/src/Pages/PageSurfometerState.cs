@@ -1,16 +1,18 @@
 namespace MELNERIO.Mobile.Business.Pages
 {
     /// <summary>
-    /// The local and online phases each have their own failure state.
+    /// Loading of a forecast page: from the cache (Loading, Loaded), then from the server
+    /// (GettingFromInternet while no data is shown yet, LoadedFromInternet), or the reason the
+    /// server could not be read.
     /// </summary>
     public enum PageSurfometerState
     {
-        NotStarted,
-        StartingLocal,
-        StartedLocal,
-        StartedLocalFailed,
-        StartingOnline,
-        Started,
-        StartedOnlineFailed
+        None,
+        Loading,
+        Loaded,
+        GettingFromInternet,
+        LoadedFromInternet,
+        NoInternetConnection,
+        InternetServerIsDown
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GenDrawing;
-using Magma;
 using Obviria.Core;
 using Obviria.WebSite.MVC.Models;
 

@@ -1,5 +1,4 @@
 using System;
-using Magma;
 
 namespace MELNERIO.Mobile.Business.Pages
 {

@@ -1,4 +1,3 @@
-using Magma;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,13 +7,17 @@ namespace MELNERIO.Mobile.Business.Pages
     /// <summary>
     /// A list of rows that carries a group heading, one for favourites and one for regions.
     /// </summary>
-    public class ZoneGroupModel : List<ZoneModel>
+    public class ZoneGroupModel : List<ZoneViewModel>
     {
         public string Title { get; set; }
     }
 
-    public class ZoneModel
+    public class ZoneViewModel
     {
+        /// <summary>
+        /// The row's item: a zone, a spot or a custom page.
+        /// </summary>
+        public PageZoneItemBase PageZoneItem { get; set; }
         public SurfZone Zone { get; set; }
         public SurfSpot Spot { get; set; }
 
@@ -27,6 +30,7 @@ namespace MELNERIO.Mobile.Business.Pages
         public string Title { get; set; }
         public string SubTitle { get; set; }
         public bool IsSubTitleVisible => !string.IsNullOrEmpty(SubTitle);
+        public bool IsNotLastInGroup { get; set; }
     }
 
     public class PageZones : Page
@@ -36,6 +40,11 @@ namespace MELNERIO.Mobile.Business.Pages
         List<PageZoneItemBase> _PageZoneItems = new List<PageZoneItemBase>();
         List<PageZoneItemBase> _PageZoneItemsWithTitles = new List<PageZoneItemBase>();
         List<ZoneGroupModel> _ZoneGroupModel = new List<ZoneGroupModel>();
+
+        /// <summary>
+        /// The app's map page, opened by the map row.
+        /// </summary>
+        public static string MapPageClass = "Obviria.Maui.Views.MapPage, Obviria.Maui";
 
         #endregion
 
@@ -68,8 +77,8 @@ namespace MELNERIO.Mobile.Business.Pages
         {
             BuildList();
             // Both events share one handler because either one requires a full rebuild.
-            Magma.Magma.FavoritesChanged += Magma_FavoritesZonesSpotsChanged;
-            Magma.Magma.SpotsOrZonesListChanged += Magma_FavoritesZonesSpotsChanged;
+            Magma.FavoritesChanged += Magma_FavoritesZonesSpotsChanged;
+            Magma.SpotsOrZonesListChanged += Magma_FavoritesZonesSpotsChanged;
             OnChanged();
         }
 
@@ -94,8 +103,8 @@ namespace MELNERIO.Mobile.Business.Pages
             // The index runs across both groups, so the first region continues numbering after the
             // last favourite.
             int index = 0;
-            if (Magma.Magma.Favorites != null)
-                foreach (SurfSpot surfSpot in Magma.Magma.Favorites)
+            if (Magma.Favorites != null)
+                foreach (SurfSpot surfSpot in Magma.Favorites)
                 {
                     var item = new PageZoneItemSpot(surfSpot, initialSize);
                     _PageZoneItems.Add(item);
@@ -105,23 +114,31 @@ namespace MELNERIO.Mobile.Business.Pages
                     // constructed.
                     var cityName = ShouldDisplayCityName(item?.SurfSpot) ? item.SurfSpot.City : null;
 
-                    favorites.Add(new ZoneModel { Spot = surfSpot, Zone = null, ImageUri = item.TileImageUri, Title = item.Text, SubTitle = cityName, PositionInList = index++ });
+                    favorites.Add(new ZoneViewModel { PageZoneItem = item, Spot = surfSpot, Zone = null, ImageUri = item.TileImageUri, Title = item.Text, SubTitle = cityName, PositionInList = index++ });
                 }
 
 
             var zones = new ZoneGroupModel { Title = MELNERIOStrings.ZoneListTitle_Regions };
             PageZoneItemsWithTitles.Add(new PageZoneItemJustTitle(MELNERIOStrings.ZoneListTitle_Regions));
+            // The map of all spots opens from the first row of the regions.
+            var mapItem = new PageItemCustom(MELNERIOStrings.MapRowTitle, MapPageClass);
+            _PageZoneItemsWithTitles.Add(mapItem);
+            zones.Add(new ZoneViewModel { PageZoneItem = mapItem, Title = mapItem.Text, PositionInList = index++ });
             // A null list still leaves an empty Regions heading and group in place.
-            if (Magma.Magma.SurfZoneList != null)
-                foreach (SurfZone surfZone in Magma.Magma.SurfZoneList)
+            if (Magma.SurfZoneList != null)
+                foreach (SurfZone surfZone in Magma.SurfZoneList)
                 {
                     var item = new PageZoneItemZone(surfZone);
                     _PageZoneItems.Add(item);
                     _PageZoneItemsWithTitles.Add(item);
 
-                    zones.Add(new ZoneModel { Zone = surfZone, Spot = null, ImageUri = null, Title = item.Text, PositionInList = index++ });
+                    zones.Add(new ZoneViewModel { PageZoneItem = item, Zone = surfZone, Spot = null, ImageUri = null, Title = item.Text, PositionInList = index++ });
                 }
 
+
+            foreach (var group in new[] { favorites, zones })
+                for (int i = 0; i < group.Count - 1; i++)
+                    group[i].IsNotLastInGroup = true;
 
             // The groups are replaced only after both are fully filled.
             _ZoneGroupModel.Clear();
@@ -131,9 +148,9 @@ namespace MELNERIO.Mobile.Business.Pages
 
             // The ad tile appears, under its own heading, only when a manager, a campaign and a
             // tile of size 100 all exist. It is never added to Groups.
-            if (Magma.Magma.AdvertisingManager != null)
+            if (Magma.AdvertisingManager != null)
             {
-                var campain = Magma.Magma.AdvertisingManager.GetCurrentCampaign();
+                var campain = Magma.AdvertisingManager.GetCurrentCampaign();
                 if (campain != null)
                 {
                     var advertisingImageDescriptor = campain.GetBestTile(100);

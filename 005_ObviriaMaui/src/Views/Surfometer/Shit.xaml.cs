@@ -1,14 +1,10 @@
 using Logger = Obviria.Core.Data.Logger;
 using Microsoft.Maui.Controls.Shapes;
 using MELNERIO.Mobile.Business;
-using MELNERIO.Mobile.Business.Other;
-using Obviria.GenDrawing.Skia;
 using SkiaSharp;
 using System.Diagnostics.CodeAnalysis;
-using Obviria.Maui.Views.Other;
 using Obviria.BusinessObjects;
 using Microsoft.Maui.Primitives;
-using Obviria.Maui.Interfaces;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Devices;
 

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace MELNERIO.Mobile.Business
+{
+    /// <summary>
+    /// Boots the app's data on a worker thread: preferences read and counted, spots, zones and
+    /// favourites from the cache, or from the server when the cache is empty (retrying, with the
+    /// no-connection events, while it is unreachable), default favourite, FID migration. Then it
+    /// runs the actions queued with LaunchActionWhenStarted on their dispatchers, and refreshes the
+    /// lists from the server when they came from the cache.
+    /// </summary>
+    public class Booter
+    {
+        #region Events
+        public event Action PreferencesLoaded;
+        public event Action DisplayNoConnectionRequested;
+        public event Action HideNoConnectionRequested;
+        #endregion
+
+        #region Fields
+        List<(Action, Action<Action>)> _ActionsWhenStarted = new List<(Action, Action<Action>)>();
+        #endregion
+
+        #region Properties
+        public bool IsStarted { get; private set; }
+
+        /// <summary>
+        /// Wait between two tries of the server while it is unreachable.
+        /// </summary>
+        public TimeSpan RetryDelay { get; set; } = TimeSpan.FromSeconds(3);
+        #endregion
+
+        #region Methods
+        public Task Start()
+        {
+            return Task.Run(Boot);
+        }
+
+        /// <summary>
+        /// Runs action through dispatcher once the boot is done, at once when it already is.
+        /// </summary>
+        public void LaunchActionWhenStarted(Action action, Action<Action> dispatcher)
+        {
+            lock (_ActionsWhenStarted)
+            {
+                if (!IsStarted)
+                {
+                    _ActionsWhenStarted.Add((action, dispatcher));
+                    return;
+                }
+            }
+            dispatcher(action);
+        }
+
+        void Boot()
+        {
+            using (new FunctionLogger("Booter.Boot"))
+            {
+                Magma.LoadPreferencesFromCacheAndIncrement();
+                PreferencesLoaded?.Invoke();
+
+                bool fromCache = Magma.LoadSpotsAndZonesFromCache();
+                if (fromCache)
+                {
+                    Magma.LoadFavoritesFromCache();
+                    Magma.MigrateSurfSpotToNewVersionIfNecessary();
+                }
+                else
+                {
+                    bool noConnectionShown = false;
+                    while (!Magma.UpdateFromInternet())
+                    {
+                        if (!noConnectionShown)
+                            DisplayNoConnectionRequested?.Invoke();
+                        noConnectionShown = true;
+                        Thread.Sleep(RetryDelay);
+                    }
+                    if (noConnectionShown)
+                        HideNoConnectionRequested?.Invoke();
+                }
+                Magma.SetDefaultFavoriteIfNecessary();
+
+                List<(Action, Action<Action>)> actions;
+                lock (_ActionsWhenStarted)
+                {
+                    IsStarted = true;
+                    actions = new List<(Action, Action<Action>)>(_ActionsWhenStarted);
+                    _ActionsWhenStarted.Clear();
+                }
+                foreach (var (action, dispatcher) in actions)
+                    dispatcher(action);
+
+                if (fromCache)
+                    Magma.UpdateFromInternet();
+            }
+        }
+        #endregion
+    }
+}
