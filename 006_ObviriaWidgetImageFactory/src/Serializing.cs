@@ -144,6 +144,7 @@ public class SurfSpotDataJson {
         }
     }
     List<WeatherItemFlowJSon> _MultiWeatherFlows;
+    [Newtonsoft.Json.JsonProperty(ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace)]
     public List<WeatherItemFlowJSon> MultiWeatherFlow {
         get => _MultiWeatherFlows; set => _MultiWeatherFlows = value;
     }
@@ -177,7 +178,7 @@ public class SurfSpotDataJson {
         SwellList swells = new SwellList();
         foreach (var swellParsed in Swells)
             swells.Add(swellParsed.ToBO());
-        var mixremix = MixedSwellCorrected.ToBO();
+        var mixremix = MixedSwellCorrected?.ToBO();
         MultiWeatherItemFlow multiWeatherItemFlow = new MultiWeatherItemFlow();
         foreach (WeatherItemFlowJSon item in MultiWeatherFlow)
             multiWeatherItemFlow.Add(item.ToBO());
@@ -327,9 +328,9 @@ public static class SurfSpotDataSerializer2000 {
 
     public static string WriteSpotLine(MiniSurfSpot spot) {
 
-        // The custom format "0.000001" rounds to six decimals; for example, 43.4832117 is written
+        // The custom format "0.000000" rounds to six decimals; for example, 43.4832117 is written
         // as 43.483212. The heading is written with two decimals in the 0 to 360 range.
-        string value = FormattableString.Invariant($"[Spot]{spot.FID};{spot.TimeZoneIana};{spot.TimeZoneWindows};{spot.Position.Latitude:0.000001};{spot.Position.Longitude:0.000001};{spot.OffshoreWindHeading.Degree360:0.00}");
+        string value = FormattableString.Invariant($"[Spot]{spot.FID};{spot.TimeZoneIana};{spot.TimeZoneWindows};{spot.Position.Latitude:0.000000};{spot.Position.Longitude:0.000000};{spot.OffshoreWindHeading.Degree360:0.00}");
         return value;
     }
     public static WeatherItem ReadWeatherItemLine(string line, DateTime referenceDate) {
