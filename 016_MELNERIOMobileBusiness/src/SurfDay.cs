@@ -11,6 +11,8 @@ namespace MELNERIO.Mobile.Business
     {
         static readonly CultureInfo French = new CultureInfo("fr-FR");
 
+        SuperDate _Day;
+
         public int DayNumber { get; private set; }
         public DateTime StartOfDayUtc { get; private set; }
         public string HighTide1 { get; set; }
@@ -26,18 +28,19 @@ namespace MELNERIO.Mobile.Business
 
         public SurfDay(SuperDate day, int dayNumber)
         {
+            _Day = day;
             StartOfDayUtc = day.UtcDate;
             DayNumber = dayNumber;
         }
 
         /// <summary>
-        /// French day name and date, e.g. "Lundi 14".
+        /// French day name and date in the day's time zone, e.g. "Lundi 14".
         /// </summary>
         public string DayName
         {
             get
             {
-                string name = StartOfDayUtc.ToString("dddd d", French);
+                string name = _Day.LocalDate.ToString("dddd d", French);
                 return char.ToUpper(name[0]) + name.Substring(1);
             }
         }
