@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 namespace MELNERIO.Mobile.Business
 {
     /// <summary>
-    /// Sends the contact form to the server as JSON {Name, Email, Title, Message}.
+    /// Sends the contact form to the server as JSON {name, email, title, message}.
     /// </summary>
     public static class MessagePosterViaWebApi
     {
