@@ -40,6 +40,7 @@ public class PhoneHost
     public Window Window { get; private set; }
     public HostPlatformSpecific PlatformSpecific { get; private set; }
     public ConsoleToast Toast { get; } = new ConsoleToast();
+    public HostDialogs Dialogs { get; } = new HostDialogs();
 
     /// <summary>Where the host writes what goes wrong on the UI thread.</summary>
     public TextWriter Log { get; set; } = Console.Out;
@@ -82,6 +83,7 @@ public class PhoneHost
                 services.AddSingleton<IPlatformSpecific>(PlatformSpecific);
                 services.AddSingleton<IToast>(Toast);
                 services.AddSingleton<ITicker>(new UiTicker(Dispatcher));
+                Dialogs.Register(services);
             }, settings.DataFolder);
 
             // As MAUI's platform head: the app from the services, its platform side, its window.
@@ -91,6 +93,9 @@ public class PhoneHost
             appHandler.SetMauiContext(_Context);
             App.Handler = appHandler;
             Window = (Window)((IApplication)App).CreateWindow(new ActivationState(_Context));
+            var windowHandler = new HostElementHandler();
+            windowHandler.SetMauiContext(_Context);
+            Window.Handler = windowHandler;
             ((IWindow)Window).Created();
             ((IWindow)Window).Activated();
 
@@ -140,6 +145,7 @@ public class PhoneHost
     {
         try
         {
+            SubscribeDialogs();
             var surfaces = Surfaces;
             foreach (var surface in surfaces)
                 Layout(surface);
@@ -152,6 +158,19 @@ public class PhoneHost
         {
             Log.WriteLine("[frame] " + ex);
         }
+    }
+
+    /// <summary>
+    /// The window's alerts reach the platform once MAUI subscribed its AlertManager to it, which it
+    /// does when the window's page gets a handler; the root NavigationPage has none here (MAUI then
+    /// navigates by itself), so the host subscribes it.
+    /// </summary>
+    void SubscribeDialogs()
+    {
+        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+        var alertManager = typeof(Window).GetProperty("AlertManager", flags).GetValue(Window);
+        if (alertManager.GetType().GetProperty("Subscription", flags).GetValue(alertManager) == null)
+            alertManager.GetType().GetMethod("Subscribe", flags).Invoke(alertManager, null);
     }
 
     /// <summary>Gives the views of a page their platform side, makes its list rows and lays it out on the screen.</summary>
@@ -227,6 +246,8 @@ public class PhoneHost
                 text.AppendLine($"Popup {popup.GetType().Name}");
                 Describe(popup, text);
             }
+            foreach (var dialog in Dialogs.Open)
+                text.AppendLine(dialog.ToString());
             return text.ToString().TrimEnd();
         });
     }
@@ -241,7 +262,7 @@ public class PhoneHost
         {
             if (element is ItemsView itemsView)
             {
-                int number = 1;
+                int number = itemsView is CarouselView carousel ? carousel.Position + 1 : 1;
                 foreach (var row in _Items.GetShownRows(itemsView))
                     rowNumbers[row] = number++;
             }
@@ -270,6 +291,16 @@ public class PhoneHost
         return Dispatcher.Invoke(() =>
         {
             Frame();
+            var dialog = Dialogs.Open.LastOrDefault();
+            if (dialog != null)
+            {
+                var button = dialog.Buttons.FirstOrDefault(b => string.Equals(b, target, StringComparison.OrdinalIgnoreCase))
+                    ?? dialog.Buttons.FirstOrDefault(b => b.Contains(target, StringComparison.OrdinalIgnoreCase));
+                if (button == null)
+                    return $"no [{target}] in the dialog \"{dialog.Title}\"";
+                Dialogs.Answer(dialog, button);
+                return $"answered [{button}]";
+            }
             var surfaces = Surfaces;
             if (surfaces.Count == 0)
                 return "no page";
@@ -367,10 +398,10 @@ public class PhoneHost
                 continue;
             if (e is IButton button && (e is Microsoft.Maui.Controls.Button || e is ImageButton))
             {
+                result.Add("clicked " + _Tree.Describe(e));
                 button.Pressed();
                 button.Released();
                 button.Clicked();
-                result.Add("clicked " + _Tree.Describe(e));
                 break;
             }
             if (e is InputView input)
@@ -382,13 +413,13 @@ public class PhoneHost
             if (e is Switch toggle)
             {
                 toggle.IsToggled = !toggle.IsToggled;
-                result.Add("toggled " + _Tree.Describe(e));
+                result.Add("switched to " + _Tree.Describe(e));
                 break;
             }
             if (e is CheckBox check)
             {
                 check.IsChecked = !check.IsChecked;
-                result.Add("toggled " + _Tree.Describe(e));
+                result.Add("switched to " + _Tree.Describe(e));
                 break;
             }
             if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
@@ -451,6 +482,14 @@ public class PhoneHost
         return Dispatcher.Invoke(() =>
         {
             Frame();
+            var dialog = Dialogs.Open.LastOrDefault();
+            if (dialog != null)
+            {
+                if (!dialog.HasInput)
+                    return $"the dialog \"{dialog.Title}\" takes no text";
+                dialog.Input = text;
+                return $"typed into the dialog \"{dialog.Title}\"";
+            }
             var surface = Surfaces.LastOrDefault();
             if (surface == null)
                 return "no page";
@@ -465,11 +504,17 @@ public class PhoneHost
         });
     }
 
-    /// <summary>The back button: closes the top popup, else goes to the page's back handling (NavigationPage pops).</summary>
+    /// <summary>The back button: cancels the top dialog, closes the top popup, else goes to the page's back handling (NavigationPage pops).</summary>
     public string Back()
     {
         return Dispatcher.Invoke(() =>
         {
+            var dialog = Dialogs.Open.LastOrDefault();
+            if (dialog != null)
+            {
+                Dialogs.Answer(dialog, null);
+                return $"cancelled the dialog \"{dialog.Title}\"";
+            }
             var popup = MopupService.Instance.PopupStack.LastOrDefault();
             if (popup != null)
             {
