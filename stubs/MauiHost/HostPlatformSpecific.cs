@@ -1,7 +1,6 @@
 // Stand-in for the phone platform: the device facts of IPlatformSpecific for this machine, a screen
 // of the host's settings (pixels and density), an Android-like status and navigation bar, no
 // vibrator (haptics do nothing), version and build from the app's assembly.
-using System.Reflection;
 using Obviria.Core;
 using Obviria.Maui;
 using Obviria.Maui.Services;
@@ -57,8 +56,8 @@ public class HostPlatformSpecific : IPlatformSpecific
 
     public string GetBuild()
     {
-        var fileVersion = typeof(MauiProgram).Assembly.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version;
-        return fileVersion ?? typeof(MauiProgram).Assembly.GetName().Version.ToString();
+        // A build number, as Android's version code.
+        return typeof(MauiProgram).Assembly.GetName().Version.Revision.ToString();
     }
 
     public Platform GetPlatform()

@@ -28,6 +28,7 @@ public class PhoneHost
     private readonly ScreenTree _Tree;
     private IMauiContext _Context;
     private UiDispatcherTimer _FrameTimer;
+    private List<Page> _ShownPopups = new List<Page>();
 
     #endregion
 
@@ -146,6 +147,7 @@ public class PhoneHost
         try
         {
             SubscribeDialogs();
+            ShowPopups();
             var surfaces = Surfaces;
             foreach (var surface in surfaces)
                 Layout(surface);
@@ -158,6 +160,17 @@ public class PhoneHost
         {
             Log.WriteLine("[frame] " + ex);
         }
+    }
+
+    /// <summary>Popups get Appearing when pushed and Disappearing when popped, as Mopups gives them.</summary>
+    void ShowPopups()
+    {
+        var popups = MopupService.Instance.PopupStack.Cast<Page>().ToList();
+        foreach (var gone in _ShownPopups.Except(popups))
+            gone.SendDisappearing();
+        foreach (var added in popups.Except(_ShownPopups))
+            added.SendAppearing();
+        _ShownPopups = popups;
     }
 
     /// <summary>
