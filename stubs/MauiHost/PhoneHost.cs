@@ -29,6 +29,7 @@ public class PhoneHost
     private IMauiContext _Context;
     private UiDispatcherTimer _FrameTimer;
     private List<Page> _ShownPopups = new List<Page>();
+    private static int _Started;
 
     #endregion
 
@@ -64,8 +65,8 @@ public class PhoneHost
     /// </summary>
     public void Start(PhoneSettings settings)
     {
-        if (Settings != null)
-            throw new InvalidOperationException("The phone is already started.");
+        if (Interlocked.Exchange(ref _Started, 1) == 1)
+            throw new InvalidOperationException("One phone per process: the app keeps its state in statics.");
         Settings = settings;
         PlatformSpecific = new HostPlatformSpecific(settings);
         Dispatcher = new UiDispatcher { UnhandledException = ex => Log.WriteLine("[ui] " + ex) };
@@ -76,6 +77,10 @@ public class PhoneHost
         if (settings.Server != null)
             Magma.ObviriaRootUrl = settings.Server;
         Directory.CreateDirectory(settings.DataFolder);
+        // As on a phone, the app's home is its own folder: its Documents folder (the logger's files)
+        // is there instead of the machine user's.
+        Environment.SetEnvironmentVariable("HOME", settings.DataFolder);
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
 
         Dispatcher.Invoke(() =>
         {
@@ -353,33 +358,25 @@ public class PhoneHost
             ?? elements.FirstOrDefault(e => Matches(e, k => k.Contains(target, StringComparison.OrdinalIgnoreCase)));
     }
 
-    /// <summary>The innermost, topmost visible element under point.</summary>
+    /// <summary>
+    /// The innermost, topmost visible element under point: the last one in drawing order (parents
+    /// before children, later siblings over earlier ones), input-transparent ones and theirs left out.
+    /// </summary>
     Element HitTest(Page surface, Point point)
     {
         Element hit = null;
-        int hitDepth = -1;
-        foreach (var (element, depth) in _Tree.Walk(surface, true))
+        var transparent = new HashSet<Element>();
+        foreach (var (element, _) in _Tree.Walk(surface, true))
         {
-            if (element is VisualElement visual && visual.InputTransparent && element != surface)
-                continue;
-            if (depth >= hitDepth || IsAncestor(hit, element) == false)
+            if (element.Parent != null && transparent.Contains(element.Parent) || element is VisualElement { InputTransparent: true } && element != surface)
             {
-                if (ScreenTree.ScreenBounds(element).Contains(point) && (hit == null || depth >= hitDepth || !IsAncestor(element, hit)))
-                {
-                    hit = element;
-                    hitDepth = depth;
-                }
+                transparent.Add(element);
+                continue;
             }
+            if (ScreenTree.ScreenBounds(element).Contains(point))
+                hit = element;
         }
         return hit;
-    }
-
-    static bool IsAncestor(Element ancestor, Element element)
-    {
-        for (var e = element?.Parent; e != null; e = e.Parent)
-            if (e == ancestor)
-                return true;
-        return false;
     }
 
     /// <summary>

@@ -164,11 +164,5 @@ public class ScreenTree
         return source is FileImageSource file ? file.File : source?.GetType().Name;
     }
 
-    /// <summary>True for a view that a host delivers gestures to.</summary>
-    public static bool IsGestureView(Element element)
-    {
-        return element is IGestureView;
-    }
-
     #endregion
 }
