@@ -33,14 +33,6 @@ namespace Obviria.Core
             return new Point2D((int)Math.Round(X, MidpointRounding.AwayFromZero), (int)Math.Round(Y, MidpointRounding.AwayFromZero));
         }
 
-        /// <summary>
-        /// Truncates toward zero.
-        /// </summary>
-        public static explicit operator Point2D(Point2DF p)
-        {
-            return new Point2D((int)p.X, (int)p.Y);
-        }
-
         public float Distance(Point2DF other)
         {
             float dx = other.X - X;
@@ -62,16 +54,6 @@ namespace Obviria.Core
         }
 
         public static Point2DF operator -(Point2DF pt, Size2DF sz)
-        {
-            return new Point2DF(pt.X - sz.Width, pt.Y - sz.Height);
-        }
-
-        public static Point2DF operator +(Point2DF pt, Size2D sz)
-        {
-            return new Point2DF(pt.X + sz.Width, pt.Y + sz.Height);
-        }
-
-        public static Point2DF operator -(Point2DF pt, Size2D sz)
         {
             return new Point2DF(pt.X - sz.Width, pt.Y - sz.Height);
         }

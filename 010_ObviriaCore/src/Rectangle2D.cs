@@ -79,11 +79,6 @@ namespace Obviria.Core
             return X <= pt.X && pt.X < Right && Y <= pt.Y && pt.Y < Bottom;
         }
 
-        public bool IntersectsWith(Rectangle2D rect)
-        {
-            return rect.X < Right && X < rect.Right && rect.Y < Bottom && Y < rect.Bottom;
-        }
-
         /// <summary>
         /// Returns a copy grown by margin on every side.
         /// </summary>

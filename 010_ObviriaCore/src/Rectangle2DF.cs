@@ -98,20 +98,11 @@ namespace Obviria.Core
         /// </summary>
         public void Intersect(Rectangle2DF rect)
         {
-            this = Intersect(this, rect);
-        }
-
-        public static Rectangle2DF Intersect(Rectangle2DF a, Rectangle2DF b)
-        {
-            float left = Math.Max(a.X, b.X);
-            float right = Math.Min(a.Right, b.Right);
-            float top = Math.Max(a.Y, b.Y);
-            float bottom = Math.Min(a.Bottom, b.Bottom);
-            if (right >= left && bottom >= top)
-            {
-                return new Rectangle2DF(left, top, right - left, bottom - top);
-            }
-            return Empty;
+            float left = Math.Max(X, rect.X);
+            float right = Math.Min(Right, rect.Right);
+            float top = Math.Max(Y, rect.Y);
+            float bottom = Math.Min(Bottom, rect.Bottom);
+            this = (right >= left && bottom >= top) ? new Rectangle2DF(left, top, right - left, bottom - top) : Empty;
         }
 
         public static bool operator ==(Rectangle2DF left, Rectangle2DF right)

@@ -20,11 +20,6 @@ namespace Obviria.Core
             Height = height;
         }
 
-        public bool IsEmpty
-        {
-            get { return Width == 0f && Height == 0f; }
-        }
-
         public static implicit operator Size2DF(Size2D size)
         {
             return new Size2DF(size.Width, size.Height);
