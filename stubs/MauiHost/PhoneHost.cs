@@ -69,6 +69,8 @@ public class PhoneHost
             throw new InvalidOperationException("One phone per process: the app keeps its state in statics.");
         Settings = settings;
         PlatformSpecific = new HostPlatformSpecific(settings);
+        // MAUI's AppInfo has no implementation on plain net10.0: the phone's is set in its place.
+        typeof(AppInfo).GetMethod("SetCurrent", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { new HostAppInfo(PlatformSpecific) });
         Dispatcher = new UiDispatcher { UnhandledException = ex => Log.WriteLine("[ui] " + ex) };
         DispatcherProvider.SetCurrent(new UiDispatcherProvider(Dispatcher));
 #pragma warning disable CS0612, CS0618
@@ -181,7 +183,8 @@ public class PhoneHost
     /// <summary>
     /// The window's alerts reach the platform once MAUI subscribed its AlertManager to it, which it
     /// does when the window's page gets a handler; the root NavigationPage has none here (MAUI then
-    /// navigates by itself), so the host subscribes it.
+    /// navigates by itself), so the host subscribes it, and marks that page platform-enabled so that
+    /// its own dialogs are shown rather than queued.
     /// </summary>
     void SubscribeDialogs()
     {
@@ -189,6 +192,9 @@ public class PhoneHost
         var alertManager = typeof(Window).GetProperty("AlertManager", flags).GetValue(Window);
         if (alertManager.GetType().GetProperty("Subscription", flags).GetValue(alertManager) == null)
             alertManager.GetType().GetMethod("Subscribe", flags).Invoke(alertManager, null);
+        var platformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", flags);
+        if (Window.Page != null && !(bool)platformEnabled.GetValue(Window.Page))
+            platformEnabled.SetValue(Window.Page, true);
     }
 
     /// <summary>Gives the views of a page their platform side, makes its list rows and lays it out on the screen.</summary>

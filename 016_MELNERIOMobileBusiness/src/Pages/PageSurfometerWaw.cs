@@ -127,7 +127,8 @@ namespace MELNERIO.Mobile.Business.Pages
             table?.SetTableToAllDays();
             var sun = ObviriaJSonSerializer.Deserialize<SunSetRiseWidgetViewModel>(ReadText(open(MELNERIOUrls.GetSunSetRiseUri(fid))));
 
-            var timeZone = new SuperTimeZone(Spot.TimeZoneIana, Spot.TimeZoneId);
+            // The forecast's own spot: the map hands in a spot with only its name, FID and short name.
+            var timeZone = new SuperTimeZone(data.SurfSpot.TimeZoneIana, data.SurfSpot.TimeZoneWindows);
             SurfSpotData = data;
             SurfDaysContainer = days;
             WAWTableViewModel = table;
