@@ -145,6 +145,7 @@ namespace ObviriaMaui.Tests
         public void Dispose()
         {
             Server.Stop();
+            Host.Wait(500);                         // downloads under way end (and fail) before the folder goes
             try { Directory.Delete(Root, true); } catch (Exception) { }
         }
     }
