@@ -71,10 +71,10 @@ namespace MELNERIO.Mobile.Business
                 else
                 {
                     bool noConnectionShown = false;
+                    // Raised at each failed try, so a page that subscribes late still shows it.
                     while (!Magma.UpdateFromInternet())
                     {
-                        if (!noConnectionShown)
-                            DisplayNoConnectionRequested?.Invoke();
+                        DisplayNoConnectionRequested?.Invoke();
                         noConnectionShown = true;
                         Thread.Sleep(RetryDelay);
                     }
