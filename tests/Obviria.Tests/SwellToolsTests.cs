@@ -64,6 +64,10 @@ namespace Obviria.Tests
 
             // Without a polar the heights are kept.
             Assert.Equal(2f, swell.CutIntoSeparateSwellsAndFilter(null, TimeSpan.FromHours(6), 3)[1][0].Hs);
+
+            // A day-long gap under the delay is refilled; a gap right after a cut cuts again.
+            pieces = Series(Item(0, 2), Item(1, 2), Item(28, 2), Item(29, 2), Item(80, 2), Item(200, 2)).CutIntoSeparateSwellsAndFilter(null, TimeSpan.FromHours(30), 1);
+            Assert.Equal(new[] { 30, 1, 1 }, pieces.Select(p => p.Count));
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace ObviriaWebModels.Tests
             Assert.Equal(90, back.Spot.OffshoreWindHeading.Degree360, 6);
             Assert.Equal(LatLon.LabenneOcean.Latitude, back.Spot.Position.Latitude, 6);
             Assert.Equal(0.4f, back.WAWDays[1].Items[5].Swell.Hs1);
+            Assert.Equal(100f, back.WAWDays[0].WawItemViewModels[0].HsDir);    // 280 + 180, wrapped
 
             SurfSpotData data = back.ToSurfSpotData();
             Assert.Equal(48, data.MixedWeather.Items.Count);
@@ -67,6 +68,7 @@ namespace ObviriaWebModels.Tests
             var root = JsonConvert.DeserializeObject<HolfuyViewModel.Root>("{\"speed\": 10, \"dir\": 270, \"updated\": \"il y a <b>120</b> s\"}");
             var vm = new HolfuyViewModel(root);
             Assert.Equal(18.52, vm.WindSpeed.SpeedKmH, 2);          // knots
+            Assert.Equal("18.5", vm.WindSpeedText);
             Assert.Equal(270, vm.WindDirection.Degree360, 6);
             Assert.Equal(TimeSpan.FromSeconds(120), vm.UpdatedAgo);
             Assert.InRange((DateTime.UtcNow - vm.Date).TotalSeconds, 119, 130);
@@ -75,6 +77,8 @@ namespace ObviriaWebModels.Tests
             var partial = new HolfuyViewModel(JsonConvert.DeserializeObject<HolfuyViewModel.Root>("{\"updated\": \"<b>5</b>\"}"));
             Assert.True(partial.WindSpeed.IsEmpty);
             Assert.True(partial.WindDirection.IsEmpty);
+            // No number in "updated": Date stays unset.
+            Assert.Equal(default, new HolfuyViewModel(JsonConvert.DeserializeObject<HolfuyViewModel.Root>("{\"dir\": 90, \"updated\": \"pas de date\"}")).Date);
         }
 
         class FakeBuoyManager : IBuoyManager
@@ -133,6 +137,8 @@ namespace ObviriaWebModels.Tests
             Assert.Equal(1f, vm.WaterTemperatureDeltaWithin4days, 4);  // 15 in four days
             Assert.Equal(45, vm.Temperatures.Count);
             Assert.Equal(12f, vm.Temperatures[0].TemperatureCelcius);
+            vm.WaterTemperatureValue = 12.2f;
+            Assert.Equal(("12", ".2°"), (vm.WaterTemperatureBigPart, vm.WaterTemperatureSmallPart));
 
             FakeWaterTemperatureDAL.Stale = true;
             Assert.Null(WaterTemperatureWidgetViewModel.CreateFromSurfSpot(Spot()));

@@ -152,14 +152,14 @@ namespace Obviria.BusinessObjects {
                     continue;
                 }
 
-                // After a cut, the current item begins the new piece because first2 is reset and
-                // the item is still added below.
+                // After a cut, the current item begins the new piece and is the reference for the
+                // next step.
                 if (item.Date - first2.Date > delayToDecideToSeparateSwells) {
                     if (first.Count >= minimalNumberOfItemsInASwell) {
                         swells.Add(first);
                     }
                     first = new Swell(swellPolar == null ? -1 : swellPolar.DataModelFID, Swell.SwellType.Filtered, 0);
-                    first2 = null;
+                    first2 = item;
                 }
                 else {
                     first2 = item;
@@ -201,9 +201,7 @@ namespace Obviria.BusinessObjects {
                 ret.Add(item);
 
                 if (i != Count - 1) {
-                    // Hours is only the hour component, so gaps of a day or more lose their whole
-                    // days; a 25 h gap reads as 1 and is not filled.
-                    int diffHours = (this[i + 1].Date - item.Date).Hours;
+                    int diffHours = (int)(this[i + 1].Date - item.Date).TotalHours;
                     if (diffHours > 1) {
                         for (int j = 1; j < diffHours; j++) {
                             var item2 = new SwellItem(item);

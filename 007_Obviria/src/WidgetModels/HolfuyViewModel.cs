@@ -96,7 +96,7 @@ namespace Obviria.WidgetModels
         }
         public string WindSpeedText{
             get{
-                return $"{_Root.speed:0.0}";
+                return $"{WindSpeed.SpeedKmH:0.0}";
             }
         }
 
@@ -160,7 +160,8 @@ namespace Obviria.WidgetModels
         {
             _Root = root;
             // Date is derived once here from UpdatedAgo; it is not recomputed later.
-            this.Date = DateTime.UtcNow - UpdatedAgo;
+            if (UpdatedAgo != TimeSpan.MaxValue)
+                this.Date = DateTime.UtcNow - UpdatedAgo;
         }
     }
 }

@@ -81,9 +81,8 @@ namespace Obviria.WidgetModels
             {
                 if ((object)this._Item.Swell == null)
                     return 0.0f;
-                // Adds a half turn to the swell direction, e.g. 90 becomes 270. The result is not
-                // wrapped, so it can exceed 360.
-                return 180.0f + (float)this._Item.Swell.Dir;
+                // Adds a half turn to the swell direction, e.g. 90 becomes 270, wrapped into 0..360.
+                return (180.0f + (float)this._Item.Swell.Dir) % 360.0f;
             }
         }
         /// <summary>

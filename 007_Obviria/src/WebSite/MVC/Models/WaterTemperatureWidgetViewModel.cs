@@ -47,7 +47,7 @@ namespace Obviria.WebSite.MVC.Models
             {
                 int v = (int)this.WaterTemperatureValue;
                 // Truncates instead of rounding, so 12.29 shows "12" and ".2°".
-                int w = (int)((this.WaterTemperatureValue - v) * 10);
+                int w = (int)(((decimal)this.WaterTemperatureValue - v) * 10);
                 return $".{w}°";
             }
         }
