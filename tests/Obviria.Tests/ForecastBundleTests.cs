@@ -31,7 +31,9 @@ namespace Obviria.Tests
         [Fact]
         public void B3_BundleMixesModelsInPriorityOrderAndFeedsTheScorer()
         {
-            var spot = SurfSpot.CreateMinimal("Plage", LatLon.LabenneOcean, Angle.FromDeg(90), null).GetMiniSurfSpot();
+            var surfSpot = SurfSpot.CreateMinimal("Plage", LatLon.LabenneOcean, Angle.FromDeg(90), null);
+            surfSpot.OffshoreWindFromWhichBlowing = Angle.FromDeg(270);     // CreateMinimal sends its heading to LocalCoastHeading
+            var spot = surfSpot.GetMiniSurfSpot();
             var weather = new MultiWeatherItemFlow();
             weather.Add(Weather(DataModel.GFS, 96, -3, 0));     // 4 days, wind towards the west
             weather.Add(Weather(DataModel.AROME, 36, 3, 0));    // 36 h, wind towards the east

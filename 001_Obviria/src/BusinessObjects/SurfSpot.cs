@@ -88,14 +88,15 @@ namespace Obviria.BusinessObjects
         }
 
         /// <summary>
-        /// Ad hoc spot with FID -1, whose OffshoreWindHeading is the heading given.
+        /// Ad hoc spot with FID -1. The heading argument goes to LocalCoastHeading, not to the
+        /// offshore wind.
         /// </summary>
         public static SurfSpot CreateMinimal(string spotName, LatLon position, Angle offshoreHeading, string name)
         {
             return new SurfSpot() {
                 SpotName = spotName,
                 Position = position,
-                OffshoreWindFromWhichBlowing = offshoreHeading + Angle.Angle180,
+                LocalCoastHeading = offshoreHeading,
                 FID = -1,
                 ShortZoneName = String.IsNullOrEmpty(name) ? "Custom Spot" : name
             };
