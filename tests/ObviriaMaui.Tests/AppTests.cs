@@ -93,6 +93,8 @@ namespace ObviriaMaui.Tests
             Assert.True(P.ShotColours("InfoDayPopup_HourByHourCanvasTop2") > 100);
             P.Host.Back();
             P.Until(s => !s.Contains("Popup InfoDayPopup"));
+            P.Tap("100,300");                       // again, after Back
+            P.Until(s => s.Contains("Popup InfoDayPopup"));
         }
 
         [Fact]

@@ -24,6 +24,14 @@ public partial class InfoDayPopup
         ButtonCloseClicked?.Invoke();
     }
 
+    // The phone's Back takes the close button's path; true keeps Mopups from popping the popup
+    // itself.
+    protected override bool OnBackButtonPressed()
+    {
+        ButtonCross_Clicked(this, EventArgs.Empty);
+        return true;
+    }
+
     public static event Action ButtonCloseClicked;
 
     #endregion
