@@ -75,8 +75,24 @@ namespace ObviriaMaui.Tests
             P.Home();
             P.Tap("Landes");
             P.Until(s => s.StartsWith("Page SpotsPage"));
+            P.Server.Stop();                        // down for the first download
             P.Tap("La Nord");
-            Forecast("La Nord");
+            P.Until(s => s.Contains("Button \"Réessayer\""));
+            P.Server.Start(P.Server.Port, P.ServerData);
+            var console = Console.Out;
+            var requests = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(requests));   // where the server prints each request
+            try
+            {
+                P.Tap("Réessayer");
+                Forecast("La Nord");
+                P.Host.Wait(1000);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Single(Regex.Matches(requests.ToString(), "SurfSpotData\\?SpotId=42&"));
             Assert.True(P.ShotColours("SurfometerPage3_DaGl") > 100);
         }
 

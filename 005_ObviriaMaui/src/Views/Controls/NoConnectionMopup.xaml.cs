@@ -47,10 +47,6 @@ public partial class NoConnectionMopup : PopupPage
 
         // show
         Instance = new NoConnectionMopup();
-        // Wired in code as well as in the XAML, so a click may reach each static handler more than
-        // once.
-        Instance.RetryButton.Clicked += OnRetryButton_Clicked;
-        Instance.LaterButton.Clicked += OnLaterButton_Clicked;
 
         switch (errorCase)
         {
