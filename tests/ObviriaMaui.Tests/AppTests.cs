@@ -67,6 +67,16 @@ namespace ObviriaMaui.Tests
             Assert.Contains(P.Host.Toast.Messages, m => m.Contains("Lacanau"));
             P.Tap("favo_oni");
             P.Until(() => !P.FavoriteFids().Contains(57), "Lacanau removed from the favourites");
+
+            // A phone's list reuses rows: Lacanau's row, its city hidden, takes Le Truc Vert.
+            var city = P.Host.Dispatcher.Invoke(() =>
+            {
+                var rows = P.Host.CurrentPage.GetVisualTreeDescendants().OfType<SpotsPageItem>().ToDictionary(r => ((SpotAndPageSpots)r.BindingContext).SurfSpot.FID);
+                rows[57].BindingContext = rows[58].BindingContext;
+                return rows[57].FindByName<Label>("LabelCity");
+            });
+            P.Host.Show();
+            Assert.Equal(("Lège-Cap-Ferret", true), P.Host.Dispatcher.Invoke(() => (city.Text, city.Height > 0)));
         }
 
         [Fact]

@@ -28,9 +28,10 @@ namespace Obviria.Maui.Views;
                 _PageSpots = spotAndPageSpot.PageSpots;
                 _SurfSpot = spotAndPageSpot.SurfSpot;
 
-                // Recycled item views may have been collapsed by an earlier binding, so visibility
-                // is set again here.
-                LabelCity.IsVisible = true;
+                // Recycled item views may have been blanked and collapsed by an earlier binding, so
+                // the city's text and height are set again here.
+                LabelCity.Text = _SurfSpot?.City;
+                LabelCity.HeightRequest = -1;
                 // City is hidden by blanking the text and collapsing the height, so the row keeps
                 // its 60-unit header height.
                 if (PageZones.ShouldDisplayCityName(_SurfSpot) == false)
