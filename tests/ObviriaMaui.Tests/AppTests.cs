@@ -179,8 +179,9 @@ namespace ObviriaMaui.Tests
             P.Host.Back();
             P.Until(() => P.Preference("DebugLayerFPS") == "true", "the switch saved on leaving");
 
-            P.Home();
-            P.Host.Dispatcher.Invoke(() => P.Host.Window.Page.Navigation.PushAsync(new ExperimentalFeaturesPage()));
+            P.Tap("Debug Menu");
+            P.Until(s => s.StartsWith("Page DebugLayerPage"));
+            P.Tap("Experimental Features");
             P.Until(s => s.StartsWith("Page ExperimentalFeaturesPage") && s.Contains("SuperMap"));
             P.Tap(SwitchBeside("SuperMap"));
             P.Until(s => s.Contains("Prompt \"Déblocage\""));

@@ -42,4 +42,9 @@ public partial class DebugLayerPage : ContentPage
     {
         await LogSender.SendLogByEmail();
     }
+
+    private async void ExperimentalFeatures_Button_Clicked(object sender, EventArgs e)
+    {
+        await Navigation.PushAsync(new ExperimentalFeaturesPage());
+    }
 }
