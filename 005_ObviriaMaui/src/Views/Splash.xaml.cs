@@ -129,10 +129,10 @@ public partial class Splash : ContentPage
     {
         var safeArea = MauiTools.GetUnsafeAreaPadding();
 
-        while (_WaitingForDebugActionSheet) await Task.Delay(100);
-
         int splashDuration = 2000;
         while (_SplashDisplayedDuration.ElapsedMilliseconds < splashDuration) await Task.Delay(100);
+
+        while (_WaitingForDebugActionSheet) await Task.Delay(100);
 
         if(_SwitchToDebugModeAtEndBoot)
         {
