@@ -67,6 +67,16 @@ namespace ObviriaMaui.Tests
             Assert.Contains(P.Host.Toast.Messages, m => m.Contains("Lacanau"));
             P.Tap("favo_oni");
             P.Until(() => !P.FavoriteFids().Contains(57), "Lacanau removed from the favourites");
+
+            // A phone's list reuses rows: Lacanau's row, its city hidden, takes Le Truc Vert.
+            var city = P.Host.Dispatcher.Invoke(() =>
+            {
+                var rows = P.Host.CurrentPage.GetVisualTreeDescendants().OfType<SpotsPageItem>().ToDictionary(r => ((SpotAndPageSpots)r.BindingContext).SurfSpot.FID);
+                rows[57].BindingContext = rows[58].BindingContext;
+                return rows[57].FindByName<Label>("LabelCity");
+            });
+            P.Host.Show();
+            Assert.Equal(("Lège-Cap-Ferret", true), P.Host.Dispatcher.Invoke(() => (city.Text, city.Height > 0)));
         }
 
         [Fact]
@@ -75,8 +85,24 @@ namespace ObviriaMaui.Tests
             P.Home();
             P.Tap("Landes");
             P.Until(s => s.StartsWith("Page SpotsPage"));
+            P.Server.Stop();                        // down for the first download
             P.Tap("La Nord");
-            Forecast("La Nord");
+            P.Until(s => s.Contains("Button \"Réessayer\""));
+            P.Server.Start(P.Server.Port, P.ServerData);
+            var console = Console.Out;
+            var requests = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(requests));   // where the server prints each request
+            try
+            {
+                P.Tap("Réessayer");
+                Forecast("La Nord");
+                P.Host.Wait(1000);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Single(Regex.Matches(requests.ToString(), "SurfSpotData\\?SpotId=42&"));
             Assert.True(P.ShotColours("SurfometerPage3_DaGl") > 100);
         }
 
@@ -93,6 +119,8 @@ namespace ObviriaMaui.Tests
             Assert.True(P.ShotColours("InfoDayPopup_HourByHourCanvasTop2") > 100);
             P.Host.Back();
             P.Until(s => !s.Contains("Popup InfoDayPopup"));
+            P.Tap("100,300");                       // again, after Back
+            P.Until(s => s.Contains("Popup InfoDayPopup"));
         }
 
         [Fact]
@@ -151,8 +179,9 @@ namespace ObviriaMaui.Tests
             P.Host.Back();
             P.Until(() => P.Preference("DebugLayerFPS") == "true", "the switch saved on leaving");
 
-            P.Home();
-            P.Host.Dispatcher.Invoke(() => P.Host.Window.Page.Navigation.PushAsync(new ExperimentalFeaturesPage()));
+            P.Tap("Debug Menu");
+            P.Until(s => s.StartsWith("Page DebugLayerPage"));
+            P.Tap("Experimental Features");
             P.Until(s => s.StartsWith("Page ExperimentalFeaturesPage") && s.Contains("SuperMap"));
             P.Tap(SwitchBeside("SuperMap"));
             P.Until(s => s.Contains("Prompt \"Déblocage\""));
