@@ -1,7 +1,7 @@
 // Stand-in for the forecast web server, which is not served: a spot's forecast for the 7 days from
-// today, made with the project's own code (001 SurfSpotData.Create7DummyDays and Evaluateur, 006
-// SurfSpotDataSerializer2000 and SurfometerFactory, 007 WAWTableViewModel), and the spot's day XML
-// with its tides.
+// today, made with the project's own code (001 SurfSpotData.Create7DummyDays and Evaluateur's stars
+// and text, 006 SurfSpotDataSerializer2000 and SurfometerFactory, 007 WAWTableViewModel), and the
+// spot's day XML with its tides.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -123,33 +123,14 @@ namespace SurfReport
 
         #region Day contents
         /// <summary>
-        /// The day's stars by the project's Evaluateur, and a French comment: a title line, then
-        /// the day-time mean of swell and wind.
+        /// The day's stars and comment by the project's Evaluateur.
         /// </summary>
         (int, string) Evaluate(int dayNumber)
         {
-            DateTime day = _Today.AddDays(dayNumber);
+            SuperDate day = SuperDate.FromUtcDate(_TimeZone, _Today.AddDays(dayNumber));
             var evaluateur = new Evaluateur(_Data.SurfSpot.OffshoreWindHeading, Evaluateur.EvaluateurStyle.Normal);
-            int stars = Math.Max(0, evaluateur.EvalueJourEtoiles(SuperDate.FromUtcDate(_TimeZone, day), _Data.CreateSwellAndWind()));
-
-            double hs = 0, tp = 0, wind = 0;
-            int n = 0;
-            foreach (var item in _Data.MixedWeather.Items)
-            {
-                SwellItem swell = _Data.MixedSwellFiltered.FindSwellItem(item.Date);
-                if (item.Date >= day.AddHours(6) && item.Date <= day.AddHours(20) && swell != null)
-                {
-                    hs += swell.Hs;
-                    tp += swell.Tp;
-                    wind += item.WindSpeed.SpeedKmH;
-                    n++;
-                }
-            }
-            string[] titles = { "Pas de surf intéressant", "Conditions correctes", "Bonnes conditions", "Excellentes conditions" };
-            string comment = titles[Math.Min(stars, 3)];
-            if (n > 0)
-                comment += "\n" + string.Format(French, "Houle de {0:0.0} m et {1:0} s, vent moyen de {2:0} km/h.", hs / n, tp / n, wind / n);
-            return (stars, comment);
+            SwellAndWind swellAndWind = _Data.CreateSwellAndWind();
+            return (Math.Max(0, evaluateur.EvalueJourEtoiles(day, swellAndWind)), evaluateur.Text(day, swellAndWind));
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for the forecast web server, which is not served: answers the URLs that the app builds
 // (016 MELNERIOUrls and the pages' inline URLs) on 127.0.0.1, from the files of a data folder and
-// from forecasts that the project's own code makes for today.
+// from forecasts, buoy and water-temperature models that the project's own code makes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +46,7 @@ namespace SurfReport
         public void Start(int port, string dataFolder = null)
         {
             _DataFolder = Path.GetFullPath(dataFolder ?? DefaultDataFolder);
+            WaterTemperatureFiles.DataFolder = _DataFolder;
             _ZonesAndSpots = File.ReadAllText(Path.Combine(_DataFolder, "ZonesAndSpots.json"));
             _Spots = new Dictionary<int, (SurfSpot, string, int)>();
             foreach (JObject s in JObject.Parse(_ZonesAndSpots)["Spots"])
@@ -158,9 +159,9 @@ namespace SurfReport
                 case "sunsetrise":
                     return Text(JsonConvert.SerializeObject(SunSetRiseWidgetViewModel.CreateFromSpot(entry.Spot)), "application/json");
                 case "buoy":
-                    return Buoy(entry.ZoneFid);
+                    return Json(BuoyWidgetViewModel.CreateFromSurfSpot(entry.Spot, new BuoyFiles(Path.Combine(_DataFolder, "Buoys"))));
                 case "watertemperature":
-                    return WaterTemperature(entry.ZoneFid);
+                    return Json(WaterTemperatureWidgetViewModel.CreateFromSurfSpot(entry.Spot));
             }
             return NotFound();
         }
@@ -178,44 +179,6 @@ namespace SurfReport
                     return (200, "image/png", new SpotForecast(entry.Spot).SurfometerTilePng(width, height, days));
             }
             return NotFound();
-        }
-
-        /// <summary>
-        /// The zone's buoy template, moved in time so that its last reading is this hour's.
-        /// </summary>
-        (int, string, byte[]) Buoy(int zoneFid)
-        {
-            string file = Path.Combine(_DataFolder, "Buoys", zoneFid + ".json");
-            if (!File.Exists(file))
-                return NotFound();
-            var model = BuoyWidgetViewModel.FromJSon(File.ReadAllText(file));
-            long last = long.MinValue;
-            foreach (var item in model.RawWaveHeights)
-                last = Math.Max(last, item.Epoch);
-            long shift = SuperDate.ToEpoch(DateTime.UtcNow) / 3600 * 3600 - last;
-            for (int i = 0; i < model.RawWaveHeights.Count; i++)
-                model.RawWaveHeights[i] = new BuoyWidgetViewModel.DateAndWaveHeight() { Epoch = model.RawWaveHeights[i].Epoch + shift, WaveHeightMeter = model.RawWaveHeights[i].WaveHeightMeter };
-            model.UpdateDate = SuperDate.EpochToDateTime(last + shift);
-            return Text(JsonConvert.SerializeObject(model), "application/json");
-        }
-
-        /// <summary>
-        /// The zone's water-temperature template, moved by whole days so that it starts 7 days
-        /// before today (the widget shows 7 days back and 4 ahead).
-        /// </summary>
-        (int, string, byte[]) WaterTemperature(int zoneFid)
-        {
-            string file = Path.Combine(_DataFolder, "WaterTemperatures", zoneFid + ".json");
-            if (!File.Exists(file))
-                return NotFound();
-            var model = WaterTemperatureWidgetViewModel.FromJSon(File.ReadAllText(file));
-            long first = long.MaxValue;
-            foreach (var item in model.Temperatures)
-                first = Math.Min(first, item.Epoch);
-            long shift = SuperDate.ToEpoch(DateTime.UtcNow.Date.AddDays(-7)) - first;
-            for (int i = 0; i < model.Temperatures.Count; i++)
-                model.Temperatures[i] = new WaterTemperatureWidgetViewModel.DateAndTemperature() { Epoch = model.Temperatures[i].Epoch + shift, TemperatureCelcius = model.Temperatures[i].TemperatureCelcius };
-            return Text(JsonConvert.SerializeObject(model), "application/json");
         }
 
         /// <summary>
@@ -247,6 +210,14 @@ namespace SurfReport
         static (int, string, byte[]) Text(string text, string type)
         {
             return (200, type + "; charset=utf-8", Encoding.UTF8.GetBytes(text));
+        }
+
+        /// <summary>
+        /// A view model that the project's code could not make (no data) answers 404.
+        /// </summary>
+        static (int, string, byte[]) Json(object model)
+        {
+            return model == null ? NotFound() : Text(JsonConvert.SerializeObject(model), "application/json");
         }
 
         static (int, string, byte[]) NotFound()
