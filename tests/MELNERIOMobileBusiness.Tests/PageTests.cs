@@ -7,7 +7,9 @@ using System.Threading;
 using GenDrawing;
 using MELNERIO.Mobile.Business;
 using MELNERIO.Mobile.Business.Pages;
+using Newtonsoft.Json.Linq;
 using Obviria.Core;
+using SurfReport;
 using Xunit;
 
 namespace MELNERIOMobileBusiness.Tests
@@ -164,24 +166,44 @@ namespace MELNERIOMobileBusiness.Tests
         public void A9_BuoyWaterTemperatureAndSunChartsFromTheServer()
         {
             var spot = Magma.SurfSpotList.Get(1292);
-            var buoy = new PageBuoy(spot);
-            Assert.True(buoy.Start(false));
-            Assert.Equal("Bouée d'Anglet", buoy.BuoyWidgetViewModel.BuoyName);
-            using (var bitmap = buoy.OnDraw(new Size2D(400, 300)))
-                Assert.InRange(Colours(bitmap), 10, int.MaxValue);
-
-            var water = new PageWaterTemperature(spot);
-            Assert.True(water.Start(false));
-            Assert.Equal(48, water.ViewModel.Temperatures.Count);
-            using (var bitmap = water.OnDraw(new Size2D(400, 300)))
-                Assert.InRange(Colours(bitmap), 10, int.MaxValue);
-
             var sun = new PageSunSetRise(spot);
             var started = new ManualResetEventSlim();
             sun.Started += started.Set;
             Assert.True(sun.Start(false));
             Assert.True(started.Wait(30000));
             Assert.Equal(Server.LocalToday.AddHours(17.25), sun.ViewModel.SunSet);
+
+            string Series(IEnumerable<float> values) => "," + string.Join(",", values) + ",";
+            string data = SurfReportServer.DefaultDataFolder;
+            var anglet = JObject.Parse(File.ReadAllText(Path.Combine(data, "Buoys", "06402.json")))["Items"];
+            var landes = JArray.Parse(File.ReadAllText(Path.Combine(data, "WaterTemperatures", "11.json")));
+            var standIn = new SurfReportServer();
+            standIn.Start(0);
+            string root = Magma.ObviriaRootUrl;
+            Magma.ObviriaRootUrl = standIn.BaseUrl;
+            try
+            {
+                var buoy = new PageBuoy(spot);
+                Assert.True(buoy.Start(false));
+                var model = buoy.BuoyWidgetViewModel;
+                Assert.Equal(("Anglet", "1", ".7", "10.2s"), (model.BuoyName, model.WaveHeightTextInteger, model.WaveHeightTextDecimal, model.WavePeriodText));
+                Assert.Equal(Series(anglet.Select(r => (float)r["H3"])), Series(model.RawWaveHeights.Select(h => h.WaveHeightMeter)));
+                using (var bitmap = buoy.OnDraw(new Size2D(400, 300)))
+                    Assert.Contains(Pixels(bitmap), c => c.HexColor == GenColor.FromArgb(94, 188, 255).HexColor);
+
+                var water = new PageWaterTemperature(spot);
+                Assert.True(water.Start(false));
+                var temperatures = water.ViewModel.Temperatures;
+                Assert.InRange(temperatures.Count, landes.Count - 1, landes.Count);           // the 11 days about today
+                Assert.Contains(Series(temperatures.Select(t => t.TemperatureCelcius)), Series(landes.Select(r => (float)r["Celcius"])));
+                using (var bitmap = water.OnDraw(new Size2D(400, 300)))
+                    Assert.InRange(Colours(bitmap), 10, int.MaxValue);
+            }
+            finally
+            {
+                Magma.ObviriaRootUrl = root;
+                standIn.Stop();
+            }
         }
     }
 }

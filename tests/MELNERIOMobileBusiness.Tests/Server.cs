@@ -85,8 +85,6 @@ namespace MELNERIOMobileBusiness.Tests
             Routes["/WebApi/WAWTable"] = Encoding.UTF8.GetBytes(WawTable().ToJSon());
             Routes["/WebApi/SunSetRise"] = Encoding.UTF8.GetBytes(ObviriaJSonSerializer.Serialize(
                 new SunSetRiseWidgetViewModel() { SunRise = LocalToday.AddHours(8.5), SunSet = LocalToday.AddHours(17.25) }));
-            Routes["/WebApi/Buoy"] = Encoding.UTF8.GetBytes(ObviriaJSonSerializer.Serialize(BuoyWidgetViewModel.FromFake()));
-            Routes["/WebApi/WaterTemperature"] = Encoding.UTF8.GetBytes(ObviriaJSonSerializer.Serialize(WaterTemperatureWidgetViewModel.FromFake()));
         }
 
         static SurfSpotJSon Spot(int fid, string name, int zone, string city) => new SurfSpotJSon()
