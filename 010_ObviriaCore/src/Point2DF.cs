@@ -6,7 +6,7 @@ namespace Obviria.Core
     /// <summary>
     /// Floating-point 2D point, in pixels or grid cells. The origin (0, 0) is the same as Empty.
     /// </summary>
-    public struct Point2DF : IEquatable<Point2DF>
+    public struct Point2DF
     {
         public static readonly Point2DF Empty;
 
@@ -66,11 +66,6 @@ namespace Obviria.Core
         public static bool operator !=(Point2DF left, Point2DF right)
         {
             return !(left == right);
-        }
-
-        public bool Equals(Point2DF other)
-        {
-            return this == other;
         }
 
         public override bool Equals(object obj)

@@ -6,7 +6,7 @@ namespace Obviria.Core
     /// <summary>
     /// Integer rectangle: Left = X, Top = Y, Right = X + Width and Bottom = Y + Height, both excluded.
     /// </summary>
-    public struct Rectangle2D : IEquatable<Rectangle2D>
+    public struct Rectangle2D
     {
         public static readonly Rectangle2D Empty;
 
@@ -111,31 +111,6 @@ namespace Obviria.Core
         public Rectangle2DF ToRectangle2DF()
         {
             return new Rectangle2DF(X, Y, Width, Height);
-        }
-
-        public static bool operator ==(Rectangle2D left, Rectangle2D right)
-        {
-            return left.X == right.X && left.Y == right.Y && left.Width == right.Width && left.Height == right.Height;
-        }
-
-        public static bool operator !=(Rectangle2D left, Rectangle2D right)
-        {
-            return !(left == right);
-        }
-
-        public bool Equals(Rectangle2D other)
-        {
-            return this == other;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Rectangle2D && this == (Rectangle2D)obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(X, Y, Width, Height);
         }
 
         public override string ToString()

@@ -7,7 +7,7 @@ namespace Obviria.Core
     /// Floating-point rectangle: Left = X, Top = Y, Right = X + Width, Bottom = Y + Height.
     /// Inflate, Offset and Intersect change this rectangle in place.
     /// </summary>
-    public struct Rectangle2DF : IEquatable<Rectangle2DF>
+    public struct Rectangle2DF
     {
         public static readonly Rectangle2DF Empty;
 
@@ -103,31 +103,6 @@ namespace Obviria.Core
             float top = Math.Max(Y, rect.Y);
             float bottom = Math.Min(Bottom, rect.Bottom);
             this = (right >= left && bottom >= top) ? new Rectangle2DF(left, top, right - left, bottom - top) : Empty;
-        }
-
-        public static bool operator ==(Rectangle2DF left, Rectangle2DF right)
-        {
-            return left.X == right.X && left.Y == right.Y && left.Width == right.Width && left.Height == right.Height;
-        }
-
-        public static bool operator !=(Rectangle2DF left, Rectangle2DF right)
-        {
-            return !(left == right);
-        }
-
-        public bool Equals(Rectangle2DF other)
-        {
-            return this == other;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Rectangle2DF && this == (Rectangle2DF)obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(X, Y, Width, Height);
         }
 
         public override string ToString()

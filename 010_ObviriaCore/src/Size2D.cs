@@ -6,7 +6,7 @@ namespace Obviria.Core
     /// <summary>
     /// Integer width and height, such as a grid or a bitmap size.
     /// </summary>
-    public struct Size2D : IEquatable<Size2D>
+    public struct Size2D
     {
         public static readonly Size2D Empty;
 
@@ -20,11 +20,6 @@ namespace Obviria.Core
             Height = height;
         }
 
-        public bool IsEmpty
-        {
-            get { return Width == 0 && Height == 0; }
-        }
-
         public static bool operator ==(Size2D left, Size2D right)
         {
             return left.Width == right.Width && left.Height == right.Height;
@@ -33,11 +28,6 @@ namespace Obviria.Core
         public static bool operator !=(Size2D left, Size2D right)
         {
             return !(left == right);
-        }
-
-        public bool Equals(Size2D other)
-        {
-            return this == other;
         }
 
         public override bool Equals(object obj)

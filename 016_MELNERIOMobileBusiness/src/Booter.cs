@@ -21,16 +21,13 @@ namespace MELNERIO.Mobile.Business
         #endregion
 
         #region Fields
-        List<(Action, Action<Action>)> _ActionsWhenStarted = new List<(Action, Action<Action>)>();
-        #endregion
-
-        #region Properties
-        public bool IsStarted { get; private set; }
-
         /// <summary>
         /// Wait between two tries of the server while it is unreachable.
         /// </summary>
-        public TimeSpan RetryDelay { get; set; } = TimeSpan.FromSeconds(3);
+        static readonly TimeSpan RetryDelay = TimeSpan.FromSeconds(3);
+
+        List<(Action, Action<Action>)> _ActionsWhenStarted = new List<(Action, Action<Action>)>();
+        bool _IsStarted;
         #endregion
 
         #region Methods
@@ -46,7 +43,7 @@ namespace MELNERIO.Mobile.Business
         {
             lock (_ActionsWhenStarted)
             {
-                if (!IsStarted)
+                if (!_IsStarted)
                 {
                     _ActionsWhenStarted.Add((action, dispatcher));
                     return;
@@ -86,7 +83,7 @@ namespace MELNERIO.Mobile.Business
                 List<(Action, Action<Action>)> actions;
                 lock (_ActionsWhenStarted)
                 {
-                    IsStarted = true;
+                    _IsStarted = true;
                     actions = new List<(Action, Action<Action>)>(_ActionsWhenStarted);
                     _ActionsWhenStarted.Clear();
                 }

@@ -50,7 +50,7 @@ namespace Obviria.Core.Network
             string path = CachePath(uri);
             if (!File.Exists(path))
                 return null;
-            return new HttpDownloaderResult(new MemoryStream(File.ReadAllBytes(path)), DownloadType.Cache);
+            return new HttpDownloaderResult(new MemoryStream(File.ReadAllBytes(path)));
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Obviria.Core.Network
                 byte[] body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 Directory.CreateDirectory(_CacheFolder);
                 File.WriteAllBytes(CachePath(uri), body);
-                return new HttpDownloaderResult(new MemoryStream(body), DownloadType.Http);
+                return new HttpDownloaderResult(new MemoryStream(body));
             }
         }
 

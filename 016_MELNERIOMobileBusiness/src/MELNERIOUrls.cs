@@ -3,7 +3,7 @@ using System;
 namespace MELNERIO.Mobile.Business
 {
     /// <summary>
-    /// The server addresses the app reads, under Magma.ObviriaRootUrl (README lists them).
+    /// The server addresses the app reads, under Magma.ObviriaRootUrl.
     /// </summary>
     public static class MELNERIOUrls
     {

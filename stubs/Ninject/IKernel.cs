@@ -8,7 +8,6 @@ namespace Ninject
     public interface IKernel
     {
         void Load(string filePattern);
-        void Load(params NinjectModule[] modules);
         IEnumerable<NinjectModule> GetModules();
         object Resolve(Type service);
     }

@@ -19,14 +19,9 @@ namespace Ninject
         private readonly Dictionary<Binding, object> _Singletons = new Dictionary<Binding, object>();
         private readonly object _Lock = new object();
 
-        public StandardKernel(params NinjectModule[] modules)
-        {
-            Load(modules);
-        }
-
         #region Modules
 
-        public void Load(params NinjectModule[] modules)
+        private void Load(NinjectModule[] modules)
         {
             lock (_Lock)
             {

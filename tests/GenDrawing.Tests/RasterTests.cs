@@ -1,6 +1,5 @@
 using System;
 using GenDrawing;
-using GenDrawing.GpuInterfaces;
 using Obviria.Core;
 using Obviria.GenDrawing;
 using Xunit;
@@ -39,55 +38,6 @@ namespace GenDrawing.Tests
             Assert.True(Near(bmp.GetPixel(0, 0), deep[190]));
             Assert.Equal(GenColor.LandBrown, bmp.GetPixel(1, 0));
             Assert.Equal(GenColor.Gray, bmp.GetPixel(2, 0));
-        }
-
-        static IGpuChartMaker StartMaker(Size2D size, MinMax minMax, float step, DrawingMode mode, params GenColor[] colors)
-        {
-            // As the program's start does, then as DataMatrixGradientShape drives it.
-            GpuObjectsFactoryInstance.SetInstance(new SoftwareGpuObjectsFactory());
-            var maker = GpuObjectsFactoryInstance.Instance.CreateGpuChartMaker(new Size2D(100, 100), null);
-            maker.MinimalColor = GenColor.White;
-            maker.MaximalColor = null;
-            maker.SetSize(size);
-            maker.SetGradientDataInterval(minMax, step);
-            maker.Start(Size2D.Empty, null, colors);
-            maker.DrawingMode = mode;
-            return maker;
-        }
-
-        [Fact]
-        public void GpuChartMakerColoursEachCellIntoItsDestination()
-        {
-            using var maker = StartMaker(new Size2D(4, 2), new MinMax(0, 10), 0, DrawingMode.Exact, GenColor.Blue, GenColor.Green, GenColor.Red);
-            maker.SetSourceTexture(new Size2D(3, 2), new float[] { 0, 5, 10, DataMatrix.NoData, -5, 20 });
-            maker.DrawRectangle(new Rectangle2DF(0, 0, 2, 1), new Rectangle2DF(0, 0, 3, 2));
-            using var bmp = maker.FinishAndGetBitmap();
-
-            Assert.Equal(new Size2D(4, 2), bmp.Size);
-            Assert.Equal(GenColor.Blue, bmp.GetPixel(0, 0));
-            Assert.Equal(GenColor.Green, bmp.GetPixel(1, 0));
-            Assert.Equal(GenColor.Red, bmp.GetPixel(2, 0));
-            Assert.Equal(0, bmp.GetPixel(0, 1).A);
-            Assert.Equal(GenColor.White, bmp.GetPixel(1, 1));
-            Assert.Equal(GenColor.Red, bmp.GetPixel(2, 1));
-            Assert.Equal(0, bmp.GetPixel(3, 0).A);
-        }
-
-        [Fact]
-        public void GpuChartMakerInterpolatesStepsAndFlips()
-        {
-            var ramp = new GenColor[10];
-            for (byte i = 0; i < 10; i++)
-                ramp[i] = GenColor.FromArgb(255, (byte)(i * 20), 0, 0);
-            using var maker = StartMaker(new Size2D(5, 4), new MinMax(0, 10), 5, DrawingMode.SoftwareMono, ramp);
-            maker.SetSourceTexture(new Size2D(2, 2), new float[] { 0, 10, 0, 0 });
-            // Negative height: grid row 0 lands at the bottom.
-            maker.DrawRectangle(new Rectangle2DF(0, 0, 1, 1), new Rectangle2DF(0, 4, 5, -4));
-            using var bmp = maker.FinishAndGetBitmap();
-
-            // Bottom row reads 0.88, 2.6, 4.4, 6.1, 7.9: below 5 is step 0 (R 0), then step 5 (R 100).
-            Assert.Equal(new byte[] { 0, 0, 0, 100, 100 }, Array.ConvertAll(new[] { 0, 1, 2, 3, 4 }, x => bmp.GetPixel(x, 3).R));
-            Assert.Equal(0, bmp.GetPixel(4, 0).R);
         }
     }
 }

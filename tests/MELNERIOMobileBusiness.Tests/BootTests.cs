@@ -31,7 +31,7 @@ namespace MELNERIOMobileBusiness.Tests
 
             // Second launch, the server down: the lists come back from the cache.
             var lists = Magma.SurfSpotList;
-            var booter = Magma.Booter = new Booter() { RetryDelay = System.TimeSpan.FromMilliseconds(50) };
+            var booter = Magma.Booter = new Booter();
             int noConnection = 0;
             booter.DisplayNoConnectionRequested += () => noConnection++;
             _Server.Down();

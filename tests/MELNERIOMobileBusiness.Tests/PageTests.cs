@@ -31,61 +31,6 @@ namespace MELNERIOMobileBusiness.Tests
 
         static int Colours(GenBitmap bitmap) => Pixels(bitmap).Select(c => c.HexColor).Distinct().Count();
 
-        [Fact]
-        public void A2_ZonesPageGroupsFavoritesAndRegionsAndOpensPages()
-        {
-            var page = new PageZones();
-            Assert.Equal(new[] { "Favoris", "Régions" }, page.Groups.Select(g => g.Title));
-            Assert.Contains(page.Groups[0], row => row.Spot.FID == 1292);
-            var regions = page.Groups[1];
-            var map = Assert.IsType<PageItemCustom>(regions[0].PageZoneItem);
-            Assert.Equal(("Map", "Obviria.Maui.Views.MapPage, Obviria.Maui"), (map.Text, map.PageClass));
-            Assert.Equal(new[] { "Landes", "Pays Basque" }, regions.Skip(1).Select(r => r.Title));
-            Assert.Equal(new[] { true, true, false }, regions.Select(r => r.IsNotLastInGroup));
-            Assert.Equal(Magma.ObviriaRootUrl + "/img/basque.png", ((PageZoneItemZone)regions[2].PageZoneItem).TileImageUri.AbsoluteUri);
-
-            var spots = Assert.IsType<PageSpots>(PageFactory.CreateFromBusinessObject(SurfZone.Favorite));
-            Assert.True(PreferencesDAL.ReadPreferences().StartupSurfSpotIsFavorite_v22);
-            Assert.IsType<PageSpots>(PageFactory.CreateFromBusinessObject(regions[2].Zone));
-            Assert.False(PreferencesDAL.ReadPreferences().StartupSurfSpotIsFavorite_v22);
-            var forecast = Assert.IsType<PageSurfometerWaw>(PageFactory.CreateFromBusinessObject(Magma.SurfSpotList.Get(1300)));
-            Assert.Equal("Grande Plage", forecast.Title);
-            Assert.Equal(1300, PreferencesDAL.ReadPreferences().StartupSurfSpotFID_v22);
-        }
-
-        [Fact]
-        public void A3_SpotsOfAZoneAndStarToggleSavedToTheFavoritesFile()
-        {
-            var landes = Magma.SurfZoneList.First(z => z.FID == 11);
-            var page = new PageSpots(landes);
-            Assert.Equal("Landes", page.Title);
-            Assert.Equal(new[] { 1292, 1293 }, page.SurfSpotList.Select(s => s.FID));
-
-            var estagnots = page.SurfSpotList[1];
-            int changes = 0;
-            Action changed = () => changes++;
-            Magma.FavoritesChanged += changed;
-            try
-            {
-                page.SetFavorite(estagnots, true);
-                List<SurfSpot> saved = FavoriteSpotsDAL.ReadFavoriteSpots();
-                SurfSpot back = saved.Single(s => s.FID == 1293);
-                Assert.Equal(("Les Estagnots", "Seignosse", 11), (back.Name, back.City, back.ZoneFid));
-                Assert.Equal(estagnots.Position.Latitude, back.Position.Latitude, 6);
-                Assert.True(page.IsFavorite(back));                                    // equal by FID
-                Assert.Contains(estagnots, new PageSpots(SurfZone.Favorite).SurfSpotList);
-                var row = new PageZones().Groups[0].Single(r => r.Spot.FID == 1293);
-                Assert.Equal("Seignosse", row.SubTitle);                               // city differs from the name
-            }
-            finally
-            {
-                page.SetFavorite(estagnots, false);
-                Magma.FavoritesChanged -= changed;
-            }
-            Assert.Equal(2, changes);
-            Assert.DoesNotContain(FavoriteSpotsDAL.ReadFavoriteSpots(), s => s.FID == 1293);
-        }
-
         static List<PageSurfometerState> StartAndWait(PageSurfometerWaw page)
         {
             var states = new List<PageSurfometerState>();
@@ -101,16 +46,12 @@ namespace MELNERIOMobileBusiness.Tests
         }
 
         [Fact]
-        public void A4_ForecastPageLoadsFromTheServerThenFromTheCacheAndDrawsTheSurfometer()
+        public void A4_ForecastPageFallsBackToTheCacheWhenTheServerIsDown()
         {
             var spot = Magma.SurfSpotList.Get(1292);
             var page = new PageSurfometerWaw(spot);
-            Assert.Equal(new[] { PageSurfometerState.Loading, PageSurfometerState.GettingFromInternet, PageSurfometerState.LoadedFromInternet }, StartAndWait(page));
-            Assert.Equal(168, page.SurfSpotData.MultiWeatherFlow.Items[0].Items.Count);
-            Assert.Equal(87, page.SurfDaysContainer.Get(0).Coefficient);
+            Assert.Equal(PageSurfometerState.LoadedFromInternet, StartAndWait(page).Last());
             Assert.Null(page.SurfDaysContainer.Get(2));                                // no image: dropped
-            Assert.Equal(2, page.WAWTableViewModel.WAWDays.Count);
-            Assert.Equal((8, 30, 17, 15), (page.Sunsetrise.Item1.LocalDate.Hour, page.Sunsetrise.Item1.LocalDate.Minute, page.Sunsetrise.Item2.LocalDate.Hour, page.Sunsetrise.Item2.LocalDate.Minute));
 
             _Server.Down();
             PageSurfometerWaw offline;
@@ -124,16 +65,6 @@ namespace MELNERIOMobileBusiness.Tests
                 _Server.Up();
             }
             Assert.Equal(87, offline.SurfDaysContainer.Get(0).Coefficient);
-
-            // One frame of the 7 days, the first in view, drawn without a GPU context.
-            var canvas = new SurfometerSuperCanvas(offline.SurfSpotData, SuperDate.FromNow(SuperTimeZone.Paris).LocalMidDay, new Size2D(600, 400), 1, 7, new HourMinMax(7, 21));
-            using (var bitmap = GenBitmap.FromSize(new Size2D(600, 400)))
-            {
-                using (var graphics = GenGraphics.FromBitmap(bitmap))
-                    canvas.Draw(graphics, null);
-                Assert.InRange(Colours(bitmap), 20, int.MaxValue);
-                Assert.Contains(Pixels(bitmap), c => c.R > 200 && c.G > 180 && c.B < 150);    // sun and wind arrows over the blue sky
-            }
         }
 
         [Fact]

@@ -52,7 +52,6 @@ namespace MELNERIOMobileBusiness.Tests
 
             PreferencesDAL.WritePreferences(new Preferences() { LaunchNumber = 4, StartupSurfSpotFID_v22 = 900 });
             FailuresToServe = 1;
-            Magma.Booter.RetryDelay = TimeSpan.FromMilliseconds(50);
             Magma.Booter.PreferencesLoaded += () => PreferencesLoadedRaised++;
             Magma.Booter.DisplayNoConnectionRequested += () => NoConnectionRaised++;
             Magma.Booter.HideNoConnectionRequested += () => HideRaised++;

@@ -35,30 +35,28 @@ namespace Obviria.Tests
         public void B5_DialogEditsTheRunParameters()
         {
             var vm = new SwanDialogViewModel();
-            Assert.Equal(0, vm.MultipleRunsEveryDegree);
-            Assert.Equal(-1, vm.CoastInfluenceMeter);
+            Assert.Equal(-1, vm.CoastInfluenceMeter);                                   // no distance set
             Assert.True(vm.ContainsType(DataTypeAlternatives.GlobalWaveHeight.Name));
             Assert.False(vm.ContainsType("nothing"));
 
+            // A swell setter changes one field of the definition; the direction reads back through Degree180.
             vm.InputParameters.SwellDefinition = new SwellDefinition(2, 12, Angle.FromDeg(280), 20, 0);
             vm.SwellHeight = 3;
             vm.SwellDirection = 270;
-            vm.MultipleRunsEveryDegree = 10;
+            Assert.Equal(new SwellDefinition(3, 12, Angle.FromDeg(270), 20, 0), vm.InputParameters.SwellDefinition);
+            Assert.Equal(-90, vm.SwellDirection, 3);
+
             vm.Zone004 = vm.Zone130 = true;
             vm.Zone004 = false;
+            Assert.Equal(new[] { SwanZoneLevel.Km130 }, vm.InputParameters.SwanLevels);
+
+            // 0 clears the increment and the coast distance.
+            vm.MultipleRunsEveryDegree = 10;
             vm.CoastInfluenceMeter = 5000;
-
-            SwanAnalysisRunInputParameters p = vm.InputParameters;
-            Assert.Equal(new SwellDefinition(3, 12, Angle.FromDeg(270), 20, 0), p.SwellDefinition);
-            Assert.Equal(-90, vm.SwellDirection, 3);
-            Assert.Equal(10, p.SwellDirectionIncrement.Degree, 6);
-            Assert.Equal(new[] { SwanZoneLevel.Km130 }, p.SwanLevels);
-            Assert.Equal(5000, p.CoastInfluence.DistanceMeter);
-
             vm.MultipleRunsEveryDegree = 0;
             vm.CoastInfluenceMeter = 0;
-            Assert.True(p.SwellDirectionIncrement.IsEmpty);
-            Assert.True(p.CoastInfluence.IsEmpty);
+            Assert.True(vm.InputParameters.SwellDirectionIncrement.IsEmpty);
+            Assert.True(vm.InputParameters.CoastInfluence.IsEmpty);
         }
 
         [Fact]

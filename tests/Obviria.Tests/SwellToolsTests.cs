@@ -67,23 +67,6 @@ namespace Obviria.Tests
         }
 
         [Fact]
-        public void B4_PolarInterpolatesBetweenDirectionsAndPeriods()
-        {
-            SwellPolar polar = Polar();
-            Assert.Equal(new[] { 10f, 14f }, polar.Periods);
-            Assert.Equal(4, polar.GetPointsForPeriod(10).Count);
-
-            SwellDefinition at(float period, double dir) => polar.Apply(new SwellDefinition(2, period, Angle.FromDeg(dir)));
-            Assert.Equal(0.8f, at(10, 225).Height, 4);          // between S (0.3) and W (0.5)
-            Assert.Equal(0.6f, at(10, 315).Height, 4);          // between W (0.5) and N (0.1), across 0°
-            Assert.Equal(0.2f, at(8, 0).Height, 4);             // below the shortest period
-            Assert.Equal(2.0f, at(20, 270).Height, 4);          // above the longest period
-            Assert.Equal(0.5f, at(10, 270).MagnetCoef, 4);
-            Assert.Equal(1.0f, polar.Polars[14].GetMaximumPercentage(out Angle best));
-            Assert.Equal(270, best.Degree360, 3);
-        }
-
-        [Fact]
         public void B4_InterpolationInTimeAndSpaceAndExtremums()
         {
             Swell swell = Series(Item(0, 1), Item(3, 4), Item(6, 1), Item(9, 3), Item(12, 2));

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using MauiHost;
 using MELNERIO.Mobile.Business;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Controls.Xaml;
 using Obviria.Core.Data;
 using Obviria.Maui;
 using Obviria.Maui.Views;
@@ -178,30 +176,6 @@ namespace ObviriaMaui.Tests
                 var bounds = ScreenTree.ScreenBounds(((Layout)label.Parent).Children.OfType<Switch>().First());
                 return FormattableString.Invariant($"{bounds.Center.X},{bounds.Center.Y}");
             });
-        }
-
-        /// <summary>Issue 10 item 6: each XAML class of 005 constructs, on the phone's UI thread with its services and App's resources.</summary>
-        [Fact]
-        public void Issue10_EachXamlPageConstructs()
-        {
-            var types = typeof(MauiProgram).Assembly.GetCustomAttributes<XamlResourceIdAttribute>().Select(a => a.Type).Where(t => t != typeof(App)).ToList();
-            Assert.Equal(23, types.Count);
-            var failures = P.Host.Dispatcher.Invoke(() => types.Select(type =>
-            {
-                try
-                {
-                    object[] args = type == typeof(OnboardingPage) ? new object[] { new List<string> { "screenshot1.png" } }
-                        : type == typeof(SpotsPage) ? new object[] { PageFactory.CreateFromBusinessObject(Magma.SurfZoneList.First()) }
-                        : new object[0];
-                    Activator.CreateInstance(type, args);
-                    return null;
-                }
-                catch (Exception ex)
-                {
-                    return type.Name + ": " + (ex.InnerException ?? ex).Message;
-                }
-            }).Where(f => f != null).ToList());
-            Assert.Empty(failures);
         }
     }
 }

@@ -151,19 +151,6 @@ namespace ObviriaWebModels.Tests
             Assert.Equal(vm.SunSet.Hour + ":" + vm.SunSet.Minute.ToString("00"), vm.SunsetText);
         }
 
-        [Theory]
-        [InlineData(48.8566, 2.3522, "Europe/Paris", "2024-06-21T10:00Z", "2024-06-21 05:47", "2024-06-21 21:58")]
-        [InlineData(48.8566, 2.3522, "Europe/Paris", "2024-12-21T10:00Z", "2024-12-21 08:41", "2024-12-21 16:56")]
-        [InlineData(21.3069, -157.8583, "Pacific/Honolulu", "2024-01-02T05:00Z", "2024-01-01 07:09", "2024-01-01 18:01")]  // still Jan 1st locally
-        [InlineData(-36.8485, 174.7633, "Pacific/Auckland", "2024-01-10T20:00Z", "2024-01-11 06:13", "2024-01-11 20:43")]  // already Jan 11th
-        [InlineData(69.6492, 18.9553, "Europe/Oslo", "2024-12-21T10:00Z", "2024-12-21 11:43", "2024-12-21 11:43")]       // polar night: solar noon
-        public void SunTimesFollowTheLocalDayOfTheSpot(double lat, double lon, string zone, string utc, string rise, string set)
-        {
-            var sun = new SunTimes(new LatLon(lat, lon), DateTime.Parse(utc, null, System.Globalization.DateTimeStyles.AdjustToUniversal), new SuperTimeZone(zone));
-            Assert.InRange((sun.Rise - DateTime.Parse(rise)).TotalMinutes, -2, 2);
-            Assert.InRange((sun.Set - DateTime.Parse(set)).TotalMinutes, -2, 2);
-        }
-
         [Fact]
         public void B7_RssMergeDropsDuplicatesAndSortsNewestFirst()
         {

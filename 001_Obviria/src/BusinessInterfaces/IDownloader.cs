@@ -1,7 +1,7 @@
 namespace Obviria.BusinessInterfaces
 {
     /// <summary>
-    /// Fetches one file of a model product for the back-end's downloaders; no member is used in this repository.
+    /// Fetches one file of a model product for the back-end's downloaders.
     /// </summary>
     public interface IDownloader
     {

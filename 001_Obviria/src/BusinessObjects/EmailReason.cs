@@ -1,7 +1,7 @@
 namespace Obviria.BusinessObjects
 {
     /// <summary>
-    /// Why the back-end's IServerDownAlerter sends an alert e-mail; no member is used in this repository.
+    /// Why the back-end's IServerDownAlerter sends an alert e-mail.
     /// </summary>
     public class EmailReason
     {

@@ -1,7 +1,7 @@
 namespace Obviria.BusinessObjects
 {
     /// <summary>
-    /// A webcam station, as the back-end's IWebcamStationProvider lists them; no member is read in this repository.
+    /// A webcam station, as the back-end's IWebcamStationProvider lists them.
     /// </summary>
     public class WebcamStation
     {

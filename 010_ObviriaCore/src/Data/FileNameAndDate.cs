@@ -1,5 +1,3 @@
-using System;
-
 namespace Obviria.Core.Data
 {
     /// <summary>
@@ -7,8 +5,5 @@ namespace Obviria.Core.Data
     /// </summary>
     public class FileNameAndDate
     {
-        public string FileName { get; set; }
-
-        public DateTime Date { get; set; }
     }
 }

@@ -44,7 +44,7 @@ namespace MELNERIO.Mobile.Business.Pages
         /// <summary>
         /// The app's map page, opened by the map row.
         /// </summary>
-        public static string MapPageClass = "Obviria.Maui.Views.MapPage, Obviria.Maui";
+        const string MapPageClass = "Obviria.Maui.Views.MapPage, Obviria.Maui";
 
         #endregion
 

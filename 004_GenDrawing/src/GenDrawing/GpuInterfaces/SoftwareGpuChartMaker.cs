@@ -42,7 +42,7 @@ namespace GenDrawing.GpuInterfaces
 
         public void Start(Size2D size, object context, GenColor[] gradientColors)
         {
-            if (!size.IsEmpty)
+            if (size != Size2D.Empty)
                 _Size = size;
             _GradientColors = gradientColors;
             _Pixels = new int[_Size.Width * _Size.Height];
