@@ -67,7 +67,7 @@ public class HostViewHandler : ViewHandler<IView, object>
         switch (view)
         {
             case Label label:
-                text = label.FormattedText?.ToString() ?? label.Text;
+                text = label.Text;
                 fontSize = label.FontSize;
                 extraWidth = label.Padding.HorizontalThickness;
                 extraHeight = label.Padding.VerticalThickness;

@@ -54,7 +54,7 @@ public class ItemsRealizer
             itemsView.ScrollToRequested += ItemsView_ScrollToRequested;
         }
 
-        var items = Flatten(itemsView).ToList();
+        var items = itemsView.ItemsSource is IEnumerable source ? source.Cast<object>().ToList() : new List<object>();
         if (!isNew && ReferenceEquals(rows.Source, itemsView.ItemsSource) && rows.Items.SequenceEqual(items, ReferenceEqualityComparer.Instance))
             return false;
 
@@ -116,30 +116,9 @@ public class ItemsRealizer
         }
     }
 
-    static IEnumerable<object> Flatten(ItemsView itemsView)
-    {
-        if (itemsView.ItemsSource is not IEnumerable source)
-            yield break;
-        bool grouped = (itemsView as GroupableItemsView)?.IsGrouped == true;
-        foreach (var item in source)
-        {
-            yield return item;
-            if (grouped && item is IEnumerable group && item is not string)
-                foreach (var child in group)
-                    yield return child;
-        }
-    }
-
     View CreateRow(ItemsView itemsView, object item)
     {
-        var template = itemsView.ItemTemplate;
-        if (itemsView is GroupableItemsView { IsGrouped: true } groupable && itemsView.ItemsSource is IEnumerable source
-            && source.Cast<object>().Contains(item))
-            template = groupable.GroupHeaderTemplate;
-        if (template is DataTemplateSelector selector)
-            template = selector.SelectTemplate(item, itemsView);
-
-        var view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+        var view = itemsView.ItemTemplate?.CreateContent() as View ?? new Label { Text = item?.ToString() };
         itemsView.AddLogicalChild(view);
         view.BindingContext = item;
         return view;

@@ -123,12 +123,12 @@ public class PhoneHost
 
     #region Screen
 
-    /// <summary>The page the user sees under the popups: the top modal page, or the window's page, inside its NavigationPage.</summary>
+    /// <summary>The page the user sees under the popups: the window's page, inside its NavigationPage.</summary>
     public Page CurrentPage
     {
         get
         {
-            Page page = Window?.Navigation.ModalStack.LastOrDefault() ?? Window?.Page;
+            Page page = Window?.Page;
             while (page is NavigationPage navigation && navigation.CurrentPage != null)
                 page = navigation.CurrentPage;
             return page;
@@ -432,12 +432,6 @@ public class PhoneHost
                 result.Add("switched to " + _Tree.Describe(e));
                 break;
             }
-            if (e is CheckBox check)
-            {
-                check.IsChecked = !check.IsChecked;
-                result.Add("switched to " + _Tree.Describe(e));
-                break;
-            }
             if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
                 foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>())
@@ -537,13 +531,6 @@ public class PhoneHost
                 if (!popup.SendBackButtonPressed())
                     MopupService.Instance.PopAllAsync();
                 return $"closed popup {popup.GetType().Name}";
-            }
-            var modal = Window.Navigation.ModalStack.LastOrDefault();
-            if (modal != null)
-            {
-                if (!modal.SendBackButtonPressed())
-                    Window.Navigation.PopModalAsync();
-                return $"back from {modal.GetType().Name}";
             }
             var page = CurrentPage;
             if (Window.Page.SendBackButtonPressed())

@@ -103,8 +103,7 @@ public class ScreenTree
         switch (element)
         {
             case Label label:
-                var text = Text(label);
-                return string.IsNullOrEmpty(text) ? null : $"Label \"{text}\"";
+                return string.IsNullOrEmpty(label.Text) ? null : $"Label \"{label.Text}\"";
             case Microsoft.Maui.Controls.Button button:
                 return $"Button \"{button.Text}\"" + (button.ImageSource != null ? $" [{SourceName(button.ImageSource)}]" : "");
             case ImageButton imageButton:
@@ -113,8 +112,6 @@ public class ScreenTree
                 return $"{input.GetType().Name} \"{input.Text}\"" + (string.IsNullOrEmpty(input.Placeholder) ? "" : $" (placeholder \"{input.Placeholder}\")") + (input.IsFocused ? " (focused)" : "");
             case Switch toggle:
                 return "Switch " + (toggle.IsToggled ? "on" : "off");
-            case CheckBox check:
-                return "CheckBox " + (check.IsChecked ? "checked" : "unchecked");
             case ActivityIndicator spinner:
                 return spinner.IsRunning ? "(busy)" : null;
             case SKRasterSurfaceView canvas:
@@ -134,7 +131,7 @@ public class ScreenTree
             yield return name;
         switch (element)
         {
-            case Label label: yield return Text(label); break;
+            case Label label: yield return label.Text; break;
             case Microsoft.Maui.Controls.Button button:
                 yield return button.Text;
                 if (button.ImageSource != null) yield return SourceName(button.ImageSource);
@@ -145,11 +142,6 @@ public class ScreenTree
                 yield return input.Placeholder;
                 break;
         }
-    }
-
-    public static string Text(Label label)
-    {
-        return label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
     }
 
     static string ImageButtonName(ImageButton imageButton)
