@@ -51,14 +51,13 @@ namespace Obviria.Core
             _IanaToWindowsName = new Dictionary<string, string>();
             _WindowsToIanaName = new DicoList<string>();
 
-            // Each Tzid is used whole as a key. A row listing several names separated by spaces,
-            // such as "Australia/Sydney Australia/Melbourne", produces that exact combined string
-            // as its key, not one key per name.
+            // A row listing several names separated by spaces, such as "Australia/Sydney
+            // Australia/Melbourne", gives one key per name.
             foreach (TZMap item in map)
             {
                 // The indexer overwrites an existing key instead of throwing. Repeated Tzid values
                 // such as "Asia/Riyadh" therefore keep only the Windows name from the last row.
-                _IanaToWindowsName[item.Tzid] = item.Windows;
+                foreach (string tzid in item.Tzid.Split(' ')) _IanaToWindowsName[tzid] = item.Windows;
                 // Rows with the same Windows name add to one list, so a Windows name can map to
                 // many IANA strings, duplicates included.
                 _WindowsToIanaName.Add(item.Windows,item.Tzid);
@@ -142,18 +141,17 @@ namespace Obviria.Core
                         _WindowsNamingToTimeZoneInfo[key] = item;
 
 
-                        // On IANA naming, the system id is looked up as a whole Tzid string. Ids
-                        // that only appear inside a space-joined entry are not found.
+                        // On IANA naming, the system id is looked up among the table's ids.
                         if ( !_IanaToWindowsName.TryGetValue(key,out string windowsName))
                         {
                             // A missing id is logged and the loop continues. The zone is still
                             // reachable under its own id through _WindowsNamingToTimeZoneInfo.
                             Core.Data.Logger.Error($"Key not found : {item.Id}");
                         } 
-                        else
+                        else if (!_IanaNamingToTimeZoneInfo.ContainsKey(windowsName) || map.Any(row => row.Region == "001" && row.Windows == windowsName && row.Tzid == key))
                         {
                             // Stored under the Windows name found in the table, so Get can resolve
-                            // that Windows name on this host.
+                            // that Windows name on this host; the "001" row's zone replaces any other.
                             _IanaNamingToTimeZoneInfo[windowsName] = item;
                         }
                     }
@@ -689,7 +687,7 @@ namespace Obviria.Core
             public TZMap(string windows, string region,string tzid)
             {
                 Windows = windows;
-                // Region is kept on each row but is not read when the lookup tables are built.
+                // Region is read only to find the "001" row of a Windows name.
                 Region = region;
                 Tzid = tzid;
             }
@@ -697,8 +695,8 @@ namespace Obviria.Core
             public string Region;
 
             /// <summary>
-            /// May hold several IANA names separated by single spaces. The lookups use the string
-            /// whole.
+            /// May hold several IANA names separated by single spaces. Only _IanaToWindowsName
+            /// splits them; _WindowsToIanaName keeps the string whole.
             /// </summary>
             public string Tzid; // CLDR time zone ids
         }

@@ -207,6 +207,8 @@ namespace ObviriaCore.Tests
         public void C5_TimeZonesAndDates()
         {
             Assert.Equal("Europe/Paris", IanaAndTimeZones.Get("Romance Standard Time").Id);
+            Assert.Equal(TimeSpan.FromHours(-10), IanaAndTimeZones.Get("Hawaiian Standard Time").BaseUtcOffset);
+            Assert.Equal(TimeSpan.FromHours(-3), IanaAndTimeZones.Get("Argentina Standard Time").BaseUtcOffset);
             Assert.Equal(TimeSpan.FromHours(-10), IanaAndTimeZones.Get("Pacific/Honolulu").BaseUtcOffset);
 
             var d = SuperDate.FromUtcDate(SuperTimeZone.Paris, new DateTime(2024, 7, 14, 10, 40, 0, DateTimeKind.Utc));
