@@ -6,8 +6,9 @@ using Obviria.Core.Data;
 namespace Obviria.Core
 {
     /// <summary>
-    /// Parses arguments of the form key=value. Keys and values are trimmed of dashes, spaces and
-    /// tabs and upper-cased, so "--Mode=fast" and "mode=FAST" both give MODE -&gt; FAST.
+    /// Parses arguments of the form key=value. Keys are trimmed of dashes, spaces and tabs, values
+    /// of spaces and tabs, and both are upper-cased, so "--Mode=fast" and "mode=FAST" both give
+    /// MODE -&gt; FAST.
     /// </summary>
     public class CommandLineHandler
     {
@@ -63,14 +64,14 @@ namespace Obviria.Core
                             value = arg.Substring(index + 1, len);
                         }
 
-                        // Dashes are trimmed from both ends of the key and the value, so a value
-                        // such as "-5" becomes "5" and a negative number cannot be passed.
+                        // Dashes are trimmed from both ends of the key only, so a value such as
+                        // "-5" stays negative.
                         key = key.TrimStart(new char[] { '-', ' ', '\t' });
                         key = key.TrimEnd(new char[] { '-', ' ', '\t' });
                         key = key.ToUpper();
 
-                        value = value.TrimStart(new char[] { '-', ' ', '\t' });
-                        value = value.TrimEnd(new char[] { '-', ' ', '\t' });
+                        value = value.TrimStart(new char[] { ' ', '\t' });
+                        value = value.TrimEnd(new char[] { ' ', '\t' });
                         value = value.ToUpper();
 
                         // The first occurrence wins. Later duplicates are only logged and never

@@ -235,7 +235,7 @@ namespace ObviriaCore.Tests
             var cl = new CommandLineHandler(new[] { "--Mode=fast", "n=12", "box=-2.5,43.25", "dry" });
             Assert.Equal("FAST", cl.GetValue("mode"));
             Assert.True(cl.GetAsInt("N", out int n) && n == 12);
-            Assert.Equal(new List<double> { 2.5, 43.25 }, cl.GetAsDoubles("box"));
+            Assert.Equal(new List<double> { -2.5, 43.25 }, cl.GetAsDoubles("box"));
             Assert.True(cl.ContainsKey("Dry"));
             Assert.Null(cl.GetValue("missing"));
 
