@@ -125,10 +125,10 @@ namespace Obviria.Core
 
         protected override LatLon Create(Type objectType, JObject jObject)
         {
-            // Both keys are required and taken as degrees. A missing key makes the indexer return
-            // null and the read throws.
-            double latitude = jObject["Latitude"].ToObject<double>();
-            double longitude = jObject["Longitude"].ToObject<double>();
+            // Both keys are taken as degrees. A missing key reads as 0, as Serialize leaves out a
+            // member equal to 0.
+            double latitude = jObject["Latitude"]?.ToObject<double>() ?? 0;
+            double longitude = jObject["Longitude"]?.ToObject<double>() ?? 0;
             return LatLon.FromLatLonDegree(latitude, longitude);
         }
     }

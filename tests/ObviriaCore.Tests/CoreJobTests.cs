@@ -310,6 +310,7 @@ namespace ObviriaCore.Tests
             Assert.Equal(18.5f, back.Water.Celcius);
 
             Assert.Equal(LatLon.LaTorcheEnBretonie, ObviriaJSonSerializer.Deserialize<LatLon>(ObviriaJSonSerializer.Serialize(LatLon.LaTorcheEnBretonie)));
+            Assert.Equal(new LatLon(44.5, 0), ObviriaJSonSerializer.Deserialize<LatLon>(ObviriaJSonSerializer.Serialize(new LatLon(44.5, 0))));
         }
 
         [Fact]
