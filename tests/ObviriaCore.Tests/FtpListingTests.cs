@@ -25,6 +25,8 @@ namespace ObviriaCore.Tests
             Directory.CreateDirectory(Path.Combine(_Root, "gfs", "archive"));
             File.WriteAllBytes(Path.Combine(_Root, "gfs", "gfs.t06z.grib2"), new byte[1234]);
             File.WriteAllText(Path.Combine(_Root, "gfs", "readme.txt"), "hi");
+            // Older than six months: its listing line gives the year instead of the time.
+            File.SetLastWriteTimeUtc(Path.Combine(_Root, "gfs", "readme.txt"), DateTime.UtcNow.Date.AddYears(-1).AddHours(12));
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -72,6 +74,7 @@ namespace ObviriaCore.Tests
             Assert.Equal(1234, infos[1].Size);
             Assert.False(infos[1].IsDirectory);
             Assert.Equal(DateTime.UtcNow.Date, infos[1].CreationTime.Date);
+            Assert.Equal(DateTime.UtcNow.Date.AddYears(-1), infos[2].CreationTime);
             Assert.True(lister3.Contains("GRIB2"));
             Assert.False(lister3.Contains("t12z"));
 
@@ -79,6 +82,7 @@ namespace ObviriaCore.Tests
             var grib = lister2.GetFileInfos().Single(i => i.Name == "gfs.t06z.grib2");
             Assert.Equal(1234, grib.Size);
             Assert.True(Math.Abs((grib.CreationTime - DateTime.UtcNow).TotalMinutes) < 5);
+            Assert.Equal(DateTime.UtcNow.Date.AddYears(-1), lister2.GetFileInfos().Single(i => i.Name == "readme.txt").CreationTime);
 
             // The string form keeps the port (the Uri form drops it).
             var lister = new FtpDirectotyLister($"ftp://127.0.0.1:{_Port}/gfs/");

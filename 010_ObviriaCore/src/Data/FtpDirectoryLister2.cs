@@ -108,21 +108,14 @@ namespace Obviria.Core.Data
                             {
                                 // 1 element -> format is YYYY
                                 int tempIntYear = Int32.Parse(timeElements[0]);
-                                // The listed year is only range-checked, not used: the date is
-                                // built from the year argument.
+                                // The listed year is range-checked, then the date is built on it.
                                 if (tempIntYear < 2000 || tempIntYear > 2100) // A la fin des temps, on peut modifier ça
                                     throw new System.Exception();
 
                                 // MonthTextToNumber is zero-based, hence +1. A day invalid for
                                 // that month, such as 29 Feb outside a leap year, throws and drops
                                 // the line.
-                                theDateTime = new DateTime(year, monthNum + 1, numDay, 0, 0, 0);
-
-                                // A date more than ten days ahead of now is taken as last year's;
-                                // e.g. with year 2024 in early January, a "Dec 28" entry becomes
-                                // 28 Dec 2023.
-                                if (theDateTime > DateTime.UtcNow + new TimeSpan(10, 0, 0, 0))
-                                    theDateTime = new DateTime(year - 1, monthNum + 1, numDay, 0, 0, 0);
+                                theDateTime = new DateTime(tempIntYear, monthNum + 1, numDay, 0, 0, 0);
                             }
                             else
                             {

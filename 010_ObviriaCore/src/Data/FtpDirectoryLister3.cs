@@ -103,12 +103,11 @@ namespace Obviria.Core.Data
                             {
                                 // 1 element -> format is YYYY
                                 int tempIntYear = Int32.Parse(timeElements[0]);
-                                // The listed year is range-checked only; MakeDate supplies the
-                                // year.
+                                // The listed year is range-checked, then the date is built on it.
                                 if (tempIntYear < 2000 || tempIntYear > 2100) // A la fin des temps, on peut modifier ça
                                     throw new System.Exception();
 
-                                theDateTime = MakeDate(monthNum + 1, numDay);
+                                theDateTime = new DateTime(tempIntYear, monthNum + 1, numDay, 0, 0, 0);
                             }
                             else
                             {
