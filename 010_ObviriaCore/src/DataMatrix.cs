@@ -1434,7 +1434,7 @@ namespace Obviria.Core
             // Border patch: the last column copies its left neighbour, then the last row copies
             // the cell above, then the bottom-right corner copies its diagonal. These read the new
             // data, so values filled above carry into the border.
-            int off = (Size.Width - 1);
+            int off = (Size.Width - 1) + width;
             for (int j = 1; j < this.Size.Height - 1; j++)
             {
                 if (dataNew[off] == noData)
@@ -1444,7 +1444,7 @@ namespace Obviria.Core
                 off += width;
             }
 
-            off = (Size.Height - 1) * width;
+            off = (Size.Height - 1) * width + 1;
             for (int i = 1; i < this.Size.Width - 1; i++)
             {
                 if (dataNew[off] == noData)
@@ -2298,7 +2298,7 @@ namespace Obviria.Core
                                 neighs.Add(new Point2D(curref.X - 1, curref.Y));
                                 foreach (Point2D neigh in neighs)
                                 {
-                                    if (!visited.Contains((neigh.X, neigh.Y)) && GetGradient(neigh) > deltaValue * 0.8f)
+                                    if (!visited.Contains((neigh.X, neigh.Y)) && new Rectangle2D(0, 0, Width, Height).Contains(neigh) && GetGradient(neigh) > deltaValue * 0.8f)
                                     {
                                         pile.Enqueue(neigh);
                                     }

@@ -89,6 +89,17 @@ namespace ObviriaCore.Tests
             var resampled = filled.Resample(2);
             Assert.Equal(new Size2D(5, 4), resampled.Size);
             Assert.Equal(6f, resampled.GetValue(3, 2));
+
+            // A last column and row of NoData are filled from their neighbours.
+            var border = Ramp(5, 5);
+            for (int k = 0; k < 5; k++)
+            {
+                border.SetValue(new Point2D(4, k), DataMatrix.NoData);
+                border.SetValue(new Point2D(k, 4), DataMatrix.NoData);
+            }
+            border = border.FillHoles(3);
+            Assert.Equal(3f, border.GetValue(4, 3));
+            Assert.Equal(3f, border.GetValue(3, 4));
         }
 
         [Fact]
@@ -108,6 +119,13 @@ namespace ObviriaCore.Tests
             Assert.Single(fronts2);
             Assert.Equal(8, fronts2[0].Count);
             Assert.All(fronts2[0], p => Assert.Equal(5, p.X));
+
+            // A step at the west edge keeps its front inside the grid.
+            var edge = Ramp();
+            edge.ModifyValues(v => v < 1 ? 0 : 10);
+            var edgeFront = edge.FindFronts(2).SelectMany(f => f).ToList();
+            Assert.Equal(16, edgeFront.Count);
+            Assert.All(edgeFront, p => Assert.InRange(p.X, 0, 1));
 
             // Two peaks of 5 four cells apart merge into one at their middle; a lone 4 stays.
             var bumps = DataMatrix.CreateEmptyFromSizeAndBoundingBox(BoundingBox.CreateFromPositionsAndCheck(new LatLon(60, 0), new LatLon(31, 39)),
