@@ -13,9 +13,6 @@ namespace Obviria.Core
         public static List<ExtremumPoint> Find(DataMatrix matrix, int neighboorhoodWatch = 10)
         {
             bool worldigrah = matrix.IsFullWorldInLongitude;
-            // The parameter value is always overwritten, so the second pass always uses a radius
-            // of 7.
-            neighboorhoodWatch = 7;
             int width = matrix.Size.Width;
             int height = matrix.Size.Height;
             float[] data = matrix.Data;

@@ -134,6 +134,8 @@ namespace ObviriaCore.Tests
             bumps.SetValue(new Point2D(10, 10), 5);
             bumps.SetValue(new Point2D(14, 10), 5);
             bumps.SetValue(new Point2D(30, 20), 4);
+            // A 4 eight cells from a 5 is within the default radius of 10.
+            bumps.SetValue(new Point2D(22, 10), 4);
             var found = DataMatrixLocalExtremumFinder.Find(bumps).OrderBy(e => e.Pt.X).ToList();
             Assert.Equal(2, found.Count);
             Assert.Equal(new Point2DF(12, 10), found[0].Pt);
