@@ -106,8 +106,7 @@ namespace Obviria.Core
             }
             else
             {
-                // Sorting by Id needs Id to be comparable, or OrderBy throws when enumerated.
-                foreach (SwellEye eye in SwellEyeList.OrderBy(x => x.Id))
+                foreach (SwellEye eye in SwellEyeList.OrderBy(x => x.Id.MajorId).ThenBy(x => x.Id.MinorId))
                 {
                     txt += "#" + eye.Id.ToString() + "[" + eye.Age.ToString() + "]" + "(" + eye.Pt.X.ToString() + "," + eye.Pt.Y.ToString() + " | " + eye.Value.ToString() + ")" + "    ";
                 }

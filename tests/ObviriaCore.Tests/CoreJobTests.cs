@@ -192,6 +192,7 @@ namespace ObviriaCore.Tests
             Assert.Equal(8, steps[2].SwellEyeList[0].Age);
             Assert.NotEqual(steps[2].SwellEyeList[0].Id, steps[2].SwellEyeList[1].Id);
             Assert.Equal(1, steps[1].SwellEyeList[1].LifeTime);
+            Assert.EndsWith("(40,40 | 3)    ", steps[2].ToString());
 
             // A swell followed for 12 steps is one lineage; one seen 3 times is dropped.
             var tracking = new SwellTracking2000();
