@@ -89,6 +89,17 @@ namespace ObviriaCore.Tests
             var resampled = filled.Resample(2);
             Assert.Equal(new Size2D(5, 4), resampled.Size);
             Assert.Equal(6f, resampled.GetValue(3, 2));
+
+            // A last column and row of NoData are filled from their neighbours.
+            var border = Ramp(5, 5);
+            for (int k = 0; k < 5; k++)
+            {
+                border.SetValue(new Point2D(4, k), DataMatrix.NoData);
+                border.SetValue(new Point2D(k, 4), DataMatrix.NoData);
+            }
+            border = border.FillHoles(3);
+            Assert.Equal(3f, border.GetValue(4, 3));
+            Assert.Equal(3f, border.GetValue(3, 4));
         }
 
         [Fact]
@@ -109,6 +120,13 @@ namespace ObviriaCore.Tests
             Assert.Equal(8, fronts2[0].Count);
             Assert.All(fronts2[0], p => Assert.Equal(5, p.X));
 
+            // A step at the west edge keeps its front inside the grid.
+            var edge = Ramp();
+            edge.ModifyValues(v => v < 1 ? 0 : 10);
+            var edgeFront = edge.FindFronts(2).SelectMany(f => f).ToList();
+            Assert.Equal(16, edgeFront.Count);
+            Assert.All(edgeFront, p => Assert.InRange(p.X, 0, 1));
+
             // Two peaks of 5 four cells apart merge into one at their middle; a lone 4 stays.
             var bumps = DataMatrix.CreateEmptyFromSizeAndBoundingBox(BoundingBox.CreateFromPositionsAndCheck(new LatLon(60, 0), new LatLon(31, 39)),
                 new Size2D(40, 30), DataTypeAlternatives.GlobalWaveHeight, Run);
@@ -116,6 +134,8 @@ namespace ObviriaCore.Tests
             bumps.SetValue(new Point2D(10, 10), 5);
             bumps.SetValue(new Point2D(14, 10), 5);
             bumps.SetValue(new Point2D(30, 20), 4);
+            // A 4 eight cells from a 5 is within the default radius of 10.
+            bumps.SetValue(new Point2D(22, 10), 4);
             var found = DataMatrixLocalExtremumFinder.Find(bumps).OrderBy(e => e.Pt.X).ToList();
             Assert.Equal(2, found.Count);
             Assert.Equal(new Point2DF(12, 10), found[0].Pt);
@@ -172,6 +192,7 @@ namespace ObviriaCore.Tests
             Assert.Equal(8, steps[2].SwellEyeList[0].Age);
             Assert.NotEqual(steps[2].SwellEyeList[0].Id, steps[2].SwellEyeList[1].Id);
             Assert.Equal(1, steps[1].SwellEyeList[1].LifeTime);
+            Assert.EndsWith("(40,40 | 3)    ", steps[2].ToString());
 
             // A swell followed for 12 steps is one lineage; one seen 3 times is dropped.
             var tracking = new SwellTracking2000();
@@ -207,6 +228,8 @@ namespace ObviriaCore.Tests
         public void C5_TimeZonesAndDates()
         {
             Assert.Equal("Europe/Paris", IanaAndTimeZones.Get("Romance Standard Time").Id);
+            Assert.Equal(TimeSpan.FromHours(-10), IanaAndTimeZones.Get("Hawaiian Standard Time").BaseUtcOffset);
+            Assert.Equal(TimeSpan.FromHours(-3), IanaAndTimeZones.Get("Argentina Standard Time").BaseUtcOffset);
             Assert.Equal(TimeSpan.FromHours(-10), IanaAndTimeZones.Get("Pacific/Honolulu").BaseUtcOffset);
 
             var d = SuperDate.FromUtcDate(SuperTimeZone.Paris, new DateTime(2024, 7, 14, 10, 40, 0, DateTimeKind.Utc));
@@ -233,7 +256,7 @@ namespace ObviriaCore.Tests
             var cl = new CommandLineHandler(new[] { "--Mode=fast", "n=12", "box=-2.5,43.25", "dry" });
             Assert.Equal("FAST", cl.GetValue("mode"));
             Assert.True(cl.GetAsInt("N", out int n) && n == 12);
-            Assert.Equal(new List<double> { 2.5, 43.25 }, cl.GetAsDoubles("box"));
+            Assert.Equal(new List<double> { -2.5, 43.25 }, cl.GetAsDoubles("box"));
             Assert.True(cl.ContainsKey("Dry"));
             Assert.Null(cl.GetValue("missing"));
 
@@ -308,6 +331,7 @@ namespace ObviriaCore.Tests
             Assert.Equal(18.5f, back.Water.Celcius);
 
             Assert.Equal(LatLon.LaTorcheEnBretonie, ObviriaJSonSerializer.Deserialize<LatLon>(ObviriaJSonSerializer.Serialize(LatLon.LaTorcheEnBretonie)));
+            Assert.Equal(new LatLon(44.5, 0), ObviriaJSonSerializer.Deserialize<LatLon>(ObviriaJSonSerializer.Serialize(new LatLon(44.5, 0))));
         }
 
         [Fact]
