@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using GenDrawing;
 using Obviria.Core;
 using Obviria.Grapher2D;
@@ -29,6 +30,18 @@ namespace GenDrawing.Tests
             // "Mer" (1 January 2020) is centred at noon, x 75, just above the bottom.
             Assert.True(Count(bmp, new Rectangle2D(60, 80, 30, 16), c => c.G > 60) > 5);
             Assert.Equal(0, Count(bmp, new Rectangle2D(110, 80, 30, 16), c => c.G > 60));
+        }
+
+        [Fact]
+        public async Task BuoyChartTallerThanWideReturns()
+        {
+            // As PageBuoy draws: 0..12 m over 400 px gives a 0.5 m scale step.
+            using var g = new GenGraphics(new Size2D(300, 400), true);
+            g.Clear(GenColor.White);
+            var chart = new OrthoGraphicsCanvas(g, new Size2D(300, 400)) { ModeBuoy = true };
+            chart.InitializeAbsoluteGraph(0, 12);
+            chart.SetData(0, Days, new double[] { 1, 2, 1 }, GenColor.Blue, GenColor.White);
+            await Task.Run(() => chart.Render()).WaitAsync(TimeSpan.FromSeconds(30));
         }
 
         [Fact]

@@ -387,11 +387,10 @@ namespace GenDrawing
                 {
                     if (this.ModeBuoy)
                     {
-                        if (cur < 5)
+                        if (cur < 5 && delta == 1)
                         {
-                            // Below 5 the value is shifted by half a step inside the loop. With a
-                            // step of 0.5 the net advance is 0, so the loop would not move
-                            // forward.
+                            // With the 1-unit step, below 5 the value is shifted back by half a
+                            // step inside the loop.
                             cur -= 0.5;
                         }
 
