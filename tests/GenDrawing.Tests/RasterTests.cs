@@ -24,6 +24,9 @@ namespace GenDrawing.Tests
             Assert.True(Near(gray.Colors[0], GenColor.Black) && Near(gray.Colors[379], GenColor.White));
             gray.GetColor(0.5f, out byte a, out byte r, out byte g, out byte b);
             Assert.True(Near(GenColor.FromArgb(a, r, g, b), GenColor.Gray));
+            // Between two entries the colour is interpolated: black-white at 0.25 falls half way.
+            new Palette { Colors = new[] { GenColor.Black, GenColor.White } }.GetColor(0.25f, out a, out r, out g, out b);
+            Assert.True(Near(GenColor.FromArgb(a, r, g, b), GenColor.Gray));
             // Neighbouring bands must not bleed in: Thermal runs dark blue to yellow, Blue light to dark.
             var thermal = PalettesManager.GetColors(PaletteKind.Thermal).Colors;
             Assert.True(thermal[0].B > thermal[0].R && thermal[379].R > 200 && thermal[379].B < 120);

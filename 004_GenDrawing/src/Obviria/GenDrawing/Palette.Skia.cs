@@ -33,9 +33,8 @@ public class Palette
         // Truncation picks the lower palette entry; with 380 colours and percent01 = 0.5,
         // exactPosition is 190.0 and position is 190.
         int position = (int)exactPosition;
-        // This is position minus exactPosition, so it is zero or negative (190 - 190.4 = -0.4) and
-        // goes to Interpolate as it stands.
-        float ratio = position - exactPosition;
+        // The fraction past the lower entry (190.4 - 190 = 0.4) is the share of the next colour.
+        float ratio = exactPosition - position;
         GenColor objColor;
         // At percent01 = 1, or once position reaches the second-to-last index, the last colour is
         // returned without interpolation, and position + 1 never leaves the array.
