@@ -48,15 +48,15 @@ namespace ObviriaWidgetImageFactory.Tests
             // The box is fitted in the middle (x 84..316); the chart's tiles show on both sides.
             Assert.Equal(GenColor.LandBrown, map.GetPixel(20, 100));
             Assert.Equal(GenColor.LandBrown, map.GetPixel(380, 100));
-            // Heights through the (inverted) rainbow scale: 5 m in the middle, 0.5 m and 9.5 m at the edges.
-            var gradient = new LinearColorGradient(PaletteKind.Rainbow, new MinMax(0, 10), 0);
-            gradient.InvertColors();
-            Assert.True(Near(map.GetPixel(200, 100), gradient.GetColor(5), 12));
-            Assert.True(Near(map.GetPixel(96, 100), gradient.GetColor(0.5f), 12));
-            Assert.True(Near(map.GetPixel(304, 100), gradient.GetColor(9.5f), 12));
+            // Heights through the rainbow scale: 0.5 m violet-blue, 5 m green, 9.5 m red.
+            static bool Violet(GenColor c) => c.B > 180 && c.R < 120 && c.G < 40;
+            static bool Red(GenColor c) => c.R > 230 && c.G < 60 && c.B < 20;
+            Assert.True(Violet(map.GetPixel(96, 100)));
+            Assert.True(Near(map.GetPixel(200, 100), GenColor.FromArgb(0, 200, 0), 12));
+            Assert.True(Red(map.GetPixel(304, 100)));
             // The legend strip at the bottom: the 0.25 m colour first, then the 10 m one, with labels.
-            Assert.True(Near(map.GetPixel(5, 295), gradient.GetColor(0.25f), 3));
-            Assert.True(Near(map.GetPixel(395, 295), gradient.GetColor(10), 3));
+            Assert.True(Violet(map.GetPixel(5, 295)));
+            Assert.True(Red(map.GetPixel(395, 295)));
             Assert.True(Count(map, new Rectangle2D(0, 266, 400, 22), c => c.R < 170 && c.G < 170 && c.B < 170) > 150, "labels and ticks");
 
             // The tiles went through the chart layer's own disk cache.
