@@ -69,10 +69,10 @@ namespace Obviria.WidgetImageFactory
 
                 SuperDate jourMin, jourMax;
                 jourMin = jour.LocalMidnight;
-                // The day window runs from local midnight to the next local midnight, and is
-                // queried in UTC.
+                // The day window runs from local midnight up to, but not including, the next
+                // local midnight, and is queried in UTC.
                 jourMax = jourMin.AddDays(1);
-                var minMax = Weather.GetTemperatureMinMax(jourMin.UtcDate, jourMax.UtcDate);
+                var minMax = Weather.GetTemperatureMinMax(jourMin.UtcDate, jourMax.UtcDate.AddTicks(-1));
                 if (minMax.MinAirTemp != 666 && minMax.MaxAirTemp != 666)
                 {
                     double temperatureMin = minMax.MinAirTemp;

@@ -16,8 +16,19 @@ namespace ObviriaWidgetImageFactory.Tests
     public class SurfometerTests
     {
         static readonly SuperDate Today = SuperDate.FromUtcDate(SuperTimeZone.Paris, DateTime.UtcNow.Date);
-        static readonly SurfSpotData Data = SurfSpotData.Create7DummyDays(Today.LocalDate);
+        static readonly SurfSpotData Data = DaysOfVaryingTemperature(SurfSpotData.Create7DummyDays(Today.LocalDate));
         static readonly GenColor Ocean = ResourceBitmaps.Get("ocean.png").GetPixel(0, 0);
+
+        /// <summary>Local days of 4/8, 15/19 and 28/32 °C in turn: the low on even hours, so at midnight.</summary>
+        static SurfSpotData DaysOfVaryingTemperature(SurfSpotData data)
+        {
+            foreach (var w in data.GetWeather(1).Items)
+            {
+                var local = SuperDate.FromUtcDate(SuperTimeZone.Paris, w.Date).LocalDate;
+                w.Temperature = new[] { 4, 15, 28 }[(local.Date - Today.LocalDate.Date).Days % 3] + 4 * (local.Hour % 2);
+            }
+            return data;
+        }
 
         internal static int Count(GenBitmap bmp, Rectangle2D r, Func<GenColor, bool> match)
         {
@@ -55,8 +66,9 @@ namespace ObviriaWidgetImageFactory.Tests
                 new SurfImageMaker(Data, new Rectangle2D(0, 0, 226, 600), Today, new HourMinMax(7, 22), SurfometerOptions.Default(), 1, 0).Draw(g);
                 using var bmp = g.SnapShot();
                 AssertDayDrew(bmp, 0, 226, 600, 0);
-                // The two temperature discs (12° all day) under the wind bar, left.
-                Assert.True(Count(bmp, new Rectangle2D(5, 70, 50, 110), c => c.G > c.R + 40 && c.B > 150) > 1000, "temperatures");
+                // The two temperature discs under the wind bar, left: 8° (not tomorrow's midnight 15°) over 4°.
+                Assert.True(Count(bmp, new Rectangle2D(5, 82, 50, 46), c => c.G > c.R + 40 && c.B > 150) > 600, "high temperature");
+                Assert.True(Count(bmp, new Rectangle2D(5, 130, 50, 42), c => c.G > c.R + 40 && c.B > 150) > 600, "low temperature");
             }
 
             // The legend: "Vent" over the wind bar and the height discs, but only when the strip is wide enough.
