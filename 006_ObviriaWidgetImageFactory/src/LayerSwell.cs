@@ -77,9 +77,9 @@ public class LayerSwell : SurfoLayer
                     if (toInfiniteIndex == -1)
                         toInfiniteIndex = swell.Count - 1;
                     // Adds one sample past the last visible one so the line leaves through the
-                    // right edge. With 10 samples and the last visible at index 7, index 8 is
-                    // added. At index 8 or 9 nothing is added.
-                    if (toInfiniteIndex < swell.Count - 2)
+                    // right edge. With 10 samples and the last visible at index 8, index 9 is
+                    // added. At index 9 nothing is added.
+                    if (toInfiniteIndex < swell.Count - 1)
                         ++toInfiniteIndex;
                     index = fromInfiniteIndex;
                     while (index <= toInfiniteIndex)

@@ -71,6 +71,19 @@ namespace ObviriaWidgetImageFactory.Tests
                 Assert.True(Count(bmp, new Rectangle2D(5, 130, 50, 42), c => c.G > c.R + 40 && c.B > 150) > 600, "low temperature");
             }
 
+            // The swell's last sample (22:30) lies past the right edge: the curve still reaches the edge.
+            var swell = new Swell(3, Swell.SwellType.Filtered, 2);
+            for (int h = 7; h <= 22; h++)
+                swell.Add(new SwellItem(1, 45, 10, 0.95f, 1, 45, 10, 0.5f, DateTime.UtcNow,
+                    SuperDate.FromLocalDate(SuperTimeZone.Paris, Today.LocalDate.Date.AddHours(h + 0.5)).UtcDate, 3));
+            using (var g = new GenGraphics(new Size2D(226, 600), true))
+            {
+                var data = new SurfSpotData(Data.SurfSpot, Data.MultiWeatherFlow, new SwellList { swell });
+                new SurfImageMaker(data, new Rectangle2D(0, 0, 226, 600), Today, new HourMinMax(7, 22), SurfometerOptions.Default(), 1, 0).Draw(g);
+                using var bmp = g.SnapShot();
+                Assert.True(Count(bmp, new Rectangle2D(222, 30, 4, 570), c => Near(c, GenColor.Blue, 40)) > 3, "swell curve to the edge");
+            }
+
             // The legend: "Vent" over the wind bar and the height discs, but only when the strip is wide enough.
             foreach (int width in new[] { 100, 50 })
             {
