@@ -121,6 +121,8 @@ namespace MELNERIOMobileBusiness.Tests
                 Assert.Equal(Series(anglet.Select(r => (float)r["H3"])), Series(model.RawWaveHeights.Select(h => h.WaveHeightMeter)));
                 using (var bitmap = buoy.OnDraw(new Size2D(400, 300)))
                     Assert.Contains(Pixels(bitmap), c => c.HexColor == GenColor.FromArgb(94, 188, 255).HexColor);
+                using (var bitmap = buoy.OnDraw(new Size2D(300, 600)))                        // taller than wide: scale step 0.5
+                    Assert.Contains(Pixels(bitmap), c => c.HexColor == GenColor.FromArgb(94, 188, 255).HexColor);
 
                 var water = new PageWaterTemperature(spot);
                 Assert.True(water.Start(false));
