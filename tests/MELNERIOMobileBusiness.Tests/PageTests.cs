@@ -120,9 +120,9 @@ namespace MELNERIOMobileBusiness.Tests
                 Assert.Equal(("Anglet", "1", ".7", "10.2s"), (model.BuoyName, model.WaveHeightTextInteger, model.WaveHeightTextDecimal, model.WavePeriodText));
                 Assert.Equal(Series(anglet.Select(r => (float)r["H3"])), Series(model.RawWaveHeights.Select(h => h.WaveHeightMeter)));
                 using (var bitmap = buoy.OnDraw(new Size2D(400, 300)))
-                    Assert.Contains(Pixels(bitmap), c => c.HexColor == GenColor.FromArgb(94, 188, 255).HexColor);
+                    Assert.Contains(Pixels(bitmap), c => c.HexColor == GenColor.FromArgb(235, 247, 255).HexColor);      // the area under the curve
                 using (var bitmap = buoy.OnDraw(new Size2D(300, 600)))                        // taller than wide: scale step 0.5
-                    Assert.Contains(Pixels(bitmap), c => c.HexColor == GenColor.FromArgb(94, 188, 255).HexColor);
+                    Assert.Contains(Pixels(bitmap), c => c.HexColor == GenColor.FromArgb(235, 247, 255).HexColor);      // the area under the curve
 
                 var water = new PageWaterTemperature(spot);
                 Assert.True(water.Start(false));
