@@ -240,9 +240,8 @@ namespace Obviria.BusinessObjects
             // MOST ACCURATE FIRST
             if (retval != null && retval.Count > 0)
             {
-                // Sorted by descending zone value. Whether that puts the finest grid first depends
-                // on how SwanZoneLevel is ordered; compare this with GetMostAccurateLevel, which
-                // keeps the smallest value.
+                // Sorted by descending zone value: the coarsest grid first and the finest last, the
+                // order in which the nested swell layer draws them and its cursor looks them up.
                 retval = retval.OrderBy(swanRun => -(int)swanRun.Zone).ToList();
             }
 
@@ -517,7 +516,7 @@ namespace Obviria.BusinessObjects
             // failing.
             if (this.BottomMatrices != null)
             {
-                if (BottomMatrices.Count != other.BottomMatrices.Count)
+                if (other.BottomMatrices == null || BottomMatrices.Count != other.BottomMatrices.Count)
                     return false;
 
                 foreach (SwanZoneLevel level in BottomMatrices.Keys)
