@@ -225,7 +225,7 @@ namespace Obviria.BusinessObjects
         ret = dirSum / tot;
         // An average above 1000 stops here only when a debugger is attached. The value is still
         // returned unchanged.
-        if (ret > 1000)
+        if (ret > 1000 && Debugger.IsAttached)
         {
           Debugger.Break();
         }
