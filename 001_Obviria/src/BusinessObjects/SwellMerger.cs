@@ -80,17 +80,17 @@ public class SwellMerger
     }
 
     /// <summary>
-    /// Shifts val1 by half a turn when the raw gap goes past 180 degrees, then takes values within
+    /// Shifts val1 by a full turn when the raw gap goes past 180 degrees, then takes values within
     /// 5 degrees as near.
     /// </summary>
     private static bool IsNearAngle(float val1, float val2) {
 
         if ((val1 - val2) > 180.0f) {
-            val1 -= 180.0f;
+            val1 -= 360.0f;
         }
 
         if ((val1 - val2) < -180.0f) {
-            val1 += 180.0f;
+            val1 += 360.0f;
         }
 
         if (Math.Abs(val2 - val1) > 5.0f) {
