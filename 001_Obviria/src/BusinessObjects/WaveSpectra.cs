@@ -227,7 +227,7 @@ public class WaveSpectra {
         double c1 = 1.0 - coef;
 
         WaveSpectra ws = new WaveSpectra() {
-            CurrentDirection = a.CurrentDirection * c1 + b.CurrentDirection * coef,
+            CurrentDirection = Angle.Interpolate(a.CurrentDirection, b.CurrentDirection, coef),
             CurrentSpeed = Speed.FromKilometerHour(a.CurrentSpeed.SpeedKmH * c1 + b.CurrentSpeed.SpeedKmH * coef),
             Date = a.Date.AddSeconds((b.Date - a.Date).TotalSeconds * coef),
             MaxValue = a.MaxValue * c1 + b.MaxValue * coef,
