@@ -198,7 +198,7 @@ public class WeatherItemFlow {
                     tempMi = item.Temperature;
                 }
 
-                if (tempMi == 0) {
+                if (tempMi == 0 || tempMi == 9999) {
 
                 } else if (tempMi < tempMin) {
                     tempMin = tempMi;
@@ -209,7 +209,7 @@ public class WeatherItemFlow {
                     tempMa = item.Temperature;
                 }
 
-                if (tempMa == 0) {
+                if (tempMa == 0 || tempMa == 9999) {
 
                 } else if (tempMa > tempMax) {
                     tempMax = tempMa;
