@@ -172,8 +172,11 @@ internal class Chart:IDisposable
             {
                 // RunWorkerCompleted runs on the thread that started the worker when it has a
                 // synchronization context, so the cache and the flag are updated there.
-                var result = (LoadedTilesCache.TileBitmapWithId)e.Result;
-                _LoadedTiles.Add(result);
+                if (e.Error == null)
+                {
+                    var result = (LoadedTilesCache.TileBitmapWithId)e.Result;
+                    _LoadedTiles.Add(result);
+                }
                 _TileCurrentlyDownloading = false;
             };
 
