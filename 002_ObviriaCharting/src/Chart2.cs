@@ -179,6 +179,11 @@ internal class Chart2 : IDisposable
             //Notify GUI when download has finished
             worker.RunWorkerCompleted += (sender, e) =>
             {
+                if (e.Error != null)
+                {
+                    _TileCurrentlyDownloading = false;
+                    return;
+                }
                 var result = (LoadedTilesCache.TileBitmapWithId)e.Result;
                 _LoadedTiles.Add(result);
                 // The disk save happens in the completion handler, on the starting thread when it
