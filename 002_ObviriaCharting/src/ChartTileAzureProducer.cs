@@ -119,9 +119,9 @@ namespace Obviria.Charting
                     Console.WriteLine(url);
                     using (WebClient webClient = new WebClient())
                     {
-                        Stream stream = webClient.OpenRead(url);
                         MemoryStream memoryStream = new MemoryStream();
-                        stream.CopyTo(memoryStream);
+                        using (Stream stream = webClient.OpenRead(url))
+                            stream.CopyTo(memoryStream);
                         memoryStream.Position = 0;
                         // The non-short-circuit & makes sure SetExpiration runs even if the insert
                         // reports failure; either failure aborts the whole run.
@@ -211,6 +211,7 @@ namespace Obviria.Charting
                                         using (var bmp = ChartTileGeneratorAndDownloaderTools.GenerateTileBitmap(chartTileId, _ChartLandMasker))
                                         {
                                             string filePath = "c:\\removeme\\TILES\\" + _ChartTileAzureDAL.ParametersToPath(chartTileId.Source, clipSea, chartTileId.Key);
+                                            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                                             bmp.Save(filePath, GenImageFormat.Jpeg);
 
                                             if (!_ChartTileAzureDAL.InsertOrUpdate(chartTileId.Source, clipSea, chartTileId.Key, bmp))
