@@ -83,8 +83,14 @@ internal class ChartLayer2 : GeoLayer, IGeoLayerObsoletDrawing
                     _Loading = true;
                     Task.Factory.StartNew(() =>
                     {
-                        _TileDisplaySystem.LoadNext();
-                        _Loading = false;
+                        try
+                        {
+                            _TileDisplaySystem.LoadNext();
+                        }
+                        finally
+                        {
+                            _Loading = false;
+                        }
                         OnDirty();
                     });
                 }
