@@ -105,9 +105,9 @@ namespace Obviria.DAL
         /// </summary>
         public static T Deserialize<T>(string json)
         {
-            // Only the LatLon converter is registered here; TimeZoneInfoConverter is not, so
-            // TimeZoneInfo values are read by the default serializer.
-            return JsonConvert.DeserializeObject<T>(json, new LatLonConverter());
+            // The LatLon and TimeZoneInfo converters are registered here, so TimeZoneInfo values
+            // are rebuilt from their id.
+            return JsonConvert.DeserializeObject<T>(json, new LatLonConverter(), new TimeZoneInfoConverter());
         }
     }
 
@@ -290,14 +290,14 @@ namespace Obviria.DAL
 
             List<MemberInfo> result = new List<MemberInfo>();
 
-            // Read-only properties are dropped because they could not be set back when reading;
-            // fields are always kept.
+            // Read-only properties are dropped because they could not be set back when reading,
+            // except the TimeZoneInfo id, which its converter reads; fields are always kept.
             foreach (var m in toInclude)
             {
                 PropertyInfo pi = m as PropertyInfo;
                 if (pi == null)
                     result.Add(m);
-                else if (pi.CanWrite)
+                else if (pi.CanWrite || objectType.Name == "TimeZoneInfo")
                     result.Add(m);
             }
 
