@@ -266,8 +266,15 @@ namespace Obviria.CoreGeo
                     if (shapesNotNecessarilyValid.IsUnderConstruction)
                         throw new Exception("This is not normal. Layer's shapes should not be building twice simultaneously");
                     shapesNotNecessarilyValid.IsUnderConstruction = true;
-                    List<IShape>? shapes = layer.GetShapes(this);
-                    shapesNotNecessarilyValid.IsUnderConstruction = false;
+                    List<IShape>? shapes;
+                    try
+                    {
+                        shapes = layer.GetShapes(this);
+                    }
+                    finally
+                    {
+                        shapesNotNecessarilyValid.IsUnderConstruction = false;
+                    }
                     // The box is stored only after GetShapes returns, so an exception leaves the
                     // entry marked dirty.
                     shapesNotNecessarilyValid.CanvasBoundingBoxForShapes = this.BoundingBox;
