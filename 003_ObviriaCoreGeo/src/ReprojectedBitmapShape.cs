@@ -39,7 +39,7 @@ namespace Obviria.CoreGeo
                 // Each band takes an equal share of bitmap rows, matching the equal latitude
                 // share.
                 float bitmapDrawingHeight = (float)_Bitmap.Size.Height / (float)numberOfSlices;
-                float positionTop = (float)_Bitmap.Size.Height - (float)i * bitmapDrawingHeight - bitmapDrawingHeight;
+                float positionTop = (float)i * bitmapDrawingHeight;
                 // The negative height makes the source rectangle run upward, so band i counted
                 // from the south matches rows from the bottom of the bitmap.
                 Rectangle2DF bitmapRect = new Rectangle2DF(0, _Bitmap.Size.Height-positionTop, _Bitmap.Size.Width, - bitmapDrawingHeight);
