@@ -45,7 +45,7 @@ namespace Obviria.CoreGeo.Shapes
             _ColorDelegate = null;
             _FixedColor = fixedColor;
             this._NestingMatrix = nestingMatrix;
-
+            this.VectorLengthPixel = 10;
         }
 
         public void SetZoneToClip(BoundingBox zoneToClip)
