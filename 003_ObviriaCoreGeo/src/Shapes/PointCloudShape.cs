@@ -135,7 +135,7 @@ namespace Obviria.CoreGeo.Shapes
                         {
                             drawColor = _FixedColor;
                         }
-                        genGraphics.DrawText(format, "Arial", 8, drawColor, x, 
+                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, drawColor, x, 
                             false);
                         lastTextedPixel = x;
                     }
