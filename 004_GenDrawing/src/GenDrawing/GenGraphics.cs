@@ -231,7 +231,7 @@ namespace GenDrawing
             var _ScreenshotBitmapx0y0 = GenBitmap.FromSize(rect.Size, false);
 
             using (var dest = GenGraphics.FromBitmap(_ScreenshotBitmapx0y0))
-                dest.DrawOtherGraphics(this, rect.Location); // avec rectangle
+                dest.DrawOtherGraphics(this, new Point2D(-rect.X, -rect.Y)); // avec rectangle
             return _ScreenshotBitmapx0y0;
         }
 
@@ -269,13 +269,14 @@ namespace GenDrawing
             else if (_Surface != null)
             {
                 // A surface has no backing bitmap, so its pixels are encoded to PNG, written to
-                // disk and decoded again. The surface is then disposed whether or not this
-                // instance owned it.
+                // disk and decoded again. The surface is then disposed only if this instance
+                // owned it.
                 var surfaceBitmap = SurfaceToBitmap(_Surface);
 
                 // _Surface free memory
                 var boar = new GenBitmap(surfaceBitmap);
-                _Surface.Dispose();
+                if (_OwnsSurface)
+                    _Surface.Dispose();
                 _OwnsSurface = false;
                 _Surface = null;
                 return boar;
@@ -398,9 +399,6 @@ namespace GenDrawing
         {
             var fontNameStyle = bold ? SKFontStyleWeight.Bold : SKFontStyleWeight.Normal;
 
-            // This overrides the bold choice made just above, so DrawText always asks for the Thin
-            // weight. MeasureString still honours bold, so measured and drawn widths can differ.
-            fontNameStyle = SKFontStyleWeight.Thin;
 
             var typeface = CreateOfGetTypeFace(fontName, fontNameStyle);
             SKTextAlign skTextAlignment = SKTextAlign.Left;
@@ -841,11 +839,10 @@ namespace GenDrawing
                 paint.IsAntialias = true;
                 paint.Color = (SKColor)0xFFE6B89C;
                 paint.Typeface = typeface;
-                // This measures the fixed string "Skia Text" and ignores the text argument. The
-                // result is built as (Top, Left, …), the reverse of MeasureStringRect.
-                paint.MeasureText("Skia Text", ref textBounds1);
+                // The result is built as (Left, Top, …), the same as MeasureStringRect.
+                paint.MeasureText(text, ref textBounds1);
             }
-            return new Rectangle2DF(textBounds1.Top, textBounds1.Left, textBounds1.Width, textBounds1.Height); // widtho != width > textes espacés
+            return new Rectangle2DF(textBounds1.Left, textBounds1.Top, textBounds1.Width, textBounds1.Height); // widtho != width > textes espacés
         }
         #endregion
 
