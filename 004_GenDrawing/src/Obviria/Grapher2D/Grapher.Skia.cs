@@ -364,7 +364,7 @@ public class Grapher
 
                 // The value is truncated to 3 decimals before each increment to limit accumulated
                 // float drift. For example, 0.30000004 becomes 0.3.
-                yCurVal = (int)(yCurVal * 1000) / 1000.0; // arrondi mathématique de c sharp, dégeulasse
+                yCurVal = Math.Truncate(yCurVal * 1000) / 1000.0; // arrondi mathématique de c sharp, dégeulasse
                 yCurVal += yValue;
             }
         }
@@ -395,7 +395,7 @@ public class Grapher
 
                 _Graphics.DrawLine(new Point2DF(p.X, r.Top), new Point2DF(p.X, r.Bottom), options.LinesColor, 1);
 
-                xCurVal = (int)(xCurVal * 1000) / 1000.0; // arrondi mathématique de c sharp, dégeulasse
+                xCurVal = Math.Truncate(xCurVal * 1000) / 1000.0; // arrondi mathématique de c sharp, dégeulasse
                 xCurVal += xValue;
             }
         }
@@ -944,7 +944,7 @@ public class GrapherPolyline : BindingList<BasicGraphPoint>
     /// </summary>
     public void Shift(BasicGraphPoint shift)
     {
-        foreach (BasicGraphPoint pt in this)
+        foreach (BasicGraphPoint pt in new List<BasicGraphPoint>(this))
         {
             // Each point raises its own PropertyChanged when it changes.
             pt.X += shift.X;
