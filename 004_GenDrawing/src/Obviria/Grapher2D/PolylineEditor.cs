@@ -159,6 +159,9 @@ namespace Obviria.Grapher2D
 			if (edit && keyValue == 46 && this._PointSelected != null)
 			{
 				this.Polyline.Remove(this._PointSelected);
+				if (this._PointHovered == this._PointSelected)
+					this._PointHovered = null;
+				this._PointSelected = null;
 				OnDirty();
 			}
 
