@@ -195,7 +195,7 @@ public class MomentumManager
 	internal void Cancel()
 	{
 		_Velocity = 0;
-		X = NO_X;
+		_FingerDisplacementXSincePanStart = NO_X;
 		_PreviousFingerDisplacementXSincePanStart = NO_X;
 	}
 }
