@@ -19,7 +19,14 @@ public static class StartableExtensions
 	/// <param name="page">Will launch stratable implementing in all descendant elements.</param>
 	public static async void StartStartablesAsync(this ContentPage page)
 	{
-		await StartStartablesAsync(page.Content);
+		try
+		{
+			await StartStartablesAsync(page.Content);
+		}
+		catch (Exception ex)
+		{
+			Logger.Error(ex);
+		}
 	}
 	public static async Task StartStartablesAsync(Element element)
 	{
@@ -44,6 +51,27 @@ public static class StartableExtensions
 					{
 						Logger.Error(ex);
 					}
+				}
+			}
+		}
+		else
+		{
+			Element inner = element switch
+			{
+				ScrollView scroll => scroll.Content,
+				ContentView contentView => contentView.Content,
+				Border border => border.Content,
+				_ => null
+			};
+			if (inner != null)
+			{
+				try
+				{
+					await StartStartablesAsync(inner);
+				}
+				catch (Exception ex)
+				{
+					Logger.Error(ex);
 				}
 			}
 		}
