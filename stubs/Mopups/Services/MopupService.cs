@@ -39,6 +39,14 @@ namespace Mopups.Services
             return Task.CompletedTask;
         }
 
+        /// <summary>Removes this page from the pages shown.</summary>
+        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        {
+            lock (_PopupStack)
+                _PopupStack.Remove(page);
+            return Task.CompletedTask;
+        }
+
         /// <summary>Removes every page shown; nothing happens when none is.</summary>
         public Task PopAllAsync(bool animate = true)
         {

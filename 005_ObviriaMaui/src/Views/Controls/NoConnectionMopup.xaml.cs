@@ -7,7 +7,7 @@ namespace Obviria.Maui.Views.Controls;
 public partial class NoConnectionMopup : PopupPage
 {
     /// <summary>
-    /// Picks which pair of messages the popup shows; HidePopup has no text and makes Show throw.
+    /// Picks which pair of messages the popup shows; HidePopup has no text and makes Show return without showing.
     /// </summary>
     public enum ErrorCase
     {
@@ -63,16 +63,17 @@ public partial class NoConnectionMopup : PopupPage
                 Instance.LabelB.Text =  $"Vérifiez votre connexion internet et réessayez";
                 break;
             default:
-                // HidePopup and unknown values land here after Instance is already set, so later
-                // Show calls return early until Hide runs.
-                throw new Exception();
+                // HidePopup and unknown values land here after Instance is already set, so it is
+                // cleared before returning.
+                Instance = null;
+                return;
         }
 
         await MopupService.Instance.PushAsync(Instance);
     }
 
     /// <summary>
-    /// Detaches the button handlers first, then pops every Mopups page, not only this one.
+    /// Detaches the button handlers first, then removes only this popup from the Mopups stack.
     /// </summary>
     public static async void Hide()
     {
@@ -85,8 +86,9 @@ public partial class NoConnectionMopup : PopupPage
                 Instance.LaterButton.Clicked -= OnLaterButton_Clicked;
             }
 
-            await MopupService.Instance.PopAllAsync();
-            // Cleared only after the pop succeeds; if PopAllAsync throws, Instance stays set and
+            if (Instance != null && MopupService.Instance.PopupStack.Contains(Instance))
+                await MopupService.Instance.RemovePageAsync(Instance);
+            // Cleared only after the pop succeeds; if RemovePageAsync throws, Instance stays set and
             // Show keeps returning early.
             Instance = null;
         }
