@@ -51,6 +51,7 @@ namespace Obviria.Maui.Views;
         }
 
         public void Dispose() {
+            Magma.FavoritesChanged -= Magma_FavoritesChanged;
         }
 
         /// <summary>
