@@ -230,7 +230,11 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
                 var lWawSuper = new SuperDate(new UtcDate(lWawItem.Date), _Sunsetrise.Item1.TimeZone);
                 // Comparison is on UTC hours only, so the sunrise hour and the sunset hour
                 // themselves count as night. Minutes are ignored.
-                if (lWawSuper.UtcDate.Hour <= _Sunsetrise.Item1.UtcDate.Hour || lWawSuper.UtcDate.Hour >= _Sunsetrise.Item2.UtcDate.Hour)
+                int lSunriseHour = _Sunsetrise.Item1.UtcDate.Hour;
+                int lSunsetHour = _Sunsetrise.Item2.UtcDate.Hour;
+                if (lSunriseHour <= lSunsetHour
+                    ? (lWawSuper.UtcDate.Hour <= lSunriseHour || lWawSuper.UtcDate.Hour >= lSunsetHour)
+                    : (lWawSuper.UtcDate.Hour <= lSunriseHour && lWawSuper.UtcDate.Hour >= lSunsetHour))
                     lIsNightTime = true;
 
                 // Dessin du bloc d'heure
