@@ -59,6 +59,7 @@ public partial class ZonesPagesItem : ContentView
 			else if (_ZoneViewModel.Zone != null)
 			{
 				DaActivityIndicator.IsRunning = false;
+				canvasView.IsVisible = true;
 				FavoriteButton.IsVisible = false;
 				_Tile = MELNERIO.Mobile.Business.ZoneThumbnailAccessor.GetZoneThumbnail(_ZoneViewModel.Zone.FID);
 				canvasView.InvalidateSurface();
@@ -67,6 +68,7 @@ public partial class ZonesPagesItem : ContentView
 			{
 				_Tile = _ZoneViewModel.PageZoneItem.Bitmap;
 				DaActivityIndicator.IsRunning = false;
+				canvasView.IsVisible = true;
 				FavoriteButton.IsVisible = false;
 				canvasView.InvalidateSurface();
 			}
