@@ -93,8 +93,10 @@ namespace Obviria.WidgetImageFactory
             {
                 additionalMatrices = new DataMatrixList();
             }
-            if (dataMatrix!=null)    additionalMatrices.Add(dataMatrix);
-            foreach (var m in additionalMatrices)
+            var sourceMatrices = new DataMatrixList();
+            if (dataMatrix!=null)    sourceMatrices.Add(dataMatrix);
+            foreach (var extra in additionalMatrices) sourceMatrices.Add(extra);
+            foreach (var m in sourceMatrices)
             {
                 var dataMatrix2 = m;
                 if (matrixUnderChart)
