@@ -509,9 +509,8 @@ public class LayerSwell : SurfoLayer
                 {
                     b = topSwellSmooth[i];
                     var date = SuperDate.FromUtcDate(Projection.TimeZoneInfo, b.Date);
+                    // The projected point is already in screen coordinates.
                     var pos = Projection.ToScreen(date, b.Hs);
-                    // Shifts the projected point by the client rectangle's left and top.
-                    pos = new Point2DF(pos.X + ClientRectangle.Left, pos.Y + Projection.ClientRectangle.Top);
                     DrawFlecheVague(Graphics, pos, b.Dir, b.Tp, 0.7f, newWaveArrows,
                         _SurfoLayerGraphics.MeldeTiaDesign);
                 }
