@@ -101,7 +101,7 @@ namespace Obviria.WidgetImageFactory
         /// </summary>
         private List<SurfoLayer> BuildLayersList(WeatherItemFlow weather, SurfoLayerGraphics surfoCanvas)
         {
-            Angle? offshoreHeading = SurfSpotData?.SurfSpot.OffshoreWindHeading;
+            Angle? offshoreHeading = SurfSpotData?.SurfSpot?.OffshoreWindHeading;
             Swell consolidatedHouleOlfiltree = SurfSpotData?.MixedSwellFiltered;
 			Swell consolidatedHouleOlraw = SurfSpotData?.MixedSwellRaw;
 
