@@ -202,6 +202,7 @@ namespace Obviria.WidgetImageFactory
 				// falls off the bottom.
 				GenBitmap legend = InnerCreateSuperImage_Legend(allData, new Size2D(legendWidth, bitmapSize.Height+2), options);
                 gr.DrawImage(legend, new Point2DF(currentX, 0));
+                legend.Dispose();
                 currentX += legendWidth;
 			}
 
@@ -225,6 +226,7 @@ namespace Obviria.WidgetImageFactory
                 GenBitmap bitmap = InnerCreateSuperImage(allData, thisSurfometerSize, day, options);
 
                 gr.DrawImage(bitmap, new Point2DF(currentX, 0));
+                bitmap.Dispose();
                 currentX += thisSurfometerSize.Width;
 			}
 
@@ -242,6 +244,7 @@ namespace Obviria.WidgetImageFactory
 			foreach (int x in separatorsX)
 				gr.DrawLine(new Point2DF(x, 0), new Point2DF(x, bitmapSize.Height), GenColor.FromArgb(100, (GenColor)GenColor.Black), 1,false , false);
 
+			gr.Dispose();
 			return superBitmap;
         }
 
