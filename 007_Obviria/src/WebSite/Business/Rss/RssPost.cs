@@ -266,6 +266,7 @@ namespace Obviria.WebSite.Business.Rss
 
                             if (matchResult != RssPost.RssPostMatch.DifferentPost)
                             {
+                                postsToDispose.Add(postA);
                                 RemoveAt(i);
                                 dirty = true;
                                 break;
