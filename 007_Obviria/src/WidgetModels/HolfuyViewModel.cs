@@ -160,8 +160,8 @@ namespace Obviria.WidgetModels
         {
             _Root = root;
             // Date is derived once here from UpdatedAgo; it is not recomputed later.
-            if (UpdatedAgo != TimeSpan.MaxValue)
-                this.Date = DateTime.UtcNow - UpdatedAgo;
+            TimeSpan ago = UpdatedAgo;
+            this.Date = ago == TimeSpan.MaxValue ? DateTime.MinValue : DateTime.UtcNow - ago;
         }
     }
 }
