@@ -79,7 +79,7 @@ namespace Obviria.BusinessObjects
                 // Autant prendre le premier
                 if (mixedFlow == null)
                 {
-                    mixedFlow = MultiWeatherFlow.Items[0];
+                    mixedFlow = MultiWeatherFlow.Items.FirstOrDefault();
                 }
                 
                 return mixedFlow;
