@@ -228,6 +228,9 @@ namespace Obviria.BusinessObjects
 
             foreach (var item in items)
             {
+                if (DataMatrix.IsNoData(item.dir) || DataMatrix.IsNoData(item.tp))
+                    continue;
+
                 float coef = item.tp * item.coef;
 
                 double a = item.dir * Math.PI / 180.0;
