@@ -75,7 +75,7 @@ namespace Obviria.Charting
             {
                 _Mutex.ReleaseMutex();
             }
-            baseSourceTile.Dispose();
+            baseSourceTile?.Dispose();
             return ret;
         }
 
