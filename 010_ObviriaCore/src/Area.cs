@@ -40,15 +40,16 @@ namespace Obviria.Core
             MinY = minY;
         }
 
+        private bool _extended;
+
         /// <summary>
-        /// Zero on all four sides counts as empty. A box holding only the point (0, 0) therefore
-        /// resets on the next Extend.
+        /// Zero on all four sides counts as empty until a point has been added through Extend.
         /// </summary>
         public bool IsEmpty
         {
             get
             {
-                return MinX == 0 && MinY == 0 && MaxX == 0 && MaxY == 0;
+                return !_extended && MinX == 0 && MinY == 0 && MaxX == 0 && MaxY == 0;
             }
         }
 
@@ -60,6 +61,7 @@ namespace Obviria.Core
                 MaxX = pt.X;
                 MinY = pt.Y;
                 MaxY = pt.Y;
+                _extended = true;
             }
             else
             {
