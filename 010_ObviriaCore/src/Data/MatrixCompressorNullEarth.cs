@@ -228,8 +228,8 @@ namespace Obviria.Core.Data
             else
             {
                 // Example: 1.234 with accuracy 0.01 gives 123. A quotient outside the short range
-                // does not fit.
-                shortVal = (short)Math.Round(value / accuracy);
+                // is clamped to the nearest storable value.
+                shortVal = (short)Math.Max(short.MinValue, Math.Min(NoDataQuantized - 1, Math.Round(value / accuracy)));
             }
 
             return shortVal;
