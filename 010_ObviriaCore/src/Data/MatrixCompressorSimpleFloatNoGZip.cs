@@ -45,9 +45,16 @@ namespace Obviria.Core.Data
             // exactly what Compress wrote.
             int CompressedSize = checked(matrixSize.Width * matrixSize.Height * 4);
             byte[] buffer = new byte[CompressedSize];
-            // A single Read may return fewer bytes than asked for; the remaining bytes would stay
-            // zero.
-            stream.Read(buffer, 0, CompressedSize);
+            // A single Read may return fewer bytes than asked for, so keep reading until the
+            // buffer is full.
+            int totalRead = 0;
+            while (totalRead < CompressedSize)
+            {
+                int bytesRead = stream.Read(buffer, totalRead, CompressedSize - totalRead);
+                if (bytesRead <= 0)
+                    throw new EndOfStreamException();
+                totalRead += bytesRead;
+            }
             byte[] src = new byte[4];
             int bufferIndex = 0;
             int matrixIndex = 0;
