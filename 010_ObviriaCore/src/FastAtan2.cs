@@ -156,7 +156,7 @@ namespace Obviria.Core
 					if (y > x)
 						return Atan2_R[(int)(x / y * Size_Ac)];
 					else
-						return _Atan2[(int)(y / x * Size_Ac)];
+						return x == 0 ? 0f : _Atan2[(int)(y / x * Size_Ac)];
 				}
 			}
 		}
