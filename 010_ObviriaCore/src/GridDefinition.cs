@@ -62,22 +62,21 @@ namespace Obviria.Core
             int gridHeight = (int)Math.Round(bb.SizeLatitude / deltaLatitudeDegree);
 
             LatLon origin;
-            // The origin is the box corner reduced modulo the step, so it is a remainder smaller
-            // than one step, not the corner itself; for negative coordinates C# % keeps the sign
-            // of the dividend.
-            var originLon = bb.TopLeft.Longitude % deltaLongitudeDegree;
+            // The origin is the box corner snapped to a multiple of the step by subtracting its
+            // remainder; for negative coordinates C# % keeps the sign of the dividend.
+            var originLon = bb.TopLeft.Longitude - bb.TopLeft.Longitude % deltaLongitudeDegree;
             if ( deltaLatitudeDegree < 0 ) // the data start on top left
             {
                 // A negative latitude step means rows run downward from the top edge, so the top
                 // latitude is used.
-                var originLat = bb.TopLeft.Latitude % deltaLatitudeDegree;
+                var originLat = bb.TopLeft.Latitude - bb.TopLeft.Latitude % deltaLatitudeDegree;
                 origin = new LatLon(originLat, originLon);
             }
             else
             {
                 // With a positive step the origin is moved up by gridHeight-1 steps from the
-                // bottom remainder.
-                var originLat = bb.BottomLeft.Latitude % deltaLatitudeDegree + (gridHeight - 1) * deltaLatitudeDegree;
+                // snapped bottom corner.
+                var originLat = bb.BottomLeft.Latitude - bb.BottomLeft.Latitude % deltaLatitudeDegree + (gridHeight - 1) * deltaLatitudeDegree;
                 origin = new LatLon(originLat, originLon);
             }
             return new GridDefinition()
