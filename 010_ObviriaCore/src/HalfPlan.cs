@@ -33,7 +33,7 @@ namespace Obviria.Core
         private int AheadSign(Point2DF pt)
         {
             // half plane defining in 2D: https://math.stackexchange.com/a/274728/289706
-            double res = _a * pt.X - pt.Y + _b;
+            double res = (double)_Dir.Y * (pt.X - _P.X) - (double)_Dir.X * (pt.Y - _P.Y);
             // Points on the line give 0, so they never match a nonzero inside sign.
             return Math.Sign(res);
         }
