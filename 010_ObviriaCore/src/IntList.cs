@@ -41,6 +41,8 @@ namespace Obviria.Core
             {
                 IntList ildr = new IntList();
                 str = str.Trim('{', '}');
+                if (str.Trim().Length == 0)
+                    return ildr;
                 string[] spl = str.Split(';');
                 foreach (string s in spl)
                 {
