@@ -133,8 +133,8 @@ namespace Obviria.Core
             double northMetter = distanceMeter * Math.Cos(north);
             double esthMetter = distanceMeter * Math.Sin(north);
             // 111120 m is one degree: 60 nautical miles of 1852 m.
-            double deltaLongitude = (northMetter / 111120.0);
-            double deltaLattitude = (esthMetter / 111120.0) * Math.Cos(this.Latitude * (Math.PI / 180));
+            double deltaLongitude = (northMetter / 111120.0) / Math.Cos(this.Latitude * (Math.PI / 180));
+            double deltaLattitude = (esthMetter / 111120.0);
             return new LatLon(this.Latitude + deltaLattitude, this.Longitude + deltaLongitude);
         }
 
