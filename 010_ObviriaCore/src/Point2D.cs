@@ -195,7 +195,7 @@ namespace Obviria.Core
             }
             else
             {
-                str = string.Format("{0},{1}", this.X, this.Y);
+                str = string.Format(CultureInfo.InvariantCulture, "{0},{1}", this.X, this.Y);
             }
             return str;
         }
