@@ -23,16 +23,15 @@ namespace Obviria.Core
         }
 
         /// <summary>
-        /// The day fields come from the UTC date of local midnight, so for zones ahead of UTC they
-        /// hold the previous calendar day.
+        /// The day fields hold the calendar day of local midnight in the date's own zone.
         /// </summary>
         public SuperDay(SuperDate date)
         {
             TimeZone = date.TimeZone;
             var midnight = date.LocalMidnight;
-            Year = midnight.UtcDate.Year;
-            Month = midnight.UtcDate.Month;
-            Day = midnight.UtcDate.Day;
+            Year = midnight.LocalDate.Year;
+            Month = midnight.LocalDate.Month;
+            Day = midnight.LocalDate.Day;
         }
 
         public DateTime StartOfTheDay
