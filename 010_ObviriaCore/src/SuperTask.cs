@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Obviria.Core.Data;
 
 namespace Obviria.Core
 {
@@ -80,7 +81,7 @@ namespace Obviria.Core
 
             bg.RunWorkerCompleted += ((object sender, RunWorkerCompletedEventArgs e) =>
                     {
-                        if (superTask.BackToMainThreadTask != null)
+                        if (e.Error == null && superTask.BackToMainThreadTask != null)
                         {
                             superTask.BackToMainThreadTask();
                         }
@@ -90,6 +91,10 @@ namespace Obviria.Core
                         WorkingSuperTasks.Remove(superTask);
                         if (Changed != null) Changed();
                         TryDequeue();
+                        if (e.Error != null)
+                        {
+                            Logger.Error("SuperTask '" + superTask.Name + "' failed.", e.Error);
+                        }
                     });
 
             bg.RunWorkerAsync();
@@ -132,7 +137,7 @@ namespace Obviria.Core
 
             bg.RunWorkerCompleted += ((object sender, RunWorkerCompletedEventArgs e) =>
                     {
-                        if (st.BackToMainThreadTask != null)
+                        if (e.Error == null && st.BackToMainThreadTask != null)
                         {
                             st.BackToMainThreadTask();
                         }
@@ -143,6 +148,10 @@ namespace Obviria.Core
                         // Starts at most one pending task per completion, which keeps the queue
                         // moving.
                         TryDequeue();
+                        if (e.Error != null)
+                        {
+                            Logger.Error("SuperTask '" + st.Name + "' failed.", e.Error);
+                        }
                     });
 
             bg.RunWorkerAsync();
