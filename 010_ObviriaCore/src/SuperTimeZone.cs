@@ -88,7 +88,7 @@ namespace Obviria.Core
         /// </summary>
         public DateTime ConvertFromUtc(DateTime date)
         {
-            if (date.Kind != DateTimeKind.Utc)
+            if (date.Kind != DateTimeKind.Utc && Debugger.IsAttached)
             {
                 Debugger.Break();
             }
