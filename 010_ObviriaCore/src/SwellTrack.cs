@@ -55,7 +55,7 @@ namespace Obviria.Core
                 }
 
                 SwellTrack bestTrack = null;
-                int oldestAge = 0;
+                int oldestAge = -1;
 
                 foreach (var previousSwellTrack in PreviousSwellTracks)
                 {
@@ -67,7 +67,7 @@ namespace Obviria.Core
                     }
                 }
 
-                // bestTrack stays null when every parent has zero ancestors, and then this throws.
+                // Starting at -1 means the first parent is always chosen, so bestTrack is never null here.
                 return bestTrack.UltimateAncestor;
             }
         }
@@ -258,7 +258,7 @@ namespace Obviria.Core
         /// </summary>
         public void CleanSons()
         {
-            if (NextSwellTracks != null)
+            if (NextSwellTracks != null && NextSwellTracks.Count > 0)
             {
                 if (NextSwellTracks.Count == 1)
                 {
@@ -288,8 +288,8 @@ namespace Obviria.Core
 
 
         /// <summary>
-        /// Each child is scored by CumulativeLifeTime, which counts backwards, so this value
-        /// includes time before this track too.
+        /// Each child is scored by its own CumulativePostLifeTime, so this value is this run plus
+        /// the longest chain of runs after it.
         /// </summary>
         public int CumulativePostLifeTime
         {
@@ -300,7 +300,7 @@ namespace Obviria.Core
                 {
                     foreach (var item in NextSwellTracks)
                     {
-                        var itemLifeTime = item.CumulativeLifeTime;
+                        var itemLifeTime = item.CumulativePostLifeTime;
                         if (itemLifeTime > cumulated)
                         {
                             cumulated = itemLifeTime;
