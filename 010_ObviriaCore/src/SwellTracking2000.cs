@@ -107,12 +107,12 @@ namespace Obviria.Core
         }
 
         /// <summary>
-        /// Assumes the step has at least one eye, as swellEyes[0] throws on an empty list.
+        /// A step may have no eyes; age is then null.
         /// </summary>
         public void AddEcheance(EcheanceSwellEyes echeanceSwellEyes, List<SwellTrack> finalTracks, HashSet<SwellTrack> currentSwellTracks, int count)
         {
             var swellEyes = echeanceSwellEyes.SwellEyeList;
-            var age = swellEyes[0].Age;
+            var age = swellEyes.FirstOrDefault()?.Age;
 
             foreach (var item in swellEyes)
             {
