@@ -22,7 +22,7 @@ namespace Obviria.Core
         {
             // A non-UTC Kind only breaks into an attached debugger; its ticks are still stored
             // unchanged, so a local time is then read as if it were UTC.
-            if (date.Kind != System.DateTimeKind.Utc)
+            if (date.Kind != System.DateTimeKind.Utc && System.Diagnostics.Debugger.IsAttached)
             {
                 System.Diagnostics.Debugger.Break();
             }
