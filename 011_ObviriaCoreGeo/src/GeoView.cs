@@ -129,8 +129,15 @@ namespace Obviria.CoreGeo
                         // already set means another build of this layer is still running.
                         if (value.IsUnderConstruction) throw new Exception("This is not normal. Layer's shapes should not be building twice simultaneously");
                         value.IsUnderConstruction = true;
-                        List<IShape> shapes = layer.GetShapes(this);
-                        value.IsUnderConstruction = false;
+                        List<IShape> shapes;
+                        try
+                        {
+                            shapes = layer.GetShapes(this);
+                        }
+                        finally
+                        {
+                            value.IsUnderConstruction = false;
+                        }
                         value.CanvasBoundingBoxForShapes = BoundingBox;
                         value.Shapes = shapes;
                         DrawShapes(genGraphics, value.Shapes);
