@@ -183,8 +183,8 @@ namespace Obviria.CoreGeo
                     }
                 }
 
-                // A removed entry is disposed only after TryRemove succeeds; if it fails, the item
-                // stays first in the list and the loop retries it.
+                // A removed entry is disposed only after TryRemove succeeds; if it fails, the entry
+                // is already gone from the cache and is dropped from the list.
                 while (removeList.Count > 0)
                 {
                     var toDispose = removeList.First();
@@ -198,6 +198,7 @@ namespace Obviria.CoreGeo
                     else
                     {
                         System.Diagnostics.Debugger.Break();
+                        removeList.RemoveAt(0);
                     }
 
                    
