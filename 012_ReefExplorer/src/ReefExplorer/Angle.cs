@@ -48,14 +48,15 @@ namespace ReefExplorer
 
         /// <summary>
         /// Tries, in order: "#" for Empty, then a number in degrees (invariant culture, so "." is
-        /// the decimal mark), then a compass label. Any other text returns Empty instead of
+        /// the decimal mark, then the current culture), then a compass label. Any other text returns Empty instead of
         /// throwing.
         /// </summary>
         public static Angle FromText(string text)
         {
             if (text == "#") return Empty;
 
-            if (Double.TryParse(text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double text2Double))
+            if (Double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double text2Double)
+                || Double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out text2Double))
                 return Angle.FromDeg(text2Double);
 
             if (!_WindDirections.TryGetValue(text, out var angle))
@@ -315,7 +316,7 @@ namespace ReefExplorer
             string str = "----";
             if (!this.IsEmpty)
             {
-                str = this.Degree.ToString("f1");
+                str = this.Degree360.ToString("f1");
                 while (str.Length < 4)
                     str = " " + str;
             }
