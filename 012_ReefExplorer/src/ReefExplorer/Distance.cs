@@ -33,10 +33,10 @@ namespace ReefExplorer
         public static Distance FromMercatorMeter(double mercatorMeter, Position pos)
         {
             pos.ToLatLon(out var lat, out var lon);
-            // Divides by cos(latitude): at 60°, 1000 m becomes 2000 m. The result grows without
-            // bound toward the poles.
+            // Multiplies by cos(latitude): at 60°, 1000 m becomes 500 m. The result shrinks
+            // toward zero at the poles.
             var scale = FastMath.Cos(lat.AngleRad);
-            return new Distance(mercatorMeter / scale);
+            return new Distance(mercatorMeter * scale);
         }
 
         public double DistanceMeter;
