@@ -92,13 +92,13 @@ namespace ReefExplorer
 			double latDegDouble;
 			// Minutes and seconds take the sign of the degrees, so -1 degree and 26.4 minutes
 			// gives -1.44 degrees.
-			if (latDeg > 0)
+			if (latDeg >= 0)
 				latDegDouble = latDeg + latMin / 60.0 + latSec / 3600.0;
 			else
 				latDegDouble = latDeg - latMin / 60.0 - latSec / 3600.0;
 
 			double lonDegDouble;
-			if (lonDeg > 0)
+			if (lonDeg >= 0)
 				lonDegDouble = lonDeg + lonMin / 60.0 + lonSec / 3600.0;
 			else
 				lonDegDouble = lonDeg - lonMin / 60.0 - lonSec / 3600.0;
@@ -139,13 +139,13 @@ namespace ReefExplorer
 				throw new Exception();
 
 			double latDegDouble;
-			if (latDeg > 0)
+			if (latDeg >= 0)
 				latDegDouble = latDeg + latMin / 60.0;
 			else
 				latDegDouble = latDeg - latMin / 60.0;
 
 			double lonDegDouble;
-			if (lonDeg > 0)
+			if (lonDeg >= 0)
 				lonDegDouble = lonDeg + lonMin / 60.0;
 			else
 				lonDegDouble = lonDeg - lonMin / 60.0;
@@ -214,18 +214,12 @@ namespace ReefExplorer
 			if (other.IsEmpty)
 				return ReefExplorer.Distance.Empty;
 
-			// Distance is a straight line on the flat X/Y plane, then scaled by the cosine of this
-			// position's latitude, so the result depends on which position it is called on.
+			// Distance is a straight line on the flat X/Y plane, whose axes are already in meters.
 			double xLen = (X - other.X) * (X - other.X);
 			double yLen = (Y - other.Y) * (Y - other.Y);
 			double totalLen = FastMath.Sqrt(xLen + yLen);
 
-			Angle lat;
-			Angle lon;
-			ToLatLon(out lat, out lon);
-			double eqLen = totalLen * FastMath.Cos(lat.AngleRad);
-
-			return ReefExplorer.Distance.FromMeter(eqLen);
+			return ReefExplorer.Distance.FromMeter(totalLen);
 		}
 
 		public Angle Bearing(
