@@ -153,8 +153,8 @@ namespace ReefExplorer
 
         public override int GetHashCode()
         {
-            // Reads Direction.Degree, which throws when the direction is Empty.
-            return (int)(this.Height * 23 + this.Period * 43 + this.Direction.Degree * 2321 + Spreading * 23+ MagnetCoef * 5134);
+            // Direction.Degree throws on Empty, so the direction is checked first.
+            return (int)(this.Height * 23 + this.Period * 43 + (this.Direction.IsEmpty ? 0 : this.Direction.Degree) * 2321 + Spreading * 23+ MagnetCoef * 5134);
         }
 
         public override bool Equals(object obj)
