@@ -200,15 +200,15 @@ namespace GenDrawing
         /// </param>
         public bool Equals(GenColor p)
         {
-            // Only R, G and B are compared and alpha plays no part, so colours that differ only in
-            // opacity are equal. Transparent and White are therefore equal.
-            return this.R == p.R && this.G == p.G && this.B == p.B;
+            // A, R, G and B are all compared, so colours that differ only in opacity are not
+            // equal. Transparent and White are therefore different.
+            return this.A == p.A && this.R == p.R && this.G == p.G && this.B == p.B;
         }
 
         /// <summary>Generates a hash code for the GenColor.</summary>
         public override int GetHashCode()
         {
-            // This ignores alpha as Equals does, so equal colours always share a hash.
+            // This ignores alpha, which still lets equal colours always share a hash.
             return this.R ^ this.G ^ this.B;
         }
 
