@@ -317,8 +317,7 @@ namespace GenDrawing
             GenStringAlignment verticalAlignment = GenStringAlignment.Near)
         {
             var weight = bold ? SKFontStyleWeight.Bold : SKFontStyleWeight.Normal;
-            // The weight is overwritten here, so the bold argument does not change the typeface.
-            weight = SKFontStyleWeight.Thin;
+            // The weight follows the bold argument, as in MeasureString.
             var typeFace = CreateOfGetTypeFace(fontName, weight);
             SKTextAlign skTextAlign;
             switch (horizontalAlignment)
@@ -618,7 +617,7 @@ namespace GenDrawing
         }
 
         /// <summary>
-        /// Shared by every instance; reads happen outside the lock and only writes are locked.
+        /// Shared by every instance; reads and writes are both done under the lock.
         /// </summary>
         private static Dictionary<FontNameAndFaceStyle, SKTypeface> _TypeFaceCache =
             new Dictionary<FontNameAndFaceStyle, SKTypeface>();
@@ -649,7 +648,12 @@ namespace GenDrawing
                 Weight=weight,
                 Width=width
             };
-            if (!_TypeFaceCache.TryGetValue(key, out typeFace))
+            bool found;
+            lock (_TypeFaceCache)
+            {
+                found = _TypeFaceCache.TryGetValue(key, out typeFace);
+            }
+            if (!found)
             {
                 if (fontName.StartsWith("#"))
                 {
