@@ -309,7 +309,7 @@ namespace GenDrawing
 				{
 					if (ModeBuoy)
 					{
-						if (currValue < 5)
+						if (currValue < 5 && divider == 1)
 						{
 							currValue -= 0.5;
 						}
