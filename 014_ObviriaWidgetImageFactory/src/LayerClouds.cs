@@ -473,6 +473,8 @@ namespace Obviria.WidgetImageFactory
             // This is an animation phase from 0 to 1 that repeats every 2000 ms, offset per cloud.
             // Squaring it makes the drops speed up as they fall.
             float nbFPS = (cloudConstant + Environment.TickCount) % 2000 / 2000;
+            if (nbFPS < 0)
+                nbFPS += 1;
             float tempsMax = (nbFPS) * (nbFPS);
             float height = tempsMax * heightFreeSky;
             float incrementX = height * inclinaison;
