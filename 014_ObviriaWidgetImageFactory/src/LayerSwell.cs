@@ -148,7 +148,7 @@ namespace Obviria.WidgetImageFactory
             // Labels only appear once zoomed past 1; opacity grows with zoom, e.g. ZoomX 1.5 gives
             // ratio 0.25 and alpha 63. At ZoomX 3 or more the ratio reaches 1 or more and the byte
             // cast no longer tracks it.
-            if (ZoomX > 1)
+            if (ZoomX > 1 && swell != null)
             {
                 var zoomXratio = (ZoomX - 1) / 2;
                 byte alpha = (byte)(zoomXratio * 0xFF);
@@ -226,10 +226,8 @@ namespace Obviria.WidgetImageFactory
                     {
                         item = topSwellSmooth[i];
                         var swellItemDate = SuperDate.FromUtcDate(Projection.TimeZoneInfo, item.Date);
+                        // ToScreen already returns absolute coordinates, so the point is used as is.
                         var point = Projection.ToScreen(swellItemDate, item.Hs);
-                        // Shifts the point by the client origin, on the assumption that ToScreen
-                        // returns coordinates relative to the client area.
-                        point = new Point2DF(point.X + ClientRectangle.Left, point.Y + Projection.ClientRectangle.Top);
                         DrawFlecheVague(Graphics, point, item.Dir, item.Tp, 0.7f, true, _SurfoLayerGraphics.MeldeTiaDesign);
                     }
                 }
