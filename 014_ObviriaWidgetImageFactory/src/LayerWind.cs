@@ -56,7 +56,7 @@ namespace Obviria.WidgetImageFactory {
                 float ballPositionY = clientRectangle.Top + WindBarHeight / 2 + WindBarPositionY;
                 WindFlow windFlow = _Weather.ExtractWind();
                 // At zoom 1 or below, only the 3-hourly items are kept.
-                if (this.ZoomX <= 1)
+                if (this.ZoomX <= 1 && windFlow != null)
                     windFlow.MakeOnly3Hours();
                 if (windFlow != null && windFlow.Count > 0) {
                     WindItem item0 = windFlow.First();
