@@ -35,7 +35,7 @@ namespace Obviria.WidgetImageFactory
             {
                 // The field order here must match the indexes read in ToBO; times are stored as
                 // epoch numbers.
-                string str = $"{swl.DataModelFID};{SuperDate.ToEpochFast(swl.Date)};{SuperDate.ToEpochFast(swl.ProductionDate)};{swl.Hs};{swl.Dir};{swl.Tp};{swl.Dir1};{swl.Tp1}";
+                string str = FormattableString.Invariant($"{swl.DataModelFID};{SuperDate.ToEpochFast(swl.Date)};{SuperDate.ToEpochFast(swl.ProductionDate)};{swl.Hs};{swl.Dir};{swl.Tp};{swl.Dir1};{swl.Tp1}");
                 s.Items.Add(str);
             }
 
@@ -164,6 +164,7 @@ namespace Obviria.WidgetImageFactory
                 // The first format ends with a semicolon so the two strings join into fifteen
                 // fields, indexes 0 to 14, in the order ToBO reads them.
                 string sb = string.Format(
+                    CultureInfo.InvariantCulture,
                     "{0};{1};{2};{3};{4};{5};{6};{7};",
                     SuperDate.ToEpochFast(item.Date),  //date de référence de la projection
                     item.SpotFID,
@@ -179,6 +180,7 @@ namespace Obviria.WidgetImageFactory
                     )
                 +
                     string.Format(
+                 CultureInfo.InvariantCulture,
                  "{0};{1};{2};{3};{4};{5};{6}",
 
                   Math.Round(item.TemperatureMin, 3),
