@@ -377,11 +377,18 @@ namespace MELNERIO.Mobile.Business
                                     NumberOfStars = numberOfStars,
                                     Comment = comment
                                 };
-                            // Only dayNumber and imageUrl are reset between days. Tides, comment,
-                            // coefficient, stars and date carry over into the next Day when that
-                            // day leaves them out.
+                            // Every value is reset between days, so nothing carries over into the
+                            // next Day when that day leaves it out.
                             dayNumber = -1;
                             imageUrl = "";
+                            dayUtc = UtcDate.Empty;
+                            lowTide1 = "";
+                            lowTide2 = "";
+                            highTide1 = "";
+                            highTide2 = "";
+                            comment = "";
+                            coefficient = -1;
+                            numberOfStars = -1;
 
                         }
                     }
