@@ -269,7 +269,7 @@ namespace MELNERIO.Mobile.Business
                     // 3. migrate favorites
                     try
                     {
-                        if (Favorites != null)
+                        if (Favorites != null && MigrationSurfSpotMapping != null && SurfSpotList != null)
                         {
                             var preferredSpotsToDelete = new List<SurfSpot>();
                             // Items are replaced in place, and removals are delayed until after
