@@ -241,9 +241,12 @@ namespace MELNERIO.Mobile.Business
                 // _PushedFunctions.
                 int threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
                 int countFunctions = 0;
-                if (_PushedFunctions.TryGetValue(threadId, out List<FunctionLogger> pushedFunctions))
+                lock (_PushedFunctions)
                 {
-                    countFunctions = pushedFunctions.Count();
+                    if (_PushedFunctions.TryGetValue(threadId, out List<FunctionLogger> pushedFunctions))
+                    {
+                        countFunctions = pushedFunctions.Count();
+                    }
                 }
                 var item = new MobileLoggerItem
                 {
@@ -269,10 +272,14 @@ namespace MELNERIO.Mobile.Business
 
                 int threadId = function._ThreadId;
 
-                if (!_PushedFunctions.TryGetValue(threadId, out List<FunctionLogger> pushedFunctions))
+                List<FunctionLogger> pushedFunctions;
+                lock (_PushedFunctions)
                 {
-                    pushedFunctions = new List<FunctionLogger>();
-                    _PushedFunctions.Add(threadId, pushedFunctions);
+                    if (!_PushedFunctions.TryGetValue(threadId, out pushedFunctions))
+                    {
+                        pushedFunctions = new List<FunctionLogger>();
+                        _PushedFunctions.Add(threadId, pushedFunctions);
+                    }
                 }
 
                 var ident = "";
@@ -302,7 +309,13 @@ namespace MELNERIO.Mobile.Business
             {
                 int threadId = inputFunction._ThreadId;
 
-                if (_PushedFunctions.TryGetValue(threadId, out List<FunctionLogger> pushedFunctions))
+                bool found;
+                List<FunctionLogger> pushedFunctions;
+                lock (_PushedFunctions)
+                {
+                    found = _PushedFunctions.TryGetValue(threadId, out pushedFunctions);
+                }
+                if (found)
                 {
                     int initialCountFunctions = pushedFunctions.Count;
 
@@ -339,13 +352,16 @@ namespace MELNERIO.Mobile.Business
             {
                 var ident = "";
                 int threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-                if (_PushedFunctions.TryGetValue(threadId, out var pushedFunctions))
+                lock (_PushedFunctions)
                 {
-                    var countFunctions = pushedFunctions.Count;
-                    
-                    for (int i = 0; i < countFunctions; i++)
+                    if (_PushedFunctions.TryGetValue(threadId, out var pushedFunctions))
                     {
-                        ident += "   ";
+                        var countFunctions = pushedFunctions.Count;
+                        
+                        for (int i = 0; i < countFunctions; i++)
+                        {
+                            ident += "   ";
+                        }
                     }
                 }
 
