@@ -48,17 +48,24 @@ namespace MELNERIO.Mobile.Business.Pages
                 }
                 else
                 {
-                    // Errors inside this task are not caught by the surrounding try, so a failed
-                    // download never reaches the log and Started never fires.
+                    // Errors inside this task are not caught by the surrounding try; they are logged
+                    // inside the task and Started never fires.
                     System.Threading.Tasks.Task.Factory.StartNew(() =>
                     {
-                        String url = String.Format("{0}/WebApi/SunSetRise?SpotId={1}&Plateform={2}", Magma.ObviriaRootUrl, _Spot.FID, Magma.Plateform);
-                        string json;
-                        using (StreamReader sr = new StreamReader(Magma.HttpDownloader.GetFileFromHttp(new Uri(url), -1).Stream, Encoding.UTF8))
-                            json = sr.ReadToEnd();
-                        this._ViewModel = ObviriaJSonSerializer.Deserialize<SunSetRiseWidgetViewModel>(json);
-                        if (Started != null)
-                            Started();
+                        try
+                        {
+                            String url = String.Format("{0}/WebApi/SunSetRise?SpotId={1}&Plateform={2}", Magma.ObviriaRootUrl, _Spot.FID, Magma.Plateform);
+                            string json;
+                            using (StreamReader sr = new StreamReader(Magma.HttpDownloader.GetFileFromHttp(new Uri(url), -1).Stream, Encoding.UTF8))
+                                json = sr.ReadToEnd();
+                            this._ViewModel = ObviriaJSonSerializer.Deserialize<SunSetRiseWidgetViewModel>(json);
+                            if (Started != null)
+                                Started();
+                        }
+                        catch
+                        {
+                            MobileLogger.LogError("PageSurfometer.Start2");
+                        }
                     });
                 }
                 return true;
