@@ -88,7 +88,7 @@ namespace Obviria.BusinessObjects
                 {
                     tempMin = item.Temperature;
                 }
-                if (tempMin != 0)
+                if (tempMin != 0 && tempMin != 9999)
                 {
                     if (tempMin < min)
                     {
@@ -101,7 +101,7 @@ namespace Obviria.BusinessObjects
                 {
                     tempMax = item.Temperature;
                 }
-                if (tempMax != 0)
+                if (tempMax != 0 && tempMax != 9999)
                 {
                     if (tempMax > max)
                     {
