@@ -194,12 +194,12 @@ namespace Obviria.BusinessObjects
                     }
                 }
 
-                // Falls back to the first flow when no model yields a mix, which throws if there
+                // Falls back to the first flow when no model yields a mix, and to null when there
                 // are no flows.
                 WeatherItemFlow result = ComputeMixedWeather(DataModel.WEATHER_MODELS);
 
                 if (result == null)
-                    result = MultiWeatherFlow.Items[0];
+                    result = MultiWeatherFlow.Items.FirstOrDefault();
 
                 return result;
             }
