@@ -209,7 +209,7 @@ namespace Obviria.BusinessObjects
             else
             {
                 v = (totValue / totCoef);
-                if (v > 1000)
+                if (v > 1000 && Debugger.IsAttached)
                     Debugger.Break();
 
             }
