@@ -159,7 +159,11 @@ namespace Obviria.CoreGeo
                         tilesToDispose.RemoveAt(0);
                     }
                     else
+                    {
+                        // Another thread already took it out of the cache.
                         Debugger.Break();
+                        tilesToDispose.RemoveAt(0);
+                    }
                 }
             }
             catch (Exception ex)
