@@ -182,7 +182,7 @@ namespace GenDrawing
 
 		public bool Equals(GenColor p)
 		{
-			return R == p.R && G == p.G && B == p.B;
+			return A == p.A && R == p.R && G == p.G && B == p.B;
 		}
 
 		public override int GetHashCode()
