@@ -770,7 +770,12 @@ namespace GenDrawing
             };
             // Only lookups of system families are cached. Lookups of embedded "#" resources load
             // the font stream again on every call, and a missing resource returns null.
-            if (!_TypeFaceCache.TryGetValue(fontNameAndFaceStyle, out cacheTypeface))
+            bool found;
+            lock (_TypeFaceCache)
+            {
+                found = _TypeFaceCache.TryGetValue(fontNameAndFaceStyle, out cacheTypeface);
+            }
+            if (!found)
             {
                 // Création
 
@@ -793,8 +798,7 @@ namespace GenDrawing
                 {
                     cacheTypeface = SKTypeface.FromFamilyName(fontName, weight, width, slant);
 
-                    // Only the write is locked. The TryGetValue above reads without the lock, so
-                    // lookups made at the same time from several threads are not protected.
+                    // The cache is shared by every thread, so its reads and writes are locked.
                     lock (_TypeFaceCache)
                     {
                         _TypeFaceCache[fontNameAndFaceStyle] = cacheTypeface;
