@@ -413,7 +413,7 @@ public class LayerSwell : SurfoLayer
     /// </summary>
     public void DrawSeveralSwellHeightLabels(Swell swell)
     {
-        if (ZoomX > 1f)
+        if (ZoomX > 1f && swell != null)
         {
             var num = (ZoomX - 1f) / 2f;
             var alpha = (byte)(num * 255f);
