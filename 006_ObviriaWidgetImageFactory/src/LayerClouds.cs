@@ -364,6 +364,8 @@ class LayerClouds : SurfoLayer
         pente += (float)((Math.Cos(positionInitial.Y + positionInitial.X)) * 0.01f);
         // t runs from 0 to 1; the fall grows as t squared, so drops accelerate.
         float t = ((cloudConstant + Environment.TickCount) % 2000) / 2000;
+        if (t < 0)
+            t += 1;
         float distTombee = t * t * hauteurTombee;
         float distHorizontale = distTombee * pente;
         float round = (float)(Math.Cos(cloudConstant) * 20);
