@@ -70,8 +70,14 @@ namespace Obviria.Charting.Layers
                         _Loading = true;
                         Task.Factory.StartNew(() =>
                         {
-                            _TileDisplaySystem.LoadNext();
-                            _Loading = false;
+                            try
+                            {
+                                _TileDisplaySystem.LoadNext();
+                            }
+                            finally
+                            {
+                                _Loading = false;
+                            }
                             OnDirty();
                         });
                     }
