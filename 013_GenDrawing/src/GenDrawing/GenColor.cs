@@ -111,12 +111,14 @@ namespace GenDrawing
         }
         public static GenColor Random(RandomColorType randomColorType)
         {
+            double lo = randomColorType == RandomColorType.Bright ? 128 : 0;
+            double span = randomColorType == RandomColorType.FullRandom ? 255 : 128;
             return new GenColor
             {
                 A = 255,
-                R = (byte)(_StaticRandom.NextDouble() * 255),
-                G = (byte)(_StaticRandom.NextDouble() * 255),
-                B = (byte)(_StaticRandom.NextDouble() * 255)
+                R = (byte)(lo + _StaticRandom.NextDouble() * span),
+                G = (byte)(lo + _StaticRandom.NextDouble() * span),
+                B = (byte)(lo + _StaticRandom.NextDouble() * span)
             };
         }
 
