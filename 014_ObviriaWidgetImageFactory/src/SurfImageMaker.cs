@@ -89,7 +89,7 @@ namespace Obviria.WidgetImageFactory {
             WeatherItemFlow weather,
             SurfoLayerGraphics surfoCanvas) {
 
-            Angle? offshoreWindHeading = SurfSpotData?.SurfSpot.OffshoreWindHeading;
+            Angle? offshoreWindHeading = SurfSpotData?.SurfSpot?.OffshoreWindHeading;
 
             Swell mixedSwell = SurfSpotData?.MixedSwellFiltered;
             Swell swellRaw = SurfSpotData?.MixedSwellRaw;
