@@ -86,8 +86,10 @@ public partial class InfoDayPopup
             _Instance.WawContent.Tapped -= WawContent_Tapped;
 
             bool animate = true;
-            // This pops every popup on the stack, not only this one.
-            await MopupService.Instance.PopAllAsync(animate);
+            // Only this popup is removed, so a connection popup shown over it stays with its
+            // instance.
+            if (MopupService.Instance.PopupStack.Contains(_Instance))
+                await MopupService.Instance.RemovePageAsync(_Instance, animate);
             _Instance = null;
         }
         catch (Exception ex)
