@@ -84,6 +84,15 @@ namespace ObviriaWidgetImageFactory.Tests
                 Assert.True(Count(bmp, new Rectangle2D(222, 30, 4, 570), c => Near(c, GenColor.Blue, 40)) > 3, "swell curve to the edge");
             }
 
+            // A forecast with no weather model at all still draws its swell.
+            using (var g = new GenGraphics(new Size2D(226, 600), true))
+            {
+                var data = new SurfSpotData(Data.SurfSpot, new MultiWeatherItemFlow(), new SwellList { swell });
+                new SurfImageMaker(data, new Rectangle2D(0, 0, 226, 600), Today, new HourMinMax(7, 22), SurfometerOptions.Default(), 1, 0).Draw(g);
+                using var bmp = g.SnapShot();
+                Assert.True(Count(bmp, new Rectangle2D(0, 30, 226, 570), c => Near(c, GenColor.Blue, 40)) > 226, "swell curve without weather");
+            }
+
             // The legend: "Vent" over the wind bar and the height discs, but only when the strip is wide enough.
             foreach (int width in new[] { 100, 50 })
             {
