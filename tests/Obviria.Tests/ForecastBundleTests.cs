@@ -95,6 +95,11 @@ namespace Obviria.Tests
             var premixed = new MultiWeatherItemFlow();
             premixed.Add(mixed);
             Assert.Same(mixed, new SurfSpotData(spot, premixed, swells).MixedWeather);
+
+            // A missing temperature (9999) falls back to the item's max, and a missing max is skipped.
+            var temperatures = Weather(DataModel.GFS, 1, 3, 0);
+            temperatures.Add(new WeatherItem { DataModelFID = DataModel.GFS, Date = Start.AddHours(1), Temperature = 9999, TemperatureMin = 9999, TemperatureMax = 9999 });
+            Assert.Equal((15.0, 15.0), temperatures.GetTemperatureMinMax(null, null));
         }
 
         [Fact]
