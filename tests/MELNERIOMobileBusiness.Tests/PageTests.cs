@@ -85,6 +85,8 @@ namespace MELNERIOMobileBusiness.Tests
             Assert.Equal(("06:12", "18:40", "00:05", "12:30"), (today.HighTide1, today.HighTide2, today.LowTide1, today.LowTide2));
             Assert.Equal(("★★☆", "Belles conditions"), (today.Title, today.Description));
             Assert.Equal(("☆☆☆", "Flat"), (days.Get(1).Title, days.Get(1).Description));
+            // Day 1 leaves the tides and coefficient out: it has none, not day 0's.
+            Assert.Equal(("", "", -1), (days.Get(1).HighTide1, days.Get(1).LowTide2, days.Get(1).Coefficient));
             Assert.Equal(Server.Today, today.StartOfDayUtc);
             Assert.Null(MELNERIOXmlParser.ParseMELNERIOSpotXml(new MemoryStream(Encoding.UTF8.GetBytes("<Spot><Day>"))));
 
