@@ -354,6 +354,11 @@ namespace ObviriaCore.Tests
             Assert.Equal(-300f, px, 2);
             Assert.Equal(200f, py, 2);
             Assert.Equal(156543.03, VirtualEarthTileSystem.GroundResolution(0, 0), 2);
+            // A heading and a ground distance (the map's spot arrows): at 60° a degree of longitude
+            // is half as long as one of latitude.
+            var sixty = new LatLon(60, 0);
+            Assert.Equal(61, sixty.EstimatePosition(0, 111120).Latitude, 6);
+            Assert.Equal(1, sixty.EstimatePosition(90, 55560).Longitude, 6);
 
             var tile = new VirtualEarthTile(key, 512);
             Assert.Equal(0f, tile.PosToPointF(key.PositionTL).X, 2);
