@@ -31,11 +31,11 @@ namespace Obviria.Charting
                 Grapher grapher = new Grapher(graphic, projection);
                 // Nine colours; a tenth period reuses the first colour, so legend entries can
                 // repeat colours.
-                GenColor[] gryats = new GenColor[] { GenColor.Red, GenColor.Green, GenColor.Blue, GenColor.Orange, GenColor.DarkCyan,
+                GenColor[] periodColors = new GenColor[] { GenColor.Red, GenColor.Green, GenColor.Blue, GenColor.Orange, GenColor.DarkCyan,
                         GenColor.Gold, GenColor.Lavender, GenColor.Gray, GenColor.Violet};
 
                 List<string> listPeriodText = new List<string>();
-                int gryat = 0;
+                int colorIndex = 0;
                 foreach (float sp in swellPolar.Periods)
                 {
                     List<BasicGraphPoint> lbgp = new List<BasicGraphPoint>();
@@ -46,9 +46,9 @@ namespace Obviria.Charting
                         BasicGraphPoint bgp = new BasicGraphPoint((float)c.Degree360, value);
                         lbgp.Add(bgp);
                     }
-                    GenColor strain = gryats[gryat % gryats.Length];
-                    gryat++;
-                    grapher.DrawLines(lbgp, 2, strain);
+                    GenColor lineColor = periodColors[colorIndex % periodColors.Length];
+                    colorIndex++;
+                    grapher.DrawLines(lbgp, 2, lineColor);
                     listPeriodText.Add(sp.ToString() + "s");
                 }
 
@@ -65,7 +65,7 @@ namespace Obviria.Charting
                 {
                     // Legend lines stack 10 pixels apart starting at (10, 10) with the same
                     // index-to-colour mapping as the curves.
-                    graphic.DrawText(listPeriodText[i], "Arial", 8, gryats[i % gryats.Length], new Point2DF(10, 10 + i * 10), false);
+                    graphic.DrawText(listPeriodText[i], "Arial", 8, periodColors[i % periodColors.Length], new Point2DF(10, 10 + i * 10), false);
                 }
 
                 bitmap = graphic.ExtractBitmap();
