@@ -123,7 +123,7 @@ namespace Obviria.Charting
 
             if(_CurrentSwellHeightMatrices.Count > 0 && _MousePosition.IsEmpty == false)
             {
-                GenColor[] gryats = new GenColor[] { GenColor.White, GenColor.FromArgb(150, GenColor.White), GenColor.FromArgb(100, GenColor.White), GenColor.FromArgb(50, GenColor.White) };
+                GenColor[] polarWhites = new GenColor[] { GenColor.White, GenColor.FromArgb(150, GenColor.White), GenColor.FromArgb(100, GenColor.White), GenColor.FromArgb(50, GenColor.White) };
                 
                 int stepCount;
                 // Polar resolution is 2 to the power of _PolarK; with _PolarK = 3 that gives 8
@@ -135,8 +135,8 @@ namespace Obviria.Charting
                     PolarShape sh = new Layers.PolarShape(_MousePosition, swellPolar, swellPeriod);
                     // Colour index wraps over the four alpha levels, so _PolarK = 3 picks the
                     // faintest white.
-                    GenColor gryat = gryats[this._PolarK % gryats.Length];
-                    sh.Color = GenColor.FromArgb(100, gryat);
+                    GenColor polarColor = polarWhites[this._PolarK % polarWhites.Length];
+                    sh.Color = GenColor.FromArgb(100, polarColor);
                     // The finest setting (_PolarK = 0) draws a thicker line.
                     sh.PenWidth = _PolarK > 0 ? 1 : 2;
                     sh.SizePixel = 150;
@@ -228,8 +228,8 @@ namespace Obviria.Charting
                     graphic.FillRectangle(sourceRectF, GenColor.FromArgb(100, GenColor.Black));
                     Grapher grapher = new Grapher(graphic, projection);
                     
-                    GenColor[] gryats = new GenColor[] { GenColor.Blue, GenColor.Orange, GenColor.Red };
-                    int gryat = 0;
+                    GenColor[] periodColors = new GenColor[] { GenColor.Blue, GenColor.Orange, GenColor.Red };
+                    int colorIndex = 0;
                     int stepCount;
 
                     string positionForPolarName = "";
@@ -258,9 +258,9 @@ namespace Obviria.Charting
                                 lbgp.Add(bgp);
                             }
                             float thickness = this._PolarK > 0 ? 1 : 2;
-                            GenColor strain = gryats[gryat % gryats.Length];
-                            grapher.DrawLines(lbgp, thickness, strain);
-                            gryat++;
+                            GenColor lineColor = periodColors[colorIndex % periodColors.Length];
+                            grapher.DrawLines(lbgp, thickness, lineColor);
+                            colorIndex++;
                         }
                     }
                     
@@ -270,7 +270,7 @@ namespace Obviria.Charting
                     GetSwellDirectionAndPeriod(out swellDirection, out swellPeriod);
 
                     float x = (float)swellDirection.Degree;
-                    Point2DF yy = projection.ToScreen(new Point2DF(x, 0));
+                    Point2DF markerScreenPos = projection.ToScreen(new Point2DF(x, 0));
 
                     // Vertical marker at the selected direction, drawn up to Y = 100.
                     grapher.DrawLine(new BasicGraphPoint(x, 0), new BasicGraphPoint(x, 100), 5, GenColor.White);
