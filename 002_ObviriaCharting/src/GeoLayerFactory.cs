@@ -144,16 +144,16 @@ namespace Obviria.Charting
 
                 // Matrices are ordered by descending level. Each one is clipped to the bounding
                 // box of the next one, and the last one is not clipped.
-                var bocs = swellAnalysis.BottomMatrices.Keys.OrderBy(level => -(int)level).ToList();
+                var levels = swellAnalysis.BottomMatrices.Keys.OrderBy(level => -(int)level).ToList();
 
-                var last = swellAnalysis.BottomMatrices[bocs[0]].MinMax;
+                var last = swellAnalysis.BottomMatrices[levels[0]].MinMax;
 
-                for (int i = 0; i < bocs.Count; i++)
+                for (int i = 0; i < levels.Count; i++)
                 {
-                    var shape = new DataMatrixPointCloudShape(swellAnalysis.BottomMatrices[bocs[i]], GenColor.FromArgb((byte)120, GenColor.White));
-                    if (i < bocs.Count - 1)
+                    var shape = new DataMatrixPointCloudShape(swellAnalysis.BottomMatrices[levels[i]], GenColor.FromArgb((byte)120, GenColor.White));
+                    if (i < levels.Count - 1)
                     {
-                        var bbox = swellAnalysis.BottomMatrices[bocs[i + 1]].BoundingBox;
+                        var bbox = swellAnalysis.BottomMatrices[levels[i + 1]].BoundingBox;
                         shape.SetZoneToClip(bbox);
                     }
                     shapes.Add(shape);
