@@ -89,13 +89,11 @@ namespace Obviria.Charting
                     int minYl = minY >> downLevelsCount;
                     int maxYl = maxY >> downLevelsCount;
 
-                    // yi walks the X range and xi the Y range, and they are passed to the key in
-                    // that order, so the names are swapped but the keys are right.
-                    for (int yi = minXl; yi <= maxXl; yi++)
+                    for (int tileX = minXl; tileX <= maxXl; tileX++)
                     {
-                        for (int xi = minYl; xi <= maxYl; xi++)
+                        for (int tileY = minYl; tileY <= maxYl; tileY++)
                         {
-                            VirtualEarthTileKey tileKey = new VirtualEarthTileKey(yi, xi, l);
+                            VirtualEarthTileKey tileKey = new VirtualEarthTileKey(tileX, tileY, l);
                             keys.Add(tileKey);
                         }
                     }
