@@ -29,11 +29,11 @@ public class BlockWaveGeoLayer : GeoLayer
         var shapes = new List<IShape>();
 
         var blockDataAccessor = MelnerioNinject.Get<IBlockDataAccessor>();
-        var dm = MelnerioNinject.Get<IDataModelDAL>().Get(3);
-        int columnIndex, rowIndex;
-        // The column and row indexes returned here are passed on to the block read together with
-        // the projection.
-        var projection = (AffineProjection)dm.GetAffineProjection(out columnIndex, out rowIndex);
+        var dm = MelnerioNinject.Get<IDataModelDAL>().Get(DataModel.WW3);
+        int modelWidth, modelHeight;
+        // The model width returned here is passed on to the block read together with the
+        // projection.
+        var projection = dm.GetAffineProjection(out modelWidth, out modelHeight);
 
         BlockInfo blockInfo = default;
 
@@ -41,7 +41,7 @@ public class BlockWaveGeoLayer : GeoLayer
         // equal a matrix Date exactly.
         var now = DateTime.UtcNow.Date.AddHours(DateTime.UtcNow.Hour);
         var pointCloudShape = new DataMatrixPointCloudShape(blockDataAccessor
-            .GetDayBlock(dm.FID, canvas.BoundingBox.Center, now.Date, projection, columnIndex, out blockInfo)
+            .GetDayBlock(dm.FID, canvas.BoundingBox.Center, now.Date, projection, modelWidth, out blockInfo)
             .Where(mat=>mat.Type == DataTypeAlternatives.GlobalWaveHeight && mat.Date== now).FirstOrDefault(), GenColor.White);
 
         shapes.Add(pointCloudShape);
