@@ -43,14 +43,14 @@ namespace Obviria.Charting.Layers
             DateTime date = ChartingOptions.Instance.Date;
             // Each grid is fetched separately and added only when the DAL returns one, so either
             // layer can be missing.
-            DataMatrix mx = dal.Get(3, date, DataTypeAlternatives.GlobalWaveHeight);
+            DataMatrix mx = dal.Get(DataModel.WW3, date, DataTypeAlternatives.GlobalWaveHeight);
             if (mx != null)
             {
                 DataMatrixPointCloudShape sh = new DataMatrixPointCloudShape(mx, GenColor.White );
                 result.Add(sh);
             }
 
-            DataMatrix mx2 = dal.Get(3, date, DataTypeAlternatives.GlobalWaveDirection);
+            DataMatrix mx2 = dal.Get(DataModel.WW3, date, DataTypeAlternatives.GlobalWaveDirection);
             if (mx2 != null)
             {
                 // Direction values get 180 added so the arrows point the other way, e.g. 270
