@@ -68,7 +68,7 @@ namespace Obviria.Charting.Layers
                 DateMinMax dateMinMax = new DateMinMax(date, date.AddHours(1));
 
 
-                List<DataModel> wantedModels = new List<DataModel> { MelnerioNinject.Get<IDataModelDAL>().Get(3) };
+                List<DataModel> wantedModels = new List<DataModel> { MelnerioNinject.Get<IDataModelDAL>().Get(DataModel.WW3) };
 
                 foreach (SurfSpot spot in spots)
                 {
