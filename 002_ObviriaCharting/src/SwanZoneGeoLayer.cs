@@ -32,8 +32,8 @@ namespace Obviria.Charting
          public override List<IShape> GetShapes(IGeoCanvas canvas)
          {
              // The zone is centred on the pixel in the middle of the canvas.
-             var centerBottomPixel = new Point2DF(canvas.CanvasSize.Width / 2f, canvas.CanvasSize.Height / 2f);
-             var centerPos = canvas.PixelToPos(centerBottomPixel);
+             var centerPixel = new Point2DF(canvas.CanvasSize.Width / 2f, canvas.CanvasSize.Height / 2f);
+             var centerPos = canvas.PixelToPos(centerPixel);
              var gridSize = new Size2D(100,100);
              var zone = new SwanZoneFactory(centerPos,gridSize).CreateSurfZone(_Level);
 
