@@ -20,7 +20,7 @@ namespace Obviria.Charting.Layers
         /// <summary>
         /// Starts empty, so the crosshair is drawn at its empty value until the first mouse move.
         /// </summary>
-        Point2DF _Clic = Point2DF.Empty;
+        Point2DF _MousePosition = Point2DF.Empty;
 
         public CursorLayer()
         {
@@ -32,8 +32,8 @@ namespace Obviria.Charting.Layers
 
         public void ObsoletDraw(IGeoCanvas canvas, GenGraphics graphics)
         {
-            graphics.DrawLine(new Point2DF(_Clic.X, 0), new Point2DF(_Clic.X, canvas.CanvasSize.Height), GenColor.White, 1.0f, false, false);
-            graphics.DrawLine(new Point2DF(0, _Clic.Y), new Point2DF(canvas.CanvasSize.Width, _Clic.Y), GenColor.White, 1.0f, false, false);
+            graphics.DrawLine(new Point2DF(_MousePosition.X, 0), new Point2DF(_MousePosition.X, canvas.CanvasSize.Height), GenColor.White, 1.0f, false, false);
+            graphics.DrawLine(new Point2DF(0, _MousePosition.Y), new Point2DF(canvas.CanvasSize.Width, _MousePosition.Y), GenColor.White, 1.0f, false, false);
             // Centre mark is 10 pixels across (5 either side), independent of the mouse.
             Point2DF mid = new Point2DF(canvas.CanvasSize.Width / 2, canvas.CanvasSize.Height / 2);
             graphics.DrawLine(new Point2DF(mid.X, mid.Y - 5), new Point2DF(mid.X, mid.Y + 5), GenColor.White, 1.0f, false, false);
@@ -45,7 +45,7 @@ namespace Obviria.Charting.Layers
             base.OnMousePosition(mousePos, canvas, leftButton);
             // Only the position is stored; nothing here marks the layer dirty, so the crosshair
             // moves on the next redraw.
-            _Clic = new Point2DF((float)mousePos.X, (float)mousePos.Y);
+            _MousePosition = new Point2DF((float)mousePos.X, (float)mousePos.Y);
         }
 
         public override ChartLayerPriority Priority
