@@ -86,8 +86,8 @@ namespace Obviria.Charting.Layers
                     int j = i-1;
                     if (j < 0)
                         j += singlePeriod.InsideSwellHeightPercentages.Length;
-                    double inside = singlePeriod.InsideSwellHeightPercentages[j];
-                    double outside = singlePeriod.InsideSwellHeightPercentages[i];
+                    double previousSlotPercent = singlePeriod.InsideSwellHeightPercentages[j];
+                    double currentSlotPercent = singlePeriod.InsideSwellHeightPercentages[i];
 
                     double angle = (90.0 - direction) * Math.PI / 180.0;
 
@@ -99,14 +99,14 @@ namespace Obviria.Charting.Layers
                     double y = center.Y - Math.Sin(angle) * realRay;
                     outerPoints.Add(new Point2DF((float)x, (float)y));
 
-                    ray = inside;
+                    ray = previousSlotPercent;
                     realRay = (innerRay + ray * (outerRay-innerRay)) * proportionalMultiplicateur;
                     x = center.X + Math.Cos(angle) * realRay;
                     y = center.Y - Math.Sin(angle) * realRay;
                     var point  = new Point2DF((float)x, (float)y);
                     innerPoints.Add(point);
 
-                    ray = outside;
+                    ray = currentSlotPercent;
                     realRay = (innerRay + ray * (outerRay-innerRay)) * proportionalMultiplicateur;
                     x = center.X + Math.Cos(angle) * realRay;
                     y = center.Y - Math.Sin(angle) * realRay;
