@@ -74,7 +74,7 @@ namespace Obviria.Charting
             double lat = _LatitudeTable.PixYToLat(pix.Y);
 
             double x = (pix.X / (double)this.Size.Width) - 0.5;
-            x = (x * 360);
+            x = (x * LatLon.WorldLongitude);
 
             LatLon c = new LatLon(lat, x);
             return c;
@@ -93,16 +93,16 @@ namespace Obviria.Charting
 
         internal List<VirtualEarthTileKey> GetTileKeys()
         {
-            List<VirtualEarthTileKey> diskCacheFilenames = new List<VirtualEarthTileKey>();
+            List<VirtualEarthTileKey> tileKeys = new List<VirtualEarthTileKey>();
             // Row-major order: all tiles of row 0 first.
             for (int j = 0; j < NbTiles; j++)
             {
                 for (int i = 0; i < NbTiles; i++)
                 {
-                    diskCacheFilenames.Add(new VirtualEarthTileKey(i, j, Level));
+                    tileKeys.Add(new VirtualEarthTileKey(i, j, Level));
                 }
             }
-            return diskCacheFilenames;
+            return tileKeys;
         }
     }
 }
