@@ -38,7 +38,7 @@ namespace Obviria.Charting
                 float pixX, pixY;
                 VirtualEarthTileSystem.LatLongToPixelXY(-80 + i * DeltaLat, 0, InsideLevel, out pixX, out pixY);
                 double perCentY = pixY/ (double)docW;
-                PixTable[ipixTable++] = (double)perCentY;
+                PixTable[ipixTable++] = perCentY;
             }
         }
 
@@ -52,7 +52,6 @@ namespace Obviria.Charting
             double docW = (double)VirtualEarthTileSystem.MapSize(DocumentLevel);
             double pixYPerCent = pixY / docW;
             int pixIndex = 0;
-            pixIndex = 0;
             for(; pixIndex < PixTable.Count(); pixIndex++)
             {
                 if (PixTable[pixIndex] <= pixYPerCent)
@@ -60,12 +59,12 @@ namespace Obviria.Charting
                     break;
                 }
             }
-            double lat2 = PixTable[pixIndex];
-            double lat1 = PixTable[pixIndex - 1];
-            double dlat2 = -80 + pixIndex * DeltaLat;
-            double dlat1 = dlat2 - DeltaLat;
-            double a = (lat1 - pixYPerCent) / (lat1 - lat2);
-            return dlat1 + a * (dlat2 - dlat1);
+            double pixFraction2 = PixTable[pixIndex];
+            double pixFraction1 = PixTable[pixIndex - 1];
+            double lat2 = -80 + pixIndex * DeltaLat;
+            double lat1 = lat2 - DeltaLat;
+            double a = (pixFraction1 - pixYPerCent) / (pixFraction1 - pixFraction2);
+            return lat1 + a * (lat2 - lat1);
         }
     }
 }
