@@ -92,7 +92,7 @@ namespace Obviria.DAL
                 return JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings
                 {
                     ContractResolver = new DynamicContractResolver(excludeList)
-                }); ;
+                });
             }
             catch (Exception)
             {
@@ -135,11 +135,11 @@ namespace Obviria.DAL
         {
             // Both "Latitude" and "Longitude" must be present; a missing key makes the indexer
             // return null and the conversion throws.
-            double deg1 = jObject["Latitude"].ToObject<double>();
-            double deg2 = jObject["Longitude"].ToObject<double>();
+            double latitudeDeg = jObject["Latitude"].ToObject<double>();
+            double longitudeDeg = jObject["Longitude"].ToObject<double>();
             // Builds the instance from degrees; the serializer then populates the remaining
             // properties from the same JSON.
-            return LatLon.FromLatLonDegree(deg1, deg2);
+            return LatLon.FromLatLonDegree(latitudeDeg, longitudeDeg);
         }
     }
 
