@@ -108,7 +108,7 @@ namespace Obviria.Charting
                         break;
 
                     case ChartSource.YahooMaps_Photo:
-                        url = "http://us.maps3.yimg.com/aerial.maps.yimg.com/ximg?v=1.7&t=p&" + chartTileId.Key.YahooKeyString; ;
+                        url = "http://us.maps3.yimg.com/aerial.maps.yimg.com/ximg?v=1.7&t=p&" + chartTileId.Key.YahooKeyString;
                         break;
 
                     case ChartSource.Esri_Grey:
