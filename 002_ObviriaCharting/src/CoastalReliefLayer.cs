@@ -30,7 +30,7 @@ namespace Obviria.Charting
             // pixel of the current view.
             var proj = AffineProjection.FromBoundingBox(bbox, canvasSize);
             // One float per canvas pixel, e.g. a 800x600 canvas gives 480000 cells.
-            var count = (int)(canvasSize.Width * canvasSize.Height);
+            var count = canvasSize.Width * canvasSize.Height;
             var dataMatrix = new DataMatrix(proj, new float[count], canvasSize, DateTime.UtcNow, DataTypeAlternatives.BottomAltitude);
             // The matrix is filled in place; the shape below reads the filled values.
             this.CoastalReliefCalalog.FillDataMatrixWithCoastalRelief(dataMatrix, canvas.BoundingBox);
