@@ -96,7 +96,7 @@ namespace Obviria.Charting.Layers
                     double angle = _Directions[i].Degree * Math.PI / 180.0;
                     // Converts a north-based clockwise heading to screen space: 0 deg points up (y
                     // -1) and 90 deg points left (x -1), since x is negated.
-                    double angle2 = 1.5707963267948966 - angle;
+                    double angle2 = FastMath.Pi2 - angle;
                     double x = -Math.Cos(angle2);
                     double y = Math.Sin(angle2);
                     float height = _SwellHeights[i];
