@@ -247,7 +247,7 @@ namespace Obviria.Charting.Layers
             }
             if (polar == null)
                 return null;
-            List<float> mx = new List<float>();
+            List<float> responseFactors = new List<float>();
             // Both 0 and 360 are included so the polygon closes on itself.
             for (int i = 0; i <= 360; i += 10)
             {
@@ -255,9 +255,9 @@ namespace Obviria.Charting.Layers
                 SwellDefinition sdDefault = new SwellDefinition(defaultHeight, this._SuperSelection.SelectedSwellDefinition.Period, ReefExplorer.Angle.FromDeg(i));
                 SwellDefinition sd = polar.Apply(sdDefault);
                 float coeff = sd.Height;
-                mx.Add(coeff);
+                responseFactors.Add(coeff);
             }
-            return mx;
+            return responseFactors;
         }
     }
 }
