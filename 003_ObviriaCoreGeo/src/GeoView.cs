@@ -127,9 +127,9 @@ namespace Obviria.CoreGeo
             RaiseViewModifiedAndNeedsRedraw();
 
             // Invalidating the cache for that layer, so that its shapes are computed again in Draw()
-            GeoLayerCachedShapes? _CachedShapesForLayer;
-            if (_CachedShapes.TryGetValue(sender, out _CachedShapesForLayer))
-                _CachedShapesForLayer.SetDirty();
+            GeoLayerCachedShapes? cachedShapesForLayer;
+            if (_CachedShapes.TryGetValue(sender, out cachedShapesForLayer))
+                cachedShapesForLayer.SetDirty();
         }
 
         #region Drawing
@@ -173,12 +173,12 @@ namespace Obviria.CoreGeo
                     continue;
 
                 // is there anything to be drawn?
-                GeoLayerCachedShapes? _CachedShapesForLayer;
-                if (_CachedShapes.TryGetValue(layer, out _CachedShapesForLayer) == false)
+                GeoLayerCachedShapes? cachedShapesForLayer;
+                if (_CachedShapes.TryGetValue(layer, out cachedShapesForLayer) == false)
                     continue;
 
                 // check if there are any shapes to be checked
-                List<IShape>? shapes = _CachedShapesForLayer.Shapes;
+                List<IShape>? shapes = cachedShapesForLayer.Shapes;
                 if (shapes == null)
                     continue;
 
@@ -403,13 +403,13 @@ namespace Obviria.CoreGeo
 
             if (DrawDebugInfos)
             {
-                int lineLeft = 2;
-                int x, y;
-                x = CanvasSize.Width - 200;
-                y = CanvasSize.Width - 100;
+                int lineY = 2;
+                int titleX, valueX;
+                titleX = CanvasSize.Width - 200;
+                valueX = CanvasSize.Width - 100;
 
                 // Panel height is 8 pixels plus 10 per row, e.g. 3 rows give 38.
-                genGraphics.FillRectangle(new Rectangle2DF(x, 0, 200, 8 + dataAtCursor.Count * 10), global::GenDrawing.GenColor.FromArgb(180, global::GenDrawing.GenColor.Black));
+                genGraphics.FillRectangle(new Rectangle2DF(titleX, 0, 200, 8 + dataAtCursor.Count * 10), global::GenDrawing.GenColor.FromArgb(180, global::GenDrawing.GenColor.Black));
                 foreach (TypedData info in dataAtCursor)
                 {
                     string title = info.Title;
@@ -417,10 +417,10 @@ namespace Obviria.CoreGeo
                     if (title.Length > 15)
                         title = title.Substring(0, 15) + "...";
 
-                    genGraphics.DrawText(title, "Tahoma", 8, global::GenDrawing.GenColor.FromArgb(255, global::GenDrawing.GenColor.White), new Point2DF(x + 4, lineLeft), true, global::GenDrawing.GenStringAlignment.Near, global::GenDrawing.GenStringAlignment.Near);
-                    genGraphics.DrawText(info.Value, "Tahoma", 8, global::GenDrawing.GenColor.FromArgb(255, global::GenDrawing.GenColor.White), new Point2DF(y, lineLeft), true, global::GenDrawing.GenStringAlignment.Near, global::GenDrawing.GenStringAlignment.Near);
+                    genGraphics.DrawText(title, "Tahoma", 8, global::GenDrawing.GenColor.FromArgb(255, global::GenDrawing.GenColor.White), new Point2DF(titleX + 4, lineY), true, global::GenDrawing.GenStringAlignment.Near, global::GenDrawing.GenStringAlignment.Near);
+                    genGraphics.DrawText(info.Value, "Tahoma", 8, global::GenDrawing.GenColor.FromArgb(255, global::GenDrawing.GenColor.White), new Point2DF(valueX, lineY), true, global::GenDrawing.GenStringAlignment.Near, global::GenDrawing.GenStringAlignment.Near);
 
-                    lineLeft += 10;
+                    lineY += 10;
                 }
             }
             #endregion
