@@ -115,8 +115,8 @@ namespace Obviria.CoreGeo
 
             ptTL = projectorTmp.PosToPixel(bb.TopLeft);
             ptBR = projectorTmp.PosToPixel(bb.BottomRight);
-            float pixelXMid = (ptTL.Y + ptBR.Y) / 2.0f;
-            LatLon tmp = projectorTmp.PixelToPos(new Point2DF(ptTL.X, pixelXMid));
+            float pixelYMid = (ptTL.Y + ptBR.Y) / 2.0f;
+            LatLon tmp = projectorTmp.PixelToPos(new Point2DF(ptTL.X, pixelYMid));
             this.Center = new LatLon(tmp.Latitude, bb.Center.Longitude);
         }
 #endif
@@ -159,7 +159,7 @@ namespace Obviria.CoreGeo
                 if (ptBRAM.X == ptTLAM.X && antimerideanShift.BottomRight.Longitude > antimerideanShift.TopLeft.Longitude)
                 {
                     // Cas particulier d'un bounding box qui a une largeur supérieur à 360 degré
-                    ptBRAM = new Point2DF(ptBRAM.X + (float)VirtualEarthTileSystem.MapSize(Level), ptBRAM.Y);
+                    ptBRAM = new Point2DF(ptBRAM.X + VirtualEarthTileSystem.MapSize(Level), ptBRAM.Y);
                 }
 
                 if (ptBRAM.X < ptTLAM.X)
@@ -178,7 +178,7 @@ namespace Obviria.CoreGeo
             if (ptBR.X == ptTL.X && boundingBox.BottomRight.Longitude > boundingBox.TopLeft.Longitude)
             {
                 // Cas particulier d'un bounding box qui a une largeur supérieur à 360 degré
-                ptBR = new Point2DF(ptBR.X + (float)VirtualEarthTileSystem.MapSize(Level), ptBR.Y);
+                ptBR = new Point2DF(ptBR.X + VirtualEarthTileSystem.MapSize(Level), ptBR.Y);
             }
             if (ptBR.X < ptTL.X)
             {
@@ -193,7 +193,7 @@ namespace Obviria.CoreGeo
         {
             Rectangle2DF resultPixel = Rectangle2DF.Empty;
             secondaryPixelRectangle = Rectangle2DF.Empty;
-            float pixelSpan = (float)VirtualEarthTileSystem.MapSize(Level);
+            float pixelSpan = VirtualEarthTileSystem.MapSize(Level);
 
             Point2DF ptTL = PosToPixel(boundingBox.TopLeft);
             Point2DF ptBR = PosToPixel(boundingBox.BottomRight);
@@ -269,8 +269,8 @@ namespace Obviria.CoreGeo
                 if (_BB.IsEmpty)
                 {
                     LatLon tl = PixelToPos(new Point2DF(0, 0));
-                    LatLon tr = PixelToPos(new Point2DF(CanvasSize.Width, CanvasSize.Height));
-                    BoundingBox bb = BoundingBox.CreateFromPositionsAndCheck(tl, tr);
+                    LatLon br = PixelToPos(new Point2DF(CanvasSize.Width, CanvasSize.Height));
+                    BoundingBox bb = BoundingBox.CreateFromPositionsAndCheck(tl, br);
                     _BB = bb;
                 }
                 return _BB;
