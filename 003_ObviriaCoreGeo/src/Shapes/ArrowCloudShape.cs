@@ -80,17 +80,17 @@ namespace Obviria.CoreGeo.Shapes
             }
 
             // rectL holds the part wrapped across the date line, so both widths are added.
-            double k = rect.Width;
+            double totalPixelWidth = rect.Width;
             if (!rectL.IsEmpty)
-                k += rectL.Width;
+                totalPixelWidth += rectL.Width;
 
             // When the whole cloud is under 50 pixels each way only a red outline is drawn instead
             // of the arrows.
-            bool h1 = k < 50 && rect.Height < 50;
+            bool isTooSmall = totalPixelWidth < 50 && rect.Height < 50;
 
             Rectangle2DF renderCanvas = new Rectangle2DF(new Point2DF(0, 0), (Size2DF)canvas.CanvasSize);
 
-            if (h1)
+            if (isTooSmall)
                 genGraphics.DrawRectangle(rect, GenColor.Red, 3 * GlobalScale.Scale);
             else
                 for (int i =0; i< _Points.Count; i+=3)
@@ -99,20 +99,20 @@ namespace Obviria.CoreGeo.Shapes
                     double y = _Points[i + 1];
                     double direction = _Points[i + 2];
                     LatLon pt4326 = new LatLon(y, x);
-                    Point2DF p8857=canvas.PosToPixel(pt4326);
+                    Point2DF pixel=canvas.PosToPixel(pt4326);
 
-                    if (renderCanvas.Contains(p8857))
-                        if (!clipZ1.Contains(p8857) && !clipZ2.Contains(p8857))
+                    if (renderCanvas.Contains(pixel))
+                        if (!clipZ1.Contains(pixel) && !clipZ2.Contains(pixel))
                         {
-                            genGraphics.FillEllipse(new Rectangle2DF(p8857.X - 1, p8857.Y - 1, 2, 2), GenColor.White);
+                            genGraphics.FillEllipse(new Rectangle2DF(pixel.X - 1, pixel.Y - 1, 2, 2), GenColor.White);
                             // Converts a compass bearing, clockwise from north, to a math angle. Y
                             // is negated because screen Y grows downward, so 90 degrees points
                             // right and 0 points up.
-                            double degrees = ((90 - direction) * Math.PI) / 180;
-                            double vecX = Math.Cos(degrees);
-                            double vecY = -Math.Sin(degrees);
-                            Point2DF p2 = new Point2DF(p8857.X + (float)(10 * vecX), p8857.Y + (float)(10 * vecY));
-                            genGraphics.DrawLine(p8857, p2, GenColor.White, 1 * GlobalScale.Scale, false, false);
+                            double radians = ((90 - direction) * Math.PI) / 180;
+                            double vecX = Math.Cos(radians);
+                            double vecY = -Math.Sin(radians);
+                            Point2DF p2 = new Point2DF(pixel.X + (float)(10 * vecX), pixel.Y + (float)(10 * vecY));
+                            genGraphics.DrawLine(pixel, p2, GenColor.White, 1 * GlobalScale.Scale, false, false);
                         }
                 }
         }
