@@ -98,11 +98,11 @@ namespace Obviria.CoreGeo.Shapes
                 clipZ1 = Rectangle2DF.Empty;
                 clipZ2 = Rectangle2DF.Empty;
             }
-            double k = rect.Width;
+            double totalPixelWidth = rect.Width;
             if (!rectL.IsEmpty)
-                k += rectL.Width;
+                totalPixelWidth += rectL.Width;
 
-            if (k < 50 && rect.Height < 50)
+            if (totalPixelWidth < 50 && rect.Height < 50)
                 genGraphics.DrawRectangle(rect, GenColor.Red, 1 * GlobalScale.Scale);
             else
             {
@@ -127,21 +127,21 @@ namespace Obviria.CoreGeo.Shapes
                 for (int y = xyOffset.Y; y < _Matrix.Size.Height; y += step)
                 {
                     LatLon pt4326 = _Matrix.PointToPos(new Point2D(0, y));
-                    Point2DF p8857 = canvas.PosToPixel(pt4326);
+                    Point2DF pixel = canvas.PosToPixel(pt4326);
                     // Rows and columns off screen are skipped to save drawing.
-                    if ((p8857.Y < 0) || (p8857.Y > canvas.CanvasSize.Height))
+                    if ((pixel.Y < 0) || (pixel.Y > canvas.CanvasSize.Height))
                         continue;
                     if (_DrawAxis)
-                        genGraphics.DrawText(y.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Red, new Point2DF(0, p8857.Y), false);
+                        genGraphics.DrawText(y.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Red, new Point2DF(0, pixel.Y), false);
                     for (int subX = xyOffset.X; subX < xcount; subX += step)
                     {
                         if (ptsX[subX] < 0 || ptsX[subX] > canvas.CanvasSize.Width)
                             continue;
-                        Point2DF tst = new Point2DF(ptsX[subX], p8857.Y);
-                        if (clipZ1.Contains(tst) || clipZ2.Contains(tst))
+                        Point2DF arrowOrigin = new Point2DF(ptsX[subX], pixel.Y);
+                        if (clipZ1.Contains(arrowOrigin) || clipZ2.Contains(arrowOrigin))
                             continue;
                         if (_DrawAxis)
-                            genGraphics.DrawText(subX.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Red, new Point2DF(tst.X, 0), false);
+                            genGraphics.DrawText(subX.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Red, new Point2DF(arrowOrigin.X, 0), false);
                         float value = _Matrix.GetValue(new Point2D(subX, y));
                         if (value != DataMatrix.NoData)
                         {
@@ -153,11 +153,11 @@ namespace Obviria.CoreGeo.Shapes
                             // Negative values are drawn red whatever the colour delegate returns.
                             if (value < 0)
                                 penColor = GenColor.Red;
-                            double degrees = ((90 - value) * Math.PI) / 180;
-                            double vecX = Math.Cos(degrees);
-                            double vecY = -Math.Sin(degrees);
-                            Point2DF p2 = new Point2DF(tst.X + (float)(VectorLengthPixel * vecX), tst.Y + (float)(VectorLengthPixel * vecY));
-                            genGraphics.DrawLine(tst, p2, penColor, 1 * GlobalScale.Scale, false, false);
+                            double radians = ((90 - value) * Math.PI) / 180;
+                            double vecX = Math.Cos(radians);
+                            double vecY = -Math.Sin(radians);
+                            Point2DF p2 = new Point2DF(arrowOrigin.X + (float)(VectorLengthPixel * vecX), arrowOrigin.Y + (float)(VectorLengthPixel * vecY));
+                            genGraphics.DrawLine(arrowOrigin, p2, penColor, 1 * GlobalScale.Scale, false, false);
                             genGraphics.FillEllipse(new Rectangle2DF(p2.X - 1.5F * GlobalScale.Scale, p2.Y - 1.5F * GlobalScale.Scale, 3 * GlobalScale.Scale, 3 * GlobalScale.Scale), penColor);
                         }
                     }
@@ -175,10 +175,10 @@ namespace Obviria.CoreGeo.Shapes
         {
             //First, determine how far we want to draw the shapes
             LatLon p4326 = matrix.PointToPos(new Point2D(0, 0));
-            var p8857 = canvas.PosToPixel(p4326);
+            var pixel = canvas.PosToPixel(p4326);
 
             p4326 = matrix.PointToPos(new Point2D(1, 0));
-            float stepXpix = canvas.PosToPixel(p4326).X - p8857.X;
+            float stepXpix = canvas.PosToPixel(p4326).X - pixel.X;
             if (stepXpix < 1)
                 stepXpix = 1;
             int stepIntPX = 1;
