@@ -48,15 +48,15 @@ namespace Obviria.CoreGeo.Shapes
             var pixelDeltaV = position2.X - position1.X;
 
             float[] verticalPixelLines = new float[_Matrix.Size.Width];
-            Point2DF horizontalLineRight = canvas.PosToPixel(_Matrix.BoundingBox.TopLeft);
+            Point2DF lineStart = canvas.PosToPixel(_Matrix.BoundingBox.TopLeft);
             // A matrix spanning at least 359 degrees of longitude has its horizontal lines
             // stretched across the whole canvas width, because its edges project onto the same
             // seam.
             if (_Matrix.BoundingBox.SizeLongitude >= 359)
-                horizontalLineRight = new Point2DF(0, horizontalLineRight.Y);
-            Point2DF horizontalLineLeft = canvas.PosToPixel(_Matrix.BoundingBox.BottomRight);
+                lineStart = new Point2DF(0, lineStart.Y);
+            Point2DF lineEnd = canvas.PosToPixel(_Matrix.BoundingBox.BottomRight);
             if (_Matrix.BoundingBox.SizeLongitude >= 359)
-                horizontalLineLeft = new Point2DF(canvas.CanvasSize.Width, horizontalLineLeft.Y);
+                lineEnd = new Point2DF(canvas.CanvasSize.Width, lineEnd.Y);
             for (int i = 0; i < _Matrix.Size.Width; i++)
             {
                 pos = _Matrix.PointToPos(new Point2D(i, 0));
@@ -67,24 +67,24 @@ namespace Obviria.CoreGeo.Shapes
             for (int i = 0; i < _Matrix.Size.Height; i++)
             {
                 pos = _Matrix.PointToPos(new Point2D(0, i));
-                Point2DF lhorizontalPixelLineLeft = canvas.PosToPixel(pos);
+                Point2DF rowPixel = canvas.PosToPixel(pos);
                 // Rows and columns that fall outside the canvas are skipped, but they are still
                 // counted, so the labels keep the true matrix indices.
-                if (lhorizontalPixelLineLeft.Y < 0) continue;
-                if (lhorizontalPixelLineLeft.Y > canvas.CanvasSize.Height) continue;
+                if (rowPixel.Y < 0) continue;
+                if (rowPixel.Y > canvas.CanvasSize.Height) continue;
 
                 if (DrawAxisValues && pixelDeltaV > 32)
                 {
-                    genGraphics.DrawText(i.ToString(), "Arial", 8, _FixedColor, new Point2DF(0, lhorizontalPixelLineLeft.Y), false);
+                    genGraphics.DrawText(i.ToString(), "Arial", 8, _FixedColor, new Point2DF(0, rowPixel.Y), false);
                 }
-                genGraphics.DrawLine(new Point2DF(horizontalLineRight.X, lhorizontalPixelLineLeft.Y), new Point2DF(horizontalLineLeft.X, lhorizontalPixelLineLeft.Y), _FixedColor);
+                genGraphics.DrawLine(new Point2DF(lineStart.X, rowPixel.Y), new Point2DF(lineEnd.X, rowPixel.Y), _FixedColor);
             }
             for (int i = 0; i < numberOfVerticalLines; i++)
             {
                 if (verticalPixelLines[i] < 0) continue;
                 if (verticalPixelLines[i] > canvas.CanvasSize.Width) continue;
                 Point2DF v1 = new Point2DF(verticalPixelLines[i], 0);
-                genGraphics.DrawLine(new Point2DF(v1.X, horizontalLineRight.Y), new Point2DF(v1.X, horizontalLineLeft.Y), _FixedColor);
+                genGraphics.DrawLine(new Point2DF(v1.X, lineStart.Y), new Point2DF(v1.X, lineEnd.Y), _FixedColor);
                 if (DrawAxisValues && pixelDeltaV > 32)
                 {
                     genGraphics.DrawText(i.ToString(), "Arial", 8, _FixedColor, new Point2DF(v1.X, 0), false);
