@@ -95,37 +95,37 @@ namespace Obviria.CoreGeo.Shapes
                 var lat = _Points[i + 1];
                 var alt = _Points[i + 2];
                 var posi = new LatLon(lat, lon);
-                var x = canvas.PosToPixel(posi);
-                if (clippingRect.Contains(x))
+                var pixel = canvas.PosToPixel(posi);
+                if (clippingRect.Contains(pixel))
                 {
 
                     // A label is drawn only when the point lies more than 20 pixels away, in
                     // Manhattan distance, from the last labelled point; this thins labels in input
                     // order, not by space.
-                    if (tooBig && Math.Abs(lastTextedPixel.X - x.X) + Math.Abs(lastTextedPixel.Y - x.Y) > 20)
+                    if (tooBig && Math.Abs(lastTextedPixel.X - pixel.X) + Math.Abs(lastTextedPixel.Y - pixel.Y) > 20)
                     {
 
-                        var format = string.Format("{0:0.0}", alt);
+                        var label = string.Format("{0:0.0}", alt);
                         // Altitudes beyond 100 in either direction drop their decimal: 123.46 is
                         // shown as 123.
                         if (alt > 100 || alt < -100)
                         {
-                            format = string.Format("{0:0.}", alt);
+                            label = string.Format("{0:0.}", alt);
                         }
 
                         // Four black copies offset by one pixel give the text an outline that
                         // keeps it readable on any background.
-                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
-                         new Point2DF(x.X + 1, x.Y), false);
+                        genGraphics.DrawText(label, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
+                         new Point2DF(pixel.X + 1, pixel.Y), false);
 
-                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
-                           new Point2DF(x.X, x.Y + 1), false);
+                        genGraphics.DrawText(label, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
+                           new Point2DF(pixel.X, pixel.Y + 1), false);
 
-                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
-                         new Point2DF(x.X - 1, x.Y), false);
+                        genGraphics.DrawText(label, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
+                         new Point2DF(pixel.X - 1, pixel.Y), false);
 
-                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
-                                new Point2DF(x.X, x.Y - 1), false);
+                        genGraphics.DrawText(label, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
+                                new Point2DF(pixel.X, pixel.Y - 1), false);
                         GenColor drawColor;
                         if (_ColorDelegate != null)
                         {
@@ -135,12 +135,12 @@ namespace Obviria.CoreGeo.Shapes
                         {
                             drawColor = _FixedColor;
                         }
-                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, drawColor, x, 
+                        genGraphics.DrawText(label, "Arial", 8 * GlobalScale.Scale, drawColor, pixel, 
                             false);
-                        lastTextedPixel = x;
+                        lastTextedPixel = pixel;
                     }
-                    genGraphics.FillEllipse(new Rectangle2DF(x.X - 2*GlobalScale.Scale, x.Y - 2* GlobalScale.Scale, 3* GlobalScale.Scale, 3* GlobalScale.Scale), GenColor.Black);
-                    genGraphics.FillEllipse(new Rectangle2DF(x.X - 1* GlobalScale.Scale, x.Y - 1* GlobalScale.Scale, 1* GlobalScale.Scale, 1* GlobalScale.Scale), GenColor.White);
+                    genGraphics.FillEllipse(new Rectangle2DF(pixel.X - 2*GlobalScale.Scale, pixel.Y - 2* GlobalScale.Scale, 3* GlobalScale.Scale, 3* GlobalScale.Scale), GenColor.Black);
+                    genGraphics.FillEllipse(new Rectangle2DF(pixel.X - 1* GlobalScale.Scale, pixel.Y - 1* GlobalScale.Scale, 1* GlobalScale.Scale, 1* GlobalScale.Scale), GenColor.White);
                 }
             }
         }
