@@ -111,16 +111,16 @@ namespace Obviria.CoreGeo.Shapes
             for (int i = 0; i < _Matrix.Size.Height; i+=skipping)
             {
                 pos = _Matrix.PointToPos(new Point2D(0, i));
-                Point2DF lhorizontalPixelLineLeft = canvas.PosToPixel(pos);
-                if (lhorizontalPixelLineLeft.Y < 0) continue;
-                if (lhorizontalPixelLineLeft.Y > canvas.CanvasSize.Height) continue;
+                Point2DF rowPixel = canvas.PosToPixel(pos);
+                if (rowPixel.Y < 0) continue;
+                if (rowPixel.Y > canvas.CanvasSize.Height) continue;
 
-                bool thisHasNoHorizontalTri = false;
+                bool labelsDrawnOnRow = false;
                 for (int w = 0; w < numberOfVerticalLines; w++)
                 {
                     if (verticalPixelLines[w] < 0) continue;
                     if (verticalPixelLines[w] > canvas.CanvasSize.Width) continue;
-                    var v1 = new Point2DF(verticalPixelLines[w], lhorizontalPixelLineLeft.Y);
+                    var v1 = new Point2DF(verticalPixelLines[w], rowPixel.Y);
 
                     // Points inside the clip zone, in either its main or its wrapped pixel
                     // rectangle, are left out.
@@ -139,11 +139,11 @@ namespace Obviria.CoreGeo.Shapes
 
                         genGraphics.DrawText(w.ToString(), "Arial",8 ,
                          GenColor.Red, new Point2DF(v1.X, 0), false);
-                        thisHasNoHorizontalTri = true;
+                        labelsDrawnOnRow = true;
                     }
 
 
-                    float vga = _Matrix.GetValue(new Point2D(w, i));
+                    float value = _Matrix.GetValue(new Point2D(w, i));
                     // The black disc with a white disc one scaled pixel smaller inside reads as a
                     // white dot with a dark outline.
                     float radius = 3* GlobalScale.Scale;
@@ -152,39 +152,39 @@ namespace Obviria.CoreGeo.Shapes
                     radius -= 1 * GlobalScale.Scale;
                     genGraphics.FillEllipse(new Rectangle2DF(v1.X - radius, v1.Y-radius, radius * 2, radius * 2), GenColor.White);
 
-                    if (vga != DataMatrix.NoData)
+                    if (value != DataMatrix.NoData)
                     {
                         // Fewer decimals are shown as the magnitude grows: 3.14159 becomes 3.14,
                         // 42.17 becomes 42.2, and 512.6 becomes 513.
-                        string format = 
-                            Math.Abs(vga) < 10 ?
-                            string.Format("{0:0.00}",vga) :
-                            Math.Abs(vga) < 100 ?
-                            string.Format("{0:00.0}", vga) :
-                            string.Format("{0:0.}", vga);
+                        string label = 
+                            Math.Abs(value) < 10 ?
+                            string.Format("{0:0.00}",value) :
+                            Math.Abs(value) < 100 ?
+                            string.Format("{0:00.0}", value) :
+                            string.Format("{0:0.}", value);
 
-                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
+                        genGraphics.DrawText(label, "Arial", 8 * GlobalScale.Scale, GenColor.Black,
                           new Point2DF(v1.X + 1, v1.Y + 1), false, GenStringAlignment.Center, GenStringAlignment.Center);
                         GenColor drawColor;
                         if (_ColorDelegate != null)
                         {
-                            drawColor = _ColorDelegate(vga);
+                            drawColor = _ColorDelegate(value);
                         }
                         else
                         {
                             drawColor = _FixedColor;
                         }
-                        genGraphics.DrawText(format, "Arial", 8 * GlobalScale.Scale, drawColor , v1, false, GenStringAlignment.Center, GenStringAlignment.Center);
+                        genGraphics.DrawText(label, "Arial", 8 * GlobalScale.Scale, drawColor , v1, false, GenStringAlignment.Center, GenStringAlignment.Center);
                     }
                 }
 
                 if (_DrawAxis)
                 {
-                    genGraphics.DrawText(i.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Black, new Point2DF(1, lhorizontalPixelLineLeft.Y + 1), false);
+                    genGraphics.DrawText(i.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Black, new Point2DF(1, rowPixel.Y + 1), false);
 
-                    genGraphics.DrawText(i.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Red, new Point2DF(0, lhorizontalPixelLineLeft.Y), false);
+                    genGraphics.DrawText(i.ToString(), "Arial", 8 * GlobalScale.Scale, GenColor.Red, new Point2DF(0, rowPixel.Y), false);
                 }
-                if (thisHasNoHorizontalTri)
+                if (labelsDrawnOnRow)
                     firstDone = true;
             }
         }
