@@ -101,13 +101,13 @@ namespace Obviria.CoreGeo.Shapes
                 {
                     // The size is used as the rectangle extent from the point, so dots sit right
                     // and below it.
-                    var radiusPixel = new Size2DF(2, 2);
+                    var dotSize = new Size2DF(2, 2);
                     foreach (var pt in _Tin.PointCloud.Points)
                     {
                         var ptCanvasToDraw = canvas.PosToPixel(pt.LatLon);
                         if (rectBound.Contains(ptCanvasToDraw))
                         {
-                            genGraphics.FillEllipse(new Rectangle2DF(ptCanvasToDraw, radiusPixel), GenColor.White);
+                            genGraphics.FillEllipse(new Rectangle2DF(ptCanvasToDraw, dotSize), GenColor.White);
                         }
                     }
                 }
