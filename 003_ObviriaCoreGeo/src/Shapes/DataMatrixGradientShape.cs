@@ -121,12 +121,12 @@ namespace Obviria.CoreGeo.Shapes
                 // on fabrique des rectangles à dessiner prenant en compte les tronçonnages de la matrice par le canvas
                 foreach (var matrix in _Matrices)
                 {                                            // blit Original/Destination rectangles
-                    foreach (var canvasurceDest in GetSourceDestinationRectangles(matrix, canvas, BlittingMode))
+                    foreach (var sourceAndDest in GetSourceDestinationRectangles(matrix, canvas, BlittingMode))
                     {
                         // dessinons cette texture
                         _GpuChartMaker.SetSourceTexture(matrix.Size, matrix.Data);
-                        var sourcerect = canvasurceDest.Item1;
-                        var destinationRectangle = canvasurceDest.Item2;
+                        var sourcerect = sourceAndDest.Item1;
+                        var destinationRectangle = sourceAndDest.Item2;
                         _GpuChartMaker.DrawRectangle(sourcerect, destinationRectangle);
                     }
                 }
@@ -215,7 +215,7 @@ namespace Obviria.CoreGeo.Shapes
                 LatLon southPositionPt2 = matrixPositions.PointToPos(new Point2DF(0, t2));
                 float positionPixelNorth = canvas.PosToPixel(northPositionPt1).Y;
                 float positionPixelSouth = canvas.PosToPixel(southPositionPt2).Y;
-                var positionForImageForD = new Rectangle2DF(
+                var bandDestRect = new Rectangle2DF(
                     positionForImageFull.X,
                     positionPixelNorth,
                     positionForImageFull.Width,
@@ -227,30 +227,30 @@ namespace Obviria.CoreGeo.Shapes
                     (matrix.Size.Width - 1),
                     destHeight);
 
-                var positionForImageForDD = positionForImageForD;
+                var bandVisibleRect = bandDestRect;
                 // A band whose rows run upward has a negative height; it is normalised only for
                 // the visibility test, and the signed rectangle is still passed on as the
                 // destination.
-                if (positionForImageForD.Height < 0)
-                    positionForImageForDD = new Rectangle2DF(
-                        positionForImageForD.X,
-                        positionForImageForD.Y + positionForImageForD.Height,
-                        positionForImageForD.Width,
-                        -positionForImageForD.Height);
+                if (bandDestRect.Height < 0)
+                    bandVisibleRect = new Rectangle2DF(
+                        bandDestRect.X,
+                        bandDestRect.Y + bandDestRect.Height,
+                        bandDestRect.Width,
+                        -bandDestRect.Height);
 
-                if (canvasRect.IntersectsWith(positionForImageForDD))
-                    result.Add(new Tuple<Rectangle2DF, Rectangle2DF>(originalPositionForImageChart, positionForImageForD));
+                if (canvasRect.IntersectsWith(bandVisibleRect))
+                    result.Add(new Tuple<Rectangle2DF, Rectangle2DF>(originalPositionForImageChart, bandDestRect));
                 // le rendu à cheval autour de 360...
                 if (!positionForImageChart.IsEmpty)
                 {
-                    positionForImageForDD = new Rectangle2DF(
+                    bandVisibleRect = new Rectangle2DF(
                         positionForImageChart.X,
-                        positionForImageForD.Y,
+                        bandDestRect.Y,
                         positionForImageChart.Width,
-                        positionForImageForD.Height);
+                        bandDestRect.Height);
 
-                    if (canvasRect.IntersectsWith(positionForImageForDD))
-                        result.Add(new Tuple<Rectangle2DF, Rectangle2DF>(originalPositionForImageChart, positionForImageForDD));
+                    if (canvasRect.IntersectsWith(bandVisibleRect))
+                        result.Add(new Tuple<Rectangle2DF, Rectangle2DF>(originalPositionForImageChart, bandVisibleRect));
                 }
             }
             return result;
