@@ -41,18 +41,18 @@ namespace Obviria.CoreGeo
         public void Draw(IGeoCanvas canvas, GenGraphics genGraphics)
         {
             Point2DF pt = canvas.PosToPixel(_Position);
-            GenColor c = SurroundColor;
+            GenColor haloColor = SurroundColor;
             // With no halo colour set, picks black or white to contrast with the text colour.
             if (SurroundColor.IsEmpty)
             {
                 if (Color.MediumRGBValue > 128)
-                    c = GenColor.Black;
+                    haloColor = GenColor.Black;
                 else
-                    c = GenColor.White;
+                    haloColor = GenColor.White;
             }
             // The halo is faded by half the alpha, then given the full alpha below.
-            c = c.Fade(Alpha / 2);
-            GenColor c2 = GenColor.FromArgb(Alpha, Color);
+            haloColor = haloColor.Fade(Alpha / 2);
+            GenColor textColor = GenColor.FromArgb(Alpha, Color);
 
             Rectangle2DF realSize = genGraphics.MeasureStringRect(Text, "Segoe", TextHeightPixel * DNS.GlobalScale.Scale);
             float rotationDegree = RotationDegree;
@@ -76,20 +76,20 @@ namespace Obviria.CoreGeo
                     genGraphics.PushTransformTranslateRotateScaleTranslate(pt, RotationDegree, Point2DF.Empty);
                 }
             }
-            c = GenColor.FromArgb(Alpha, c);
+            haloColor = GenColor.FromArgb(Alpha, haloColor);
             // surround
-            int burgeonment = (int)(DNS.GlobalScale.Scale * 2);
+            int haloOffset = (int)(DNS.GlobalScale.Scale * 2);
             // The offset is fixed at 2 units then scaled at the drawing step.
-            burgeonment = 2;
+            haloOffset = 2;
             // Nine copies on a 3 by 3 grid, centre included, draw the halo before the text on top.
-            for (int x = -burgeonment; x <= burgeonment; x += burgeonment)
-                for (int y = -burgeonment; y <= burgeonment; y += burgeonment)
-                    genGraphics.DrawText(this.Text, "Segoe", TextHeightPixel * DNS.GlobalScale.Scale, c, new Point2DF(pt.X + x * DNS.GlobalScale.Scale, pt.Y + y * DNS.GlobalScale.Scale), this.Bold, ha, VerticalAlignment);
+            for (int x = -haloOffset; x <= haloOffset; x += haloOffset)
+                for (int y = -haloOffset; y <= haloOffset; y += haloOffset)
+                    genGraphics.DrawText(this.Text, "Segoe", TextHeightPixel * DNS.GlobalScale.Scale, haloColor, new Point2DF(pt.X + x * DNS.GlobalScale.Scale, pt.Y + y * DNS.GlobalScale.Scale), this.Bold, ha, VerticalAlignment);
             if (Effect3D)
                 genGraphics.PushTransformTranslateRotateScaleTranslate(pt, -5, Point2DF.Empty);
 
             // normal text
-            genGraphics.DrawText(this.Text, "Segoe", TextHeightPixel * DNS.GlobalScale.Scale, c2, new Point2DF(pt.X, pt.Y), this.Bold, ha, VerticalAlignment);
+            genGraphics.DrawText(this.Text, "Segoe", TextHeightPixel * DNS.GlobalScale.Scale, textColor, new Point2DF(pt.X, pt.Y), this.Bold, ha, VerticalAlignment);
             // Transforms are popped in the reverse order they were pushed.
             if (Effect3D)
                 genGraphics.PopTransform();
