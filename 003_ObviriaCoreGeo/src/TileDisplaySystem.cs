@@ -68,10 +68,10 @@ namespace Obviria.CoreGeo
             List<VirtualEarthTileKey> toBeReturned = new List<VirtualEarthTileKey>();
             foreach (VirtualEarthTileKey baseKey in baseKeys)
                 this.RecursiveGetTilesToDraw(baseKey, toBeReturned);
-            List<IndexedTileData> reallyTbr = new List<IndexedTileData>();
+            List<IndexedTileData> tilesToDraw = new List<IndexedTileData>();
             foreach (var key in toBeReturned)
-                reallyTbr.Add(this.TileCache[key]);
-            return reallyTbr;
+                tilesToDraw.Add(this.TileCache[key]);
+            return tilesToDraw;
         }
 
         public void LoadNext()
