@@ -40,14 +40,14 @@ namespace Obviria.BusinessObjects
         {
             get
             {
-                SuperTimeZone ginif = null;
+                SuperTimeZone timeZone = null;
                 try
                 {
-                    ginif = new SuperTimeZone(TimeZoneIana);
+                    timeZone = new SuperTimeZone(TimeZoneIana);
                 }
-                catch { ginif = null; }
+                catch { timeZone = null; }
 
-                return ginif;
+                return timeZone;
             }
         }
         [MelnerioJSon]
