@@ -25,8 +25,8 @@ namespace Obviria.BusinessInterfaces
 		{
 			get
 			{
-				float txt = this.Sum(x => x.Coef);
-				return txt;
+				float sum = this.Sum(x => x.Coef);
+				return sum;
 			}
 		}
 
