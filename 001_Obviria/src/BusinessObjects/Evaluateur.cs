@@ -175,17 +175,17 @@ namespace Obviria.BusinessObjects
                 // Note de la houle AM
                 int noteAM = GetNote(maxSwellAM, noteTotaleVent, out float markAM);
                 // Note de la houle PM
-                int nodePM = GetNote(maxSwellPM, noteTotaleVent, out float markPM);
+                int notePM = GetNote(maxSwellPM, noteTotaleVent, out float markPM);
 
                 // On a tie the afternoon note is used.
-                if (noteAM > nodePM)
+                if (noteAM > notePM)
                 {
                     note = noteAM;
                     mark = markAM;
                 }
                 else
                 {
-                    note = nodePM;
+                    note = notePM;
                     mark = markPM;
                 }
             }
@@ -207,8 +207,8 @@ namespace Obviria.BusinessObjects
             float result = 0;
             foreach (var wind in flow)
             {
-                float onShore = ventCalc.GetWindQuality(wind.WindHeading, WindSpeed.FromMeterPerSecond(wind.Force));
-                result = result + (onShore / flow.Count);
+                float windQuality = ventCalc.GetWindQuality(wind.WindHeading, WindSpeed.FromMeterPerSecond(wind.Force));
+                result = result + (windQuality / flow.Count);
             }
             return result;
         }
