@@ -164,11 +164,11 @@ namespace Obviria.BusinessObjects
       // date.
       var tot = items.Sum(x => x.Item2);
 
-      var tt = items.First().Item1;
+      var first = items.First().Item1;
 
       return new SwellItem()
         {
-          _DataModelFID = tt._DataModelFID, _ProductionDate = tt._ProductionDate, _Date = tt._Date,
+          _DataModelFID = first._DataModelFID, _ProductionDate = first._ProductionDate, _Date = first._Date,
           _Hs = items.Sum(x => x.Item1._Hs * x.Item2) / tot,
           _Dir = InterpolateDirection( items.Select(x => ( x.Item1._Dir, x.Item1._Tp, x.Item2)).ToList()),
           _Tp = items.Sum(x => x.Item1._Tp * x.Item2) / tot,
@@ -205,12 +205,12 @@ namespace Obviria.BusinessObjects
     public static float InterpolateValue(List<(float, float)> items)
     {
       float tot = 0;
-      float dirSum = 0;
+      float weightedSum = 0;
       foreach (var f in items)
       {
         if (f.Item1 != DataMatrix.NoData)
         {
-          dirSum += f.Item1 * f.Item2;
+          weightedSum += f.Item1 * f.Item2;
           tot += f.Item2;
         }
       }
@@ -222,7 +222,7 @@ namespace Obviria.BusinessObjects
       }
       else
       {
-        ret = dirSum / tot;
+        ret = weightedSum / tot;
         // An average above 1000 stops here only when a debugger is attached. The value is still
         // returned unchanged.
         if (ret > 1000 && Debugger.IsAttached)
