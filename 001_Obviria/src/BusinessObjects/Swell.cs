@@ -36,7 +36,7 @@ namespace Obviria.BusinessObjects {
             this.Type = other.Type;
             this.SmoothOrder = other.SmoothOrder;
             this.DataModelFID = other.DataModelFID;
-            this.AddRange((IEnumerable<SwellItem>) other);
+            this.AddRange(other);
         }
 
         public Swell FilterWhere(Func<SwellItem, bool> predicate) {
@@ -131,10 +131,10 @@ namespace Obviria.BusinessObjects {
             int minimalNumberOfItemsInASwell) {
 
             var swells = new SwellList();
-            var first = new Swell(swellPolar == null ? -1 : swellPolar.DataModelFID, Swell.SwellType.Filtered, 0);
-            SwellItem first2 = null;
+            var currentPiece = new Swell(swellPolar == null ? -1 : swellPolar.DataModelFID, Swell.SwellType.Filtered, 0);
+            SwellItem previousItem = null;
             foreach (var item in this) {
-                if (first2 == null) {
+                if (previousItem == null) {
                     if (swellPolar != null) {
                         var item_ = new SwellItem(item);
                         var ss = new SwellDefinition(item.Hs, item.Tp, Angle.FromDeg((double)item.Dir));
@@ -143,26 +143,26 @@ namespace Obviria.BusinessObjects {
                         item_.Hs = newSwell.Height;
                         item_.Mc = newSwell.MagnetCoef;
 
-                        first.Add(item_);
+                        currentPiece.Add(item_);
                     }
                     else {
-                        first.Add(item);
+                        currentPiece.Add(item);
                     }
-                    first2 = item;
+                    previousItem = item;
                     continue;
                 }
 
                 // After a cut, the current item begins the new piece and is the reference for the
                 // next step.
-                if (item.Date - first2.Date > delayToDecideToSeparateSwells) {
-                    if (first.Count >= minimalNumberOfItemsInASwell) {
-                        swells.Add(first);
+                if (item.Date - previousItem.Date > delayToDecideToSeparateSwells) {
+                    if (currentPiece.Count >= minimalNumberOfItemsInASwell) {
+                        swells.Add(currentPiece);
                     }
-                    first = new Swell(swellPolar == null ? -1 : swellPolar.DataModelFID, Swell.SwellType.Filtered, 0);
-                    first2 = item;
+                    currentPiece = new Swell(swellPolar == null ? -1 : swellPolar.DataModelFID, Swell.SwellType.Filtered, 0);
+                    previousItem = item;
                 }
                 else {
-                    first2 = item;
+                    previousItem = item;
                 }
 
                 if (swellPolar != null) {
@@ -173,17 +173,17 @@ namespace Obviria.BusinessObjects {
                     item_.Hs = newSwell.Height;
                     item_.Mc = newSwell.MagnetCoef;
 
-                    first.Add(item_);
+                    currentPiece.Add(item_);
                 }
                 else {
-                    first.Add(item);
+                    currentPiece.Add(item);
                 }
                 // Hour gaps are refilled on each addition so every piece has hourly steps.
-                first = first.FillHoles();
+                currentPiece = currentPiece.FillHoles();
             }
 
-            if (first.Count >= minimalNumberOfItemsInASwell) {
-                swells.Add(first);
+            if (currentPiece.Count >= minimalNumberOfItemsInASwell) {
+                swells.Add(currentPiece);
             }
 
             return swells;
@@ -264,7 +264,7 @@ namespace Obviria.BusinessObjects {
         }
 
         public List<SwellItem> GetLocalSwellHeightExtremums(int order, MinOrMax minOrMax, DateTime? firstDate, DateTime? endTime) {
-            if (order < 1) { throw new Exception(); };
+            if (order < 1) { throw new Exception(); }
 
             var ret = new List<SwellItem>();
             for (int i = 0; i < Count; i++) {
@@ -556,18 +556,18 @@ namespace Obviria.BusinessObjects {
                 return null;
             }
 
-            var inf = this[i];
-            var infDate = inf.Date;
+            var next = this[i];
+            var nextDate = next.Date;
 
-            var sup = this[i - 1];
-            var supDate = sup.Date;
+            var previous = this[i - 1];
+            var previousDate = previous.Date;
 
-            var diff = date - supDate;
-            var diff2 = infDate - supDate;
+            var diff = date - previousDate;
+            var diff2 = nextDate - previousDate;
 
             // 0 gives the earlier item and 1 the later one; at a 3 h step, a date 1 h after the
             // earlier item gives 0.333.
-            var diffPercent = (double)diff.TotalMilliseconds / (double)diff2.TotalMilliseconds;
+            var diffPercent = diff.TotalMilliseconds / diff2.TotalMilliseconds;
 
             if (diffPercent < 0) {
                 Debugger.Break();
@@ -577,7 +577,7 @@ namespace Obviria.BusinessObjects {
                 Debugger.Break();
             }
 
-            var ret = sup.InterpolateWith(inf, (float)diffPercent);
+            var ret = previous.InterpolateWith(next, (float)diffPercent);
 
             return ret;
         }
@@ -626,9 +626,9 @@ namespace Obviria.BusinessObjects {
             // Unseeded, so the fake data differs on every call.
             var r = new Random();
             for (int j = 0; j < 2; j++) {
-                var route = 3;
+                var dataModelFID = 3;
                 if (j == 1) {
-                    route = 13;
+                    dataModelFID = 13;
                 }
 
 
@@ -639,10 +639,10 @@ namespace Obviria.BusinessObjects {
                 }
 
 
-                var ret2 = new Swell(route, j == 1 ? SwellType.Filtered : SwellType.Raw, 2);
+                var ret2 = new Swell(dataModelFID, j == 1 ? SwellType.Filtered : SwellType.Raw, 2);
 
                 for (var i = startDate; i < endTime; i = i.AddHours(3)) {
-                    var item = new SwellItem(startDate, i, route);
+                    var item = new SwellItem(startDate, i, dataModelFID);
                     item.FillWithFakeData(r);
                     ret2.Add(item);
                 }
