@@ -57,7 +57,7 @@ namespace Obviria.BusinessObjects
             int dataModelFID, long spotFID, LatLon position, Angle swellDirectionIncrement, List<SwanRun> swanRuns,
             Dictionary<SwanZoneLevel, DataMatrix> bottomMatrices)
         {
-            var parameters = new SwellAnalysis
+            var analysis = new SwellAnalysis
                              {Name = name, DateOfProduction = dateOfProduction,
                                  DataModelFID = dataModelFID,
                                  DirectionIncrementFor360 = swellDirectionIncrement,
@@ -68,12 +68,12 @@ namespace Obviria.BusinessObjects
 
             // Guarantees a non-null run list for the loops that follow. BottomMatrices gets no
             // such guard.
-            if (parameters.SwanRuns == null)
+            if (analysis.SwanRuns == null)
             {
-                parameters.SwanRuns = new List<SwanRun>();
+                analysis.SwanRuns = new List<SwanRun>();
             }
 
-            return parameters;
+            return analysis;
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace Obviria.BusinessObjects
 
             // Sorts by ascending angle
             directions =
-                directions.Distinct().OrderBy(x => x.Degree360).ToList().ToList();
+                directions.Distinct().OrderBy(x => x.Degree360).ToList();
             return directions;
         }
 
@@ -262,7 +262,7 @@ namespace Obviria.BusinessObjects
 
                 // Empty unless this is a 360 run; a non-empty value is what lets a polar be built
                 // further down.
-                Angle retDir = this.DirectionIncrementFor360;
+                Angle directionIncrement = this.DirectionIncrementFor360;
 
                 var polarItems = new List<SwellPolarItem>();
 
@@ -323,7 +323,7 @@ namespace Obviria.BusinessObjects
                 if (dataModel != null) modelFID = dataModel.FID;
 
                 // Only 360 runs give a polar; a single-direction analysis returns null.
-                if (!retDir.IsEmpty)
+                if (!directionIncrement.IsEmpty)
                 {
                     // Height is taken from the first run of the whole list, whatever its zone, so
                     // the list must not be empty here.
@@ -666,13 +666,13 @@ namespace Obviria.BusinessObjects
             try
             {
                 var strArr = str.Split(';');
-                int a;
-                int b;
+                int spotFID;
+                int dataModelFID;
 
-                a = int.Parse(strArr[0], System.Globalization.CultureInfo.InvariantCulture);
-                b = int.Parse(strArr[1], System.Globalization.CultureInfo.InvariantCulture);
+                spotFID = int.Parse(strArr[0], System.Globalization.CultureInfo.InvariantCulture);
+                dataModelFID = int.Parse(strArr[1], System.Globalization.CultureInfo.InvariantCulture);
 
-                ret = new SwellAnalysisKeys(a, b);
+                ret = new SwellAnalysisKeys(spotFID, dataModelFID);
             }
             catch
             {
