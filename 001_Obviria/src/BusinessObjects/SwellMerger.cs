@@ -33,8 +33,8 @@ public class SwellMerger
             throw new Exception();
         }
 
-        DateTime premiereDateDeuxiemeList = _FirstSwellList.GetFirstDate();
-        if (premiereDateDeuxiemeList > laDateDuRaccord) {
+        DateTime premiereDatePremiereList = _FirstSwellList.GetFirstDate();
+        if (premiereDatePremiereList > laDateDuRaccord) {
             throw new Exception();
         }
 
