@@ -158,7 +158,7 @@ namespace Obviria.BusinessObjects
                     var last = lastSwells[i];
                     if (last == null) {
                         // A height of 9999 marks a missing component and never starts a train.
-                        if (currentSwell.Height != 9999) {
+                        if (currentSwell.Height != DataMatrix.NoData) {
                             last = new SwellTrain() { Index = swellIndx, Date = item.Date };
                             last.Add((item.Date, currentSwell));
                             lastSwells[i] = last;
@@ -167,10 +167,10 @@ namespace Obviria.BusinessObjects
                     else {
 
 
-                        (DateTime Item1, SwellDefinition Item2) = last.Last();
+                        (DateTime lastDate, SwellDefinition lastSwell) = last.Last();
                         // d is distance from the last sample kept in this slot; hsCoef, tpCoef and
                         // dirCoef weight height, period and direction in it.
-                        currentSwell.DiffPercent(Item2, hsCoef, tpCoef, dirCoef, out d);
+                        currentSwell.DiffPercent(lastSwell, hsCoef, tpCoef, dirCoef, out d);
                         if (d < MAX_DISTANCE) {
                             last.Add((item.Date, currentSwell));
                         }
@@ -179,7 +179,7 @@ namespace Obviria.BusinessObjects
                             // missing, so trains of one sample are possible.
                             ret.Add(last);
                             lastSwells[i] = null;
-                            if (currentSwell.Height != 9999) {
+                            if (currentSwell.Height != DataMatrix.NoData) {
                                 last = new SwellTrain() { Index = swellIndx, Date = item.Date };
                                 last.Add((item.Date, currentSwell));
                                 lastSwells[i] = last;
@@ -239,9 +239,9 @@ namespace Obviria.BusinessObjects
                             // The gap must equal maxSpan exactly, so overlapping or shorter gaps
                             // are never joined in this pass.
                             if ((swellTrain2.First<(DateTime, SwellDefinition)>().Item1 - date).TotalHours == maxSpan.TotalHours) {
-                                SwellDefinition Item2 = swellTrain1.Last<(DateTime, SwellDefinition)>().Item2;
-                                SwellDefinition Item1 = swellTrain2.First<(DateTime, SwellDefinition)>().Item2;
-                                Item2.DiffPercent(Item1, out float distance);
+                                SwellDefinition train1End = swellTrain1.Last<(DateTime, SwellDefinition)>().Item2;
+                                SwellDefinition train2Start = swellTrain2.First<(DateTime, SwellDefinition)>().Item2;
+                                train1End.DiffPercent(train2Start, out float distance);
                                 if (distance < maxDistance) {
                                     ++num1;
                                     // count1 shrinks with the list, but index1 is not adjusted
@@ -253,10 +253,7 @@ namespace Obviria.BusinessObjects
                                     // passes.
                                     this.RemoveAt(index2);
                                     foreach (var tuple in swellTrain2) {
-
-                                        var tuple2 = (tuple.Item1, tuple.Item2);
-
-                                        swellTrain1.Add(tuple2);
+                                        swellTrain1.Add(tuple);
                                     }
                                     break;
                                 }
