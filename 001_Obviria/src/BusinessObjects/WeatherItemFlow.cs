@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
+using Obviria.Core;
 
 namespace Obviria.BusinessObjects;
 
@@ -183,7 +184,7 @@ public class WeatherItemFlow {
             float tempMi;
             float tempMa;
 
-            if (temp != 9999) {
+            if (temp != DataMatrix.NoData) {
                 if (temp < tempMin) {
                     tempMin = temp;
                 }
@@ -194,22 +195,22 @@ public class WeatherItemFlow {
 
             } else {
                 tempMi = item.TemperatureMin;
-                if (tempMi == 9999) {
+                if (tempMi == DataMatrix.NoData) {
                     tempMi = item.Temperature;
                 }
 
-                if (tempMi == 0 || tempMi == 9999) {
+                if (tempMi == 0 || tempMi == DataMatrix.NoData) {
 
                 } else if (tempMi < tempMin) {
                     tempMin = tempMi;
                 }
 
                 tempMa = item.TemperatureMax;
-                if (tempMa == 9999) {
+                if (tempMa == DataMatrix.NoData) {
                     tempMa = item.Temperature;
                 }
 
-                if (tempMa == 0 || tempMa == 9999) {
+                if (tempMa == 0 || tempMa == DataMatrix.NoData) {
 
                 } else if (tempMa > tempMax) {
                     tempMax = tempMa;
