@@ -183,9 +183,7 @@ namespace Obviria.BusinessObjects
             {
                 txtTeperature = $"{tempMin.FormatteForHuman()}<{temp.FormatteForHuman()}<{tempMax.FormatteForHuman()}";
             }
-            // Wind direction and speed are rebuilt from the computed properties purely for display
-            // formatting.
-            return $"[{DataModelFID}] {DateTimeFormatter.FormatteForHuman(Date, false, false)} Wind:{ReefExplorer.Angle.FromRad(WindDir.AngleRad).ToText(true, false, false, false)}° {ReefExplorer.Speed.FromKilometerHour(WindSpeed.SpeedKmH).FormatteForHuman()} {ReefExplorer.PrecipitationRate.FromKgPerM2PerS(Precipitation).FormatteForHuman()} cloud:{CloudCover:0.}% temp:{txtTeperature}";
+            return $"[{DataModelFID}] {DateTimeFormatter.FormatteForHuman(Date, false, false)} Wind:{WindDir.ToText(true, false, false, false)}° {WindSpeed.FormatteForHuman()} {ReefExplorer.PrecipitationRate.FromKgPerM2PerS(Precipitation).FormatteForHuman()} cloud:{CloudCover:0.}% temp:{txtTeperature}";
         }
         /// <summary>
         /// Compute the Icon from data of the forecast
