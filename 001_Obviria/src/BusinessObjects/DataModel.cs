@@ -85,12 +85,11 @@ namespace Obviria.BusinessObjects
         /// </summary>
         public AffineProjection GetAffineProjection(out int width, out int height)
         {
-            var pm = this;
             AffineProjection prj;
 
-            if (!string.IsNullOrEmpty(pm.Projection))
+            if (!string.IsNullOrEmpty(Projection))
             {
-                var parsed = Parse(pm.Projection);
+                var parsed = Parse(Projection);
                 width = parsed.matrixSize.Width;
                 height = parsed.matrixSize.Height;
                 prj = new AffineProjection(parsed.projection);
@@ -115,11 +114,9 @@ namespace Obviria.BusinessObjects
                 // With no Projection the box stays BoundingBox.Empty.
                 var bbox = BoundingBox.Empty;
 
-                var pm = this;
-
-                if (!string.IsNullOrEmpty(pm.Projection))
+                if (!string.IsNullOrEmpty(Projection))
                 {
-                    var parsed = Parse(pm.Projection);
+                    var parsed = Parse(Projection);
                     var width = parsed.matrixSize.Width;
                     var height = parsed.matrixSize.Height;
                     var prj = new AffineProjection(parsed.projection);
@@ -182,8 +179,7 @@ namespace Obviria.BusinessObjects
                     }
                     break;
                 }
-                // Literal 6 is the same value as PREVIMER_MED_6MIN.
-                case 6:
+                case PREVIMER_MED_6MIN:
                 {
                     if (position.Longitude < 0 && position.Latitude > 43)
                     {
