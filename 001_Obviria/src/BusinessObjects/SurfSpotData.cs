@@ -131,7 +131,7 @@ namespace Obviria.BusinessObjects
         public SurfSpotData TakeOnlyGFS(bool takeOnly3H)
         {
             MultiWeatherItemFlow multiWeather = new MultiWeatherItemFlow();
-            var wi = MultiWeatherFlow.Get(1);
+            var wi = MultiWeatherFlow.Get(DataModel.GFS);
             if (wi != null)
             {
                 // Reduces the source flow in place, so this instance is changed too.
@@ -188,7 +188,7 @@ namespace Obviria.BusinessObjects
                 // A single flow that is already mixed (FID -1) is returned as is.
                 if (MultiWeatherFlow?.Items.Count == 1)
                 {
-                    if (MultiWeatherFlow?.Items[0]?.DataModelFID == -1)
+                    if (MultiWeatherFlow?.Items[0]?.DataModelFID == DataModel.MIX)
                     {
                         return MultiWeatherFlow?.Items[0];
                     }
@@ -262,7 +262,7 @@ namespace Obviria.BusinessObjects
                 if (numberOfWeatherExisting > 1)
                     weatherItems = weatherItems.OrderBy(x => x.Date).ToList();
                 // FID -1 marks a mixed flow.
-                result = new WeatherItemFlow(-1, weatherItems);
+                result = new WeatherItemFlow(DataModel.MIX, weatherItems);
             }
 
             return result;
@@ -313,7 +313,7 @@ namespace Obviria.BusinessObjects
 
                 if (result != null)
                 {
-                    result.SetDataModelFID(-1);
+                    result.SetDataModelFID(DataModel.MIX);
                 }
             }
 
