@@ -92,11 +92,11 @@ namespace Obviria.WebSite.MVC.Models
             for (int i = 0; i < 48; i++)
             {
                 DateTime d = DateTime.UtcNow - new TimeSpan(i, 0, 0);
-                float wh = (float)(r.NextDouble() + 13.0);
+                float temperature = (float)(r.NextDouble() + 13.0);
                 v.Add(new DateAndTemperature()
                 {
                     Epoch = SuperDate.ToEpoch(d),
-                    TemperatureCelcius = wh
+                    TemperatureCelcius = temperature
                 });
             }
 
