@@ -358,7 +358,7 @@ namespace Obviria.WebSite.MVC.Models
                     // instead of dividing by zero.
                     if (poidsTotal != 0)
                     {
-                        vItem.WaveHeightMeter /= (float)poidsTotal;
+                        vItem.WaveHeightMeter /= poidsTotal;
                     }
 
                     // note:si ça merde avec NaN je suis con.
@@ -390,34 +390,34 @@ namespace Obviria.WebSite.MVC.Models
                     List<long> epochs = new List<long>();
                     List<float> values = new List<float>();
 
-                    foreach (DateAndWaveHeight date in WaveHeights)
+                    foreach (DateAndWaveHeight reading in WaveHeights)
                     {
-                        epochs.Add(date.Epoch);
-                        values.Add(date.WaveHeightMeter);
+                        epochs.Add(reading.Epoch);
+                        values.Add(reading.WaveHeightMeter);
                     }
 
                     sb.Append("var tepochsBuoy=[");
                     bool first = true;
-                    foreach (DateAndWaveHeight date in WaveHeights)
+                    foreach (DateAndWaveHeight reading in WaveHeights)
                     {
                         if (!first)
                             sb.Append(",");
 
-                        sb.Append(date.Epoch);
+                        sb.Append(reading.Epoch);
                         first = false;
                     }
                     sb.Append("]; ");
 
                     sb.Append("var valuesBuoy=[");
                     first = true;
-                    foreach (DateAndWaveHeight date in WaveHeights)
+                    foreach (DateAndWaveHeight reading in WaveHeights)
                     {
                         if (!first)
                             sb.Append(",");
 
                         // Invariant culture keeps "." as the decimal mark; a comma would break the
                         // array syntax.
-                        string txt = date.WaveHeightMeter.ToString(CultureInfo.InvariantCulture);
+                        string txt = reading.WaveHeightMeter.ToString(CultureInfo.InvariantCulture);
                         sb.Append(txt);
                         first = false;
                     }
