@@ -82,7 +82,7 @@ namespace Obviria.WidgetModels
                 if ((object)this._Item.Swell == null)
                     return 0.0f;
                 // Adds a half turn to the swell direction, e.g. 90 becomes 270, wrapped into 0..360.
-                return (180.0f + (float)this._Item.Swell.Dir) % 360.0f;
+                return (180.0f + this._Item.Swell.Dir) % 360.0f;
             }
         }
         /// <summary>
@@ -358,58 +358,58 @@ namespace Obviria.WidgetModels
             List<ValueTuple<string, WAWDay>> varalerts = new List<ValueTuple<string, WAWDay>>();
             foreach (var itrAlerts_ in AllAlerts_)
             {
-                string buol_Message_ = "";
+                string message = "";
 
 
-                SuperDate dayDate_ = SuperDate.FromNow(itrAlerts_.DayDate.TimeZone); // Which is local time to the spot
+                SuperDate nowAtSpot = SuperDate.FromNow(itrAlerts_.DayDate.TimeZone); // Which is local time to the spot
 
                 // Positive for future days, the opposite sign to GetDayName's count, hence the
                 // negation below.
-                int diffDays = (itrAlerts_.DayDate.LocalMidnight.UtcDate - dayDate_.LocalMidnight.UtcDate).Days;
+                int diffDays = (itrAlerts_.DayDate.LocalMidnight.UtcDate - nowAtSpot.LocalMidnight.UtcDate).Days;
 
-                var strTimeAgo_ = WAWDay.GetDayName(-diffDays, itrAlerts_.DayDate);
+                var dayName = WAWDay.GetDayName(-diffDays, itrAlerts_.DayDate);
 
                 switch (diffDays)
                 {
                     case 0:
                     case 1:
                         if (itrAlerts_.NbStars == 1)
-                            buol_Message_ = "Alerte Rouge pour "+strTimeAgo_;
+                            message = "Alerte Rouge pour "+dayName;
                         else
-                            buol_Message_ = "Alerte Ecarlate pour " + strTimeAgo_;
+                            message = "Alerte Ecarlate pour " + dayName;
                         break;
                     case 2:
                         if (itrAlerts_.NbStars < 3)
-                            buol_Message_ = "Alerte pour " + strTimeAgo_;
+                            message = "Alerte pour " + dayName;
                         else
-                            buol_Message_ = "Alerte Ecarlate pour " + strTimeAgo_;
+                            message = "Alerte Ecarlate pour " + dayName;
                         break;
                     case 3:
                         if (itrAlerts_.NbStars == 1)
-                            buol_Message_ = "Alerte pour " + strTimeAgo_;
+                            message = "Alerte pour " + dayName;
                         else
-                            buol_Message_ = "Alerte Rouge pour " + strTimeAgo_;
+                            message = "Alerte Rouge pour " + dayName;
                         break;
                     case 4:
                         if (itrAlerts_.NbStars < 3)
-                            buol_Message_ = "Alerte pour " + strTimeAgo_;
+                            message = "Alerte pour " + dayName;
                         else
-                            buol_Message_ = "Alerte Rouge pour " + strTimeAgo_;
+                            message = "Alerte Rouge pour " + dayName;
                         break;
                     case 5:
                     case 6:
-                        buol_Message_ = "Alerte pour " + strTimeAgo_;
+                        message = "Alerte pour " + dayName;
                         break;
                     case 7:
                     case 8:
                     case 9:
                         if (itrAlerts_.NbStars > 0)
-                            buol_Message_ = "Alerte à confirmer pour " + strTimeAgo_;
+                            message = "Alerte à confirmer pour " + dayName;
                         break;
                 }
 
-                if (!string.IsNullOrEmpty(buol_Message_))
-                    varalerts.Add(new ValueTuple<string, WAWDay>(buol_Message_, itrAlerts_));
+                if (!string.IsNullOrEmpty(message))
+                    varalerts.Add(new ValueTuple<string, WAWDay>(message, itrAlerts_));
             }
             return varalerts;
         }
