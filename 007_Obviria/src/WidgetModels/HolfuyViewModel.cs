@@ -120,8 +120,8 @@ namespace Obviria.WidgetModels
                 TimeSpan Duration_ = TimeSpan.MaxValue;
                 try
                 {
-                    var varmatches = _Root.updated.Split(new string[]{"<b>", "</b>"}, StringSplitOptions.RemoveEmptyEntries);                        
-                    foreach (var itr in varmatches)
+                    var parts = _Root.updated.Split(new string[]{"<b>", "</b>"}, StringSplitOptions.RemoveEmptyEntries);                        
+                    foreach (var itr in parts)
                     {
                         int itrSeconds = 0;
                         if(int.TryParse(itr, out itrSeconds))
