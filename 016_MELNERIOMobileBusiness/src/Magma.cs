@@ -85,7 +85,7 @@ namespace MELNERIO.Mobile.Business
                 int currentSpotFID = Preferences.StartupSurfSpotFID_v22;
                 var surfSpot = SurfSpotList.Get(currentSpotFID);
                 if (surfSpot == null)
-                    surfSpot = new SurfSpot() { FID = 1292, Name = "Labenne", ShortName = "Labenne Short" };
+                    surfSpot = new SurfSpot() { FID = Obviria.BusinessObjects.SurfSpot.LABENNE_FID, Name = "Labenne", ShortName = "Labenne Short" };
                 return surfSpot;
             }
         }
@@ -115,9 +115,9 @@ namespace MELNERIO.Mobile.Business
             {
                 var zoneAndSpotUri = MELNERIOUrls.GetZoneAndSpotsUri(IncludeWorldClass);
                 Stream stream = null;
-                var v = HttpDownloader.GetFileFromCache(zoneAndSpotUri);
-                if (v != null)
-                    stream = v.Stream;
+                var cachedFile = HttpDownloader.GetFileFromCache(zoneAndSpotUri);
+                if (cachedFile != null)
+                    stream = cachedFile.Stream;
                 SurfSpotList surfSpots;
                 SurfZoneList surfZones;
                 Dictionary<int,int> migrationMapping;
@@ -190,11 +190,11 @@ namespace MELNERIO.Mobile.Business
         public static bool UpdateFromInternet()
         {
             Logger.Info("PROUT!!");
-            bool s = true;
+            bool success = true;
             using (new FunctionLogger("Magma.UpdateFromInternet"))
             try
             {
-                s = LoadSpotsAndZonesFromInternet(); //(1) zones & spots
+                success = LoadSpotsAndZonesFromInternet(); //(1) zones & spots
                 LoadFavoritesFromCache();
                 // Must run after the lists and favourites are loaded, because the migration looks
                 // up new ids in SurfSpotList and rewrites Favorites.
@@ -202,10 +202,10 @@ namespace MELNERIO.Mobile.Business
             }
             catch (Exception ex)
             {
-                s =false;
+                success =false;
                 Logger.Error(ex, "UpdateFromInternet");
             }
-            return s;
+            return success;
         }
 
         /// <summary>
@@ -278,22 +278,22 @@ namespace MELNERIO.Mobile.Business
                             // the list.
                             for (int n = 0; n < Favorites.Count; ++n)
                             {
-                                var surfSpot2 = Favorites[n];
-                                int value2;
-                                if (MigrationSurfSpotMapping.TryGetValue(surfSpot2.FID, out value2))
+                                var favorite = Favorites[n];
+                                int newFid;
+                                if (MigrationSurfSpotMapping.TryGetValue(favorite.FID, out newFid))
                                 {
-                                    var surfSpot3 = SurfSpotList.Get(value2);
-                                    if (surfSpot3 == null) // entre temps, ce surfspot à disparu de la liste.
-                                        preferredSpotsToDelete.Add(surfSpot2);
+                                    var migratedSpot = SurfSpotList.Get(newFid);
+                                    if (migratedSpot == null) // entre temps, ce surfspot à disparu de la liste.
+                                        preferredSpotsToDelete.Add(favorite);
                                     else
-                                        Favorites[n] = surfSpot3;
+                                        Favorites[n] = migratedSpot;
                                     favoritesModified = true;
                                 }
                             }
 
-                            foreach (var surfSpot2 in preferredSpotsToDelete)
+                            foreach (var spotToDelete in preferredSpotsToDelete)
                             {
-                                Favorites.Remove(surfSpot2);
+                                Favorites.Remove(spotToDelete);
                                 favoritesModified = true;
                             }
                         }
@@ -338,7 +338,7 @@ namespace MELNERIO.Mobile.Business
             if (Favorites == null)
             {
                 SurfSpot defaultSpot = null;
-                var landesZone = SurfZoneList.Where((SurfZone sz) => { return sz.FID == 11; }).FirstOrDefault();
+                var landesZone = SurfZoneList.Where((SurfZone sz) => { return sz.FID == Obviria.BusinessObjects.SurfZone.Landes; }).FirstOrDefault();
                 if (landesZone != null)
                     defaultSpot = SurfSpotList.Where((SurfSpot ss) => { return ss.FID == landesZone.DefaultSurfSpotFID; }).FirstOrDefault();
                 Favorites = new List<SurfSpot>();
