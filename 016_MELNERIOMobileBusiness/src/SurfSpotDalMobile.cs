@@ -113,7 +113,7 @@ namespace MELNERIO.Mobile.Business
         /// <summary>
         /// The default spot of the Landes zone (FID 11), as the app's first favourite.
         /// </summary>
-        public Obviria.BusinessObjects.SurfSpot DefaultSurfSpot => Get(GetSurfZone(11)?.DefaultSurfSpotFID ?? -1);
+        public Obviria.BusinessObjects.SurfSpot DefaultSurfSpot => Get(GetSurfZone(Obviria.BusinessObjects.SurfZone.Landes)?.DefaultSurfSpotFID ?? -1);
 
         /// <summary>
         /// The app keeps no spot files.
