@@ -331,10 +331,9 @@ namespace MELNERIO.Mobile.Business
                     
 
                         var ident = "";
-                        var countFunctions = initialCountFunctions;
                         // Indents by depth minus one, so the "-" line lines up with its matching
                         // "+" line.
-                        for (int i = 0; i < countFunctions - 1; i++)
+                        for (int i = 0; i < initialCountFunctions - 1; i++)
                         {
                             ident += "|   ";
                         }
