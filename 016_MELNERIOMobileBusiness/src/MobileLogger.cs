@@ -36,7 +36,7 @@ namespace MELNERIO.Mobile.Business
                 string identation = "";
                 // One tab per nesting level, built from the depth pushed by FunctionLogger.
                 for (int n = 0; n < Identation; ++n)
-                    identation = "\t" + identation; ;
+                    identation = "\t" + identation;
                 return String.Format("#MELNERIO {0} #{1:00} {2}{3}", time, ThreadId, identation,Text);
             }
             catch { return "-"; }
