@@ -223,7 +223,7 @@ namespace MELNERIO.Mobile.Business
                     graphicsFromView.SaveState();
                     graphicsFromView.Clip(rect);
                     graphicsFromView.DrawBlurImage(graphics.Surface as SKSurface,
-                        new Point2D((int)0, (int)0),
+                        new Point2D(0, 0),
                         (float)_DpiMultiplicator * 8);
                     graphicsFromView.RestoreState();
                 }
@@ -241,7 +241,7 @@ namespace MELNERIO.Mobile.Business
             using (var graphics = GenGraphics.CreateHardwareAcceleratedOpenGL(size, grContext))
             {
                 graphics.DrawBlurImage(surface,
-                            new Point2D((int)0, (int)0),
+                            new Point2D(0, 0),
                             maskSize);
 
                 using (var gBmp = GenGraphics.FromBitmap(bmp))
@@ -260,7 +260,7 @@ namespace MELNERIO.Mobile.Business
 
             var viewRectangle = ZoomedViewRectangle;
 
-            float radiusRatio = 0f;
+            float scaleRatio = 0f;
             // For each visible day, draws only the part inside the view, mapping the visible
             // fraction to an hour range.
             for (int i = daysInView.startInView; i <= daysInView.endInView; i++)
@@ -305,12 +305,12 @@ namespace MELNERIO.Mobile.Business
                         _HourMinMax.WithNewStartHour(startHour).WithNewEndHour(endHour),
                         options,
                         (float)ZoomX,
-                        widthOfLegendOnTheLeftOfThat - 0
+                        widthOfLegendOnTheLeftOfThat
                         );
 
                     // The scale ratio of the last day drawn sets the separator width in the second
                     // loop.
-                    radiusRatio = maker.ScaleRatio;
+                    scaleRatio = maker.ScaleRatio;
 
                     maker.LayerBackground = Magma.Preferences.DebugLayerBackground;
                     maker.LayerBaselines = Magma.Preferences.DebugLayerBaselines;
@@ -336,7 +336,6 @@ namespace MELNERIO.Mobile.Business
             // Separators are drawn after all days so no day image covers them.
             for (int i = daysInView.startInView; i <= daysInView.endInView; i++)
             {
-                var date = _FirstDay.AddDays(i);
                 var originalRectangle = GetDayRectangle(i);
 
                 var rectOnView = originalRectangle;
@@ -344,7 +343,7 @@ namespace MELNERIO.Mobile.Business
 
                 var relToViewX = (rectOnView.Location - new Size2D((int)ZoomedViewLeftPosition, 0)).X;
 
-                var whiteLineWidth = 1f * radiusRatio;
+                var whiteLineWidth = 1f * scaleRatio;
                 graphics.DrawLine(new Point2DF(relToViewX, 0), new Point2DF(relToViewX, rectOnView.Height), GenColor.White, whiteLineWidth, false, false);
             }
         }
