@@ -85,9 +85,9 @@ namespace MELNERIO.Mobile.Business
             {
                 // Wide case: a 300-high chart gives 115-wide days and a legend of 115*0.43+5 =
                 // 54.45.
-                retVal._SurfoDayWidth = (float)(retVal._SurfoHeight * 115f / 300f);
+                retVal._SurfoDayWidth = retVal._SurfoHeight * 115f / 300f;
                 retVal._LegendWidth = retVal._SurfoDayWidth * 0.43f + 5f;
-                numberOfSurfDaysInView = (workingArea.Width - retVal._LegendWidth) / (float)retVal.SurfoDayWidth;
+                numberOfSurfDaysInView = (workingArea.Width - retVal._LegendWidth) / retVal.SurfoDayWidth;
             }
             else
             {
