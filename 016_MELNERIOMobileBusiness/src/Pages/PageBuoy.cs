@@ -76,7 +76,6 @@ namespace MELNERIO.Mobile.Business.Pages
             try
             {
                 // load in a 32-bit RGBA image
-                imageSize = new Size2D(imageSize.Width, imageSize.Height);
                 SKBitmap oBitmap = new SKBitmap(imageSize.Width, imageSize.Height, true);
 
                 GenGraphics gy = new GenGraphics(new SkiaSharp.SKCanvas(oBitmap));
