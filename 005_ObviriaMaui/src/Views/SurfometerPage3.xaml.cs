@@ -116,7 +116,7 @@ public partial class SurfometerPage3 : ContentPage
 
     public void SetSurfometerPage(PageSurfometerWaw pageSurfometer)
     {
-        _PageWaw = pageSurfometer as PageSurfometerWaw;
+        _PageWaw = pageSurfometer;
 		if (_PageWaw == null)
 		{
 			_PageWaw = new PageSurfometerWaw(Magma.CurrentSpot);
@@ -154,7 +154,7 @@ public partial class SurfometerPage3 : ContentPage
 	/// Example: with a legend of 100 px at zoom 1, a day width of 300 px and a view left of 200 px,
 	/// (200 + 100) / 300 = 1.0, which is the start of day 1.
 	/// </summary>
-	private double CurrentDay => (_SuperCanvas.ZoomedViewLeftPosition + ZoomedLegendWidth) / (double)_SuperCanvas.ZoomedDayWidth;
+	private double CurrentDay => (_SuperCanvas.ZoomedViewLeftPosition + ZoomedLegendWidth) / _SuperCanvas.ZoomedDayWidth;
 
 	protected override void OnDisappearing()
 	{
@@ -402,16 +402,16 @@ public partial class SurfometerPage3 : ContentPage
 			return;
 		}
 
-		var wavDay = _PageWaw.WAWTableViewModel.WAWDays.Where(day => day.Items.First().Date == surfDayDate).FirstOrDefault();
+		var wawDay = _PageWaw.WAWTableViewModel.WAWDays.Where(day => day.Items.First().Date == surfDayDate).FirstOrDefault();
 		this.BindingContext = surfDay;
 
-        Angle offshoreo = Angle.Empty;
+        Angle offshoreWindHeading = Angle.Empty;
         if (_PageWaw?.SurfSpotData?.SurfSpot != null)
 		{
-            offshoreo = _PageWaw.SurfSpotData.SurfSpot.OffshoreWindHeading;
+            offshoreWindHeading = _PageWaw.SurfSpotData.SurfSpot.OffshoreWindHeading;
         }
 
-        InfoDayPopup.Show(wavDay, surfDay, _PageWaw.Sunsetrise, offshoreo);
+        InfoDayPopup.Show(wawDay, surfDay, _PageWaw.Sunsetrise, offshoreWindHeading);
 	}
 
 	private async Task HideInfoSpot()
@@ -523,7 +523,7 @@ public partial class SurfometerPage3 : ContentPage
 
 		// Uses the render target size in device pixels, and reapplies it on every frame so size
 		// and orientation changes are picked up.
-		var pointeurSize = new Size2D(args.BackendRenderTarget.Width, args.BackendRenderTarget.Height);
+		var renderTargetSize = new Size2D(args.BackendRenderTarget.Width, args.BackendRenderTarget.Height);
 
 		// 3. Obtenir le canevas Skia
 		SKSurface surface = args.Surface;
@@ -546,7 +546,7 @@ public partial class SurfometerPage3 : ContentPage
 		// ======= MISE A JOUR DES ANIMS, BOUNDS ET MOMENTUM
 
 
-		this._SuperCanvas.ClientSize = pointeurSize;
+		this._SuperCanvas.ClientSize = renderTargetSize;
 
 		this.ManageReplakAndBoundAndZoomAnimations();
 
@@ -561,7 +561,7 @@ public partial class SurfometerPage3 : ContentPage
 		{
 
 
-			using (var gg = new GenGraphics(surface, pointeurSize))
+			using (var gg = new GenGraphics(surface, renderTargetSize))
 			{
     			gg.Clear(global::GenDrawing.GenColor.Black);
 
@@ -675,7 +675,7 @@ public partial class SurfometerPage3 : ContentPage
 			}
 			else if(!_IsTouchDown && _MomentumManager.IsQuiet) // attend la fin du momentum
 			{
-				var currentDay = ((double)this.CurrentDay);
+				var currentDay = this.CurrentDay;
 				// The 0.01 day tolerance stops a new animation from starting on every frame once
 				// the view is already aligned.
 				if(Math.Abs(currentDay - Math.Round(currentDay)) > 0.01) // si on n'est pas déjà recalé sur un jour
