@@ -88,23 +88,23 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
     {
         return (fid) switch
         {
-            1 => "GFS",
-            2 => "SST",
-            3 => "WW3",
-            4 => "Previmer",
-            5 => "Previmer",
-            6 => "Previmer",
-            10 => "WC",
-            11 => "FNMOC MED",
-            13 => "GWES",
+            DataModel.GFS => "GFS",
+            DataModel.SST => "SST",
+            DataModel.WW3 => "WW3",
+            DataModel.PREVIMER_GLOBAL => "Previmer",
+            DataModel.PREVIMER_NORGAS_2MIN => "Previmer",
+            DataModel.PREVIMER_MED_6MIN => "Previmer",
+            DataModel.WC => "WC",
+            DataModel.FNMOC_MED => "FNMOC MED",
+            DataModel.GWES => "GWES",
             16 => "OFS",
-            18 => "Copernicus",
-            20 => "Copernicus",
-            22 => "Copernicus",
-            24 => "Copernicus",
-            30 => "Arome",
-            31 => "Arome",
-            32 => "Arpège",
+            DataModel.COP_MEDSEA => "Copernicus",
+            DataModel.COP_NWSHELF => "Copernicus",
+            DataModel.COP_WAVE_NWSHELF => "Copernicus",
+            DataModel.COP_WAVE_MEDSEA => "Copernicus",
+            DataModel.AROME => "Arome",
+            DataModel.AROME_HR => "Arome",
+            DataModel.ARPEGE => "Arpège",
             _ => "-",
         };
     }
@@ -160,18 +160,18 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
         // All text and glyph sizes scale from a 56-pixel reference cell. A 200 px cell gives a
         // scale of about 3.57.
         float size = cellWidth / 56f;
-        float spacingTextSmallF = size * 10;
-        float spacingTextBiggerF = size * 7;
+        float hourFontSize = size * 10;
+        float headerFontSize = size * 7;
 
         Rectangle2D rectangle = new(0, y, cellWidth - 1, cellHeight / 2 - 1);
         // Header
-        screenGraphics.DrawText("Heure", lFontName, spacingTextBiggerF, lFontColor, rectangle.ToRectangle2DF(),
+        screenGraphics.DrawText("Heure", lFontName, headerFontSize, lFontColor, rectangle.ToRectangle2DF(),
             lMesure, GenStringAlignment.Center, GenStringAlignment.Center, true);
 
 
         rectangle = rectangle.Shift(new Size2D(cellWidth, 0));
 
-        screenGraphics.DrawText("Taille (m)", lFontName, spacingTextBiggerF, lFontColor, rectangle.ToRectangle2DF(),
+        screenGraphics.DrawText("Taille (m)", lFontName, headerFontSize, lFontColor, rectangle.ToRectangle2DF(),
             lMesure, GenStringAlignment.Center, GenStringAlignment.Center, true);
         // Stored for hit testing in Frame_Down. It is only valid after a first paint, and before
         // that the touch is tested against a default rectangle.
@@ -180,7 +180,7 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
 
         rectangle = rectangle.Shift(new Size2D(cellWidth, 0));
 
-        screenGraphics.DrawText($"Période (s)", lFontName, spacingTextBiggerF, lFontColor, rectangle.ToRectangle2DF(),
+        screenGraphics.DrawText($"Période (s)", lFontName, headerFontSize, lFontColor, rectangle.ToRectangle2DF(),
             lMesure, GenStringAlignment.Center, GenStringAlignment.Center, true);
         _WavePeriodTitleRect = rectangle;
 
@@ -188,12 +188,12 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
         rectangle = rectangle.Shift(new Size2D(cellWidth, 0));
 
 
-        screenGraphics.DrawText("Météo", lFontName, spacingTextBiggerF, lFontColor, rectangle.ToRectangle2DF(),
+        screenGraphics.DrawText("Météo", lFontName, headerFontSize, lFontColor, rectangle.ToRectangle2DF(),
             lMesure, GenStringAlignment.Center, GenStringAlignment.Center, true);
 
         rectangle = rectangle.Shift(new Size2D(cellWidth, 0));
 
-        screenGraphics.DrawText($"Vent", lFontName, spacingTextBiggerF, lFontColor, rectangle.ToRectangle2DF(),
+        screenGraphics.DrawText($"Vent", lFontName, headerFontSize, lFontColor, rectangle.ToRectangle2DF(),
             lMesure, GenStringAlignment.Center, GenStringAlignment.Center, true);
 
         // Décale une ligne
@@ -206,7 +206,7 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
             {
                 _AppearanceStopWatch = Stopwatch.StartNew();
             }
-            double lHours = _AppearanceStopWatch.ElapsedMilliseconds;
+            double lElapsedMs = _AppearanceStopWatch.ElapsedMilliseconds;
 
             for (var hour = 0; hour < 24; hour++)
             {
@@ -214,27 +214,27 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
                 // Row N starts appearing N*100 ms after the stopwatch started and takes 500 ms to
                 // go fully opaque. At 350 ms, row 2 is at 0.3 and row 4 is still hidden. Later
                 // rows skip drawing entirely while negative.
-                double lEllapsed = (lHours - (hour * 100)) / 500;
+                double lRowProgress = (lElapsedMs - (hour * 100)) / 500;
                 // Without animation every row is drawn at full opacity, so the stopwatch value has
                 // no effect. The paint handler always passes false here.
                 if (!animate)
-                    lEllapsed = 1;
-                if (lEllapsed < 0)
+                    lRowProgress = 1;
+                if (lRowProgress < 0)
                     continue;
-                if (lEllapsed > 1)
-                    lEllapsed = 1;
+                if (lRowProgress > 1)
+                    lRowProgress = 1;
 
                 // Si on est en dehors de la période entre le lever et le coucher du soleil
                 bool lIsNightTime = false;
                 WAWItem lWawItem = lWAWItemViewModel.GetItem();
-                var lWawSuper = new SuperDate(new UtcDate(lWawItem.Date), _Sunsetrise.Item1.TimeZone);
+                var lItemDate = new SuperDate(new UtcDate(lWawItem.Date), _Sunsetrise.Item1.TimeZone);
                 // Comparison is on UTC hours only, so the sunrise hour and the sunset hour
                 // themselves count as night. Minutes are ignored.
                 int lSunriseHour = _Sunsetrise.Item1.UtcDate.Hour;
                 int lSunsetHour = _Sunsetrise.Item2.UtcDate.Hour;
                 if (lSunriseHour <= lSunsetHour
-                    ? (lWawSuper.UtcDate.Hour <= lSunriseHour || lWawSuper.UtcDate.Hour >= lSunsetHour)
-                    : (lWawSuper.UtcDate.Hour <= lSunriseHour && lWawSuper.UtcDate.Hour >= lSunsetHour))
+                    ? (lItemDate.UtcDate.Hour <= lSunriseHour || lItemDate.UtcDate.Hour >= lSunsetHour)
+                    : (lItemDate.UtcDate.Hour <= lSunriseHour && lItemDate.UtcDate.Hour >= lSunsetHour))
                     lIsNightTime = true;
 
                 // Dessin du bloc d'heure
@@ -243,7 +243,7 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
                     screenGraphics.FillRectangle(rectangle, GenColor.FromArgb(200, 200, 210));
 
                 if (lWAWItemViewModel != null)
-                    screenGraphics.DrawText(lWAWItemViewModel.Hour, lFontName, spacingTextSmallF, lFontColor, rectangle.ToRectangle2DF(),
+                    screenGraphics.DrawText(lWAWItemViewModel.Hour, lFontName, hourFontSize, lFontColor, rectangle.ToRectangle2DF(),
                         lMesure, GenStringAlignment.Center, GenStringAlignment.Center, true);
 
                 rectangle = rectangle.Shift(new Size2D(cellWidth, 0));
@@ -308,7 +308,7 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
                         LayerSwell lSwellDrawingLayer = new LayerSwell(null, null, (Swell)null, null, LatLon.Empty);
 
                         lSwellDrawingLayer.DrawFlecheVague(screenGraphics, (Point2DF)rectangle.Center,
-                            (float)((lWAWItemViewModel.HsDir + 180) * lEllapsed), lWAWItemViewModel.GetItem().Swell.Tp, size, false, true, true);
+                            (float)((lWAWItemViewModel.HsDir + 180) * lRowProgress), lWAWItemViewModel.GetItem().Swell.Tp, size, false, true, true);
                     }
                 }
 
@@ -345,11 +345,11 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
                 // The fade overlay spans the whole row width, not only the last cell, so every
                 // column of a partly shown row fades together.
                 rectangle = new Rectangle2D(0, rectangle.Top, totalWidthPixel, rectangle.Height);
-                if (lEllapsed != 1)
+                if (lRowProgress != 1)
                 {
                     // Alpha is the inverse of progress: at 0.3 the white layer is about 178/255
                     // opaque, and at 1 nothing is drawn.
-                    var lFadeColor = GenColor.FromArgb((byte)((1 - lEllapsed) * 255), GenColor.White);
+                    var lFadeColor = GenColor.FromArgb((byte)((1 - lRowProgress) * 255), GenColor.White);
                     screenGraphics.FillRectangle(rectangle, lFadeColor);
                 }
 
@@ -357,11 +357,11 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
             }
 
             // Affichage des modèles de vent
-            var lWawSouce = _WAWDay.WawItemViewModels.Select((t) => t.GetItem().WeatherDataModelFID).Distinct().Where((t) => t != -1);
+            var lWeatherModelFids = _WAWDay.WawItemViewModels.Select((t) => t.GetItem().WeatherDataModelFID).Distinct().Where((t) => t != -1);
             // The label is plural only when more than one distinct model remains after filtering.
-            string lModels = $"{(lWawSouce.Count() > 1 ? "Modèles" : "Modèle")} de vent: ";
+            string lModels = $"{(lWeatherModelFids.Count() > 1 ? "Modèles" : "Modèle")} de vent: ";
             bool lFirst = true;
-            foreach (var lItem in lWawSouce)
+            foreach (var lItem in lWeatherModelFids)
             {
                 if (!lFirst)
                     lModels += ", ";
@@ -369,7 +369,7 @@ public partial class WawContentView2 : Microsoft.Maui.Controls.ContentView
                 lFirst = false;
             }
             Rectangle2DF lSourceRectangle = new Rectangle2DF(2, y, totalWidthPixel, cellHeight / 2);
-            screenGraphics.DrawText(lModels, lFontName, spacingTextBiggerF, GenColor.FromArgb(150, GenColor.Black), lSourceRectangle,
+            screenGraphics.DrawText(lModels, lFontName, headerFontSize, GenColor.FromArgb(150, GenColor.Black), lSourceRectangle,
                 false, GenStringAlignment.Near, GenStringAlignment.Center, true);
 
             // The white overlay hides the canvas until the first full draw and is then faded out
