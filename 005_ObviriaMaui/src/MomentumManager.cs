@@ -82,22 +82,22 @@ public class MomentumManager
 	public float OnFrame()
 	{
 		var prevVelocity = _Velocity;
-		var fromTime2 = _Sw.ElapsedTicks;
-		var actualTimeSpan = (fromTime2 - _PreviousFrameTime) / (double)Stopwatch.Frequency;
+		var nowTicks = _Sw.ElapsedTicks;
+		var actualTimeSpan = (nowTicks - _PreviousFrameTime) / (double)Stopwatch.Frequency;
 
 		if (actualTimeSpan > 100e-3f) actualTimeSpan = 100e-3f;
 
-		_PreviousFrameTime = fromTime2;
+		_PreviousFrameTime = nowTicks;
 
 		if (IsFingerDown)
 		{
-			float OnX;
+			float fingerDeltaX;
 
-			if (_PreviousFingerDisplacementXSincePanStart == NO_X) OnX = _FingerDisplacementXSincePanStart;
+			if (_PreviousFingerDisplacementXSincePanStart == NO_X) fingerDeltaX = _FingerDisplacementXSincePanStart;
 
-			else OnX = _FingerDisplacementXSincePanStart - _PreviousFingerDisplacementXSincePanStart;
+			else fingerDeltaX = _FingerDisplacementXSincePanStart - _PreviousFingerDisplacementXSincePanStart;
 
-			_Velocity = OnX / actualTimeSpan;
+			_Velocity = fingerDeltaX / actualTimeSpan;
 
 			if (!Bounds.IsEmpty && ((X < Bounds.Min && _Velocity < 0) || X > Bounds.Max && _Velocity > 0))
 			{
@@ -116,14 +116,14 @@ public class MomentumManager
 			if (X < Bounds.Min)
 			{
 				Logger.Info($"MomentumManager : case X<Bounds.Min (X={X:0.0} < Bounds.Min={Bounds.Min:0.0}");
-				var x = Bounds.Min - X;
+				var overshoot = Bounds.Min - X;
 				if (_Velocity >= 0)
 				{
 					/*
 					 * Le HeadRube revient vers la butée , on calcule la durée de cycle par moyenne liée à la distance d'impact à la bute.
 					 */
 
-					_Velocity = (BounceSize + x) / 20f / actualTimeSpan;
+					_Velocity = (BounceSize + overshoot) / 20f / actualTimeSpan;
 
 					float d = (float)(_Velocity * actualTimeSpan);
 
@@ -140,15 +140,15 @@ public class MomentumManager
 				else
 				{
 					Logger.Info($"  Sub case : _Velocity<0 (_Velocity={_Velocity})");
-					_Velocity += (10 + x / 10f) / actualTimeSpan;
+					_Velocity += (10 + overshoot / 10f) / actualTimeSpan;
 				}
 			}
 			else if (X > Bounds.Max)
 			{
-				var x = X - Bounds.Max;
+				var overshoot = X - Bounds.Max;
 				if (_Velocity < 0)
 				{
-					_Velocity = -((BounceSize + x) / 20f) / actualTimeSpan;
+					_Velocity = -((BounceSize + overshoot) / 20f) / actualTimeSpan;
 					float d = (float)(_Velocity * actualTimeSpan);
 					if (X + d < Bounds.Max)
 					{
@@ -159,7 +159,7 @@ public class MomentumManager
 				}
 				else
 				{
-					_Velocity -= (10 + x / 10f) / actualTimeSpan;
+					_Velocity -= (10 + overshoot / 10f) / actualTimeSpan;
 				}
 			}
 			else
@@ -168,11 +168,11 @@ public class MomentumManager
 				 * On est entre les bornes
 				 * On calcule la décel à appliquer pour l'intervalle de temps écoulé depuis le dernier cycle
 				 */
-				var v2 = decelerationconst / actualTimeSpan;
+				var velocityDrop = decelerationconst / actualTimeSpan;
 
-				if (v2 > Math.Abs(_Velocity)) _Velocity = 0;
-				else if (_Velocity > 0) _Velocity -= v2;
-				else _Velocity += v2;
+				if (velocityDrop > Math.Abs(_Velocity)) _Velocity = 0;
+				else if (_Velocity > 0) _Velocity -= velocityDrop;
+				else _Velocity += velocityDrop;
 			}
 		}
 		
