@@ -110,7 +110,7 @@ public class MapPageSpotListVM : INotifyPropertyChanged
             {
                 // Lower-casing both sides makes the name search case-insensitive.
                 var typedLower = _TypedText.ToLower();
-                foreach (var spot in Magma.SurfSpotList.Where((spotName) => spotName.Name.ToLower().Contains(typedLower)).ToList())
+                foreach (var spot in Magma.SurfSpotList.Where((spot) => spot.Name.ToLower().Contains(typedLower)).ToList())
                 {
                     // Spots whose FID is below 40 are left out of search results.
                     if (spot.FID >= 40)
