@@ -52,7 +52,7 @@ public partial class MapPage : Microsoft.Maui.Controls.ContentPage
         // Example: a multiplicator of 4 gives 2, a multiplicator of 1 gives 0.
         float i = (float)(Math.Log(_DpiMultiplicator) / Math.Log(2.0));
 
-        GeoLayer chartLayer = ChartingApiWithoutIoc.CreateChartLayer(Obviria.BusinessObjects.ChartSource.OpenStreetMap, (float)i);   
+        GeoLayer chartLayer = ChartingApiWithoutIoc.CreateChartLayer(Obviria.BusinessObjects.ChartSource.OpenStreetMap, i);   
                                                                
         geoLayerCollection.Add(chartLayer);
 
@@ -395,8 +395,8 @@ public partial class MapPage : Microsoft.Maui.Controls.ContentPage
         await Task.WhenAll(searchPanelTask, magnifierTask, backIconTask);
 
         // On désactive/active les icones pour ne plus bloquer le touch sauf quand le panneau est affiché
-        LoopIcon.IsVisible = show ? false : true;
-        BackIcon.IsVisible = show ? true : false;
+        LoopIcon.IsVisible = !show;
+        BackIcon.IsVisible = show;
     }
 
     private async Task ShowHidePanel(Microsoft.Maui.Controls.Frame frame, bool show)
