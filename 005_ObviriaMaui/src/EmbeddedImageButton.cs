@@ -47,9 +47,9 @@ public class EmbeddedImageButton : ImageButton
 
         // The first loaded assembly whose full name starts with the prefix is used; null if none
         // matches.
-        var callingAssemnbly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(ass => ass.FullName.StartsWith(assemblyName));
+        var resourceAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(ass => ass.FullName.StartsWith(assemblyName));
 
-        var imagesource = ImageSource.FromResource(imagePath, callingAssemnbly);
+        var imagesource = ImageSource.FromResource(imagePath, resourceAssembly);
 
         Source = imagesource;
     }
