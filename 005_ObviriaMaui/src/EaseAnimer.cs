@@ -9,7 +9,7 @@ public class EaseAnimer
 {
 	public enum EaseType { Linear, EaseInOut };
 
-	EaseType EasyType { get; set; }
+	EaseType EaseKind { get; set; }
 	public Double Coef01 { get; set; }
 	public ReefExplorer.Duration Duration { get; set; }
 
@@ -21,7 +21,7 @@ public class EaseAnimer
 
 	public EaseAnimer(ReefExplorer.Duration duration, double from, double to, EaseType easeType = EaseType.Linear)
 	{
-		EasyType = easeType;
+		EaseKind = easeType;
 		_SW = Stopwatch.StartNew();
 		Duration = duration;
 		From = from;
@@ -33,7 +33,7 @@ public class EaseAnimer
 		// t is elapsed time as a fraction of the duration, e.g. 0.5 s of a 2 s duration gives 0.5.
 		double t = (_SW.Elapsed.TotalSeconds / Duration.DurationSeconds);
 
-		switch (EasyType)
+		switch (EaseKind)
 		{
 			case EaseType.Linear:
 				Coef01 = t;
