@@ -6,7 +6,7 @@ namespace Obviria.Maui;
 public static class MELNERIOAnalytics
 {
 
-	static string _Device;
+	static string _PlatformName;
 
     static IFirebaseAnalytics _FirebaseAnalytics;
 
@@ -24,7 +24,7 @@ public static class MELNERIOAnalytics
                 _ => "Unkown"
 			};
 
-		_Device = platform;
+		_PlatformName = platform;
 		_FirebaseAnalytics = MauiProgram.ServiceProvider.GetService<IFirebaseAnalytics>();
     }
 
@@ -96,16 +96,16 @@ public static class MELNERIOAnalytics
 	public static void OnFavoriteAdded(string spotName, ScreenType sourceType)
 	{
 		// The device platform name is sent as the label of every favorite and rotation event.
-		SendEvent("FAVORITE ADDED from " + sourceType.ToString(), spotName, _Device);
+		SendEvent("FAVORITE ADDED from " + sourceType.ToString(), spotName, _PlatformName);
     }
 
     public static void OnFavoriteRemoved(string spotName, ScreenType sourceType)
     {
-        SendEvent("FAVORITE REMOVED from " + sourceType.ToString(), spotName, _Device);
+        SendEvent("FAVORITE REMOVED from " + sourceType.ToString(), spotName, _PlatformName);
     }
 
     public static void OnDeviceRotated(bool toLandscape)
     {
-        SendEvent("DEVICE ROTATED", toLandscape ? "Landscape" : "Portrait", _Device);
+        SendEvent("DEVICE ROTATED", toLandscape ? "Landscape" : "Portrait", _PlatformName);
     }
 }
