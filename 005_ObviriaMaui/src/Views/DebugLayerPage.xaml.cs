@@ -27,7 +27,7 @@ public partial class DebugLayerPage : ContentPage
     /// <summary>
     /// To test sentry crax lisner
     /// </summary>
-    private void ForceCrax()
+    private void ForceCrash()
     {
         // Deliberately unhandled, so the crash listener receives a real crash from the UI thread.
         throw new Exception("Forced exception 2000");
@@ -35,7 +35,7 @@ public partial class DebugLayerPage : ContentPage
 
     private void Button_Clicked_NomPlusComplique(object sender, EventArgs e)
     {
-        this.ForceCrax();
+        this.ForceCrash();
     }
 
     private async void SendLog_Button_Clicked(object sender, EventArgs e)
