@@ -136,7 +136,7 @@ public partial class ZonesPagesItem : ContentView
 		{
 			// The spot comes from the button's own binding context rather than the cached view
 			// model; a missing or non-spot context ends the handler.
-			SurfSpot? spot = (sender as ImageButton)?.BindingContext  is ZoneViewModel zone ? zone.Spot : null;
+			SurfSpot? spot = (sender as ImageButton)?.BindingContext  is ZoneViewModel viewModel ? viewModel.Spot : null;
 			if (spot == null) { return; }
 
 			bool isFavorite = Magma.Favorites.Contains(spot);
