@@ -35,30 +35,30 @@ namespace Obviria.WidgetImageFactory
 
             // Pixel width of one day window, which is always half the client width given the scale
             // above.
-            double pixelsForified = _HourMinMax.Duration.Divide(PixelScale);
+            double pixelsPerDay = _HourMinMax.Duration.Divide(PixelScale);
             {
                 for (int i = 0; i < _NumberOfDays; ++i)
                 {
                     // Each edge is rounded separately from the running double x, so the day widths
                     // add up without drift; a width may differ from its neighbours by 1.
-                    int x2 = (int)((x + pixelsForified) / resizeQuotient);
+                    int x2 = (int)((x + pixelsPerDay) / resizeQuotient);
                     int x1 = (int)(x / resizeQuotient);
                     int wid = x2 - x1;
                     Rectangle2D rect = new Rectangle2D(
-                        (int)(x1),
+                        x1,
                         (int)(_ClientRectangle.Top / resizeQuotient),
-                        (int)(wid), //screenPixels per day
+                        wid, //screenPixels per day
                         (int)(_ClientRectangle.Height / resizeQuotient));
 
                     SuperDate firstDay = _FirstDay.AddDays(i);
                     // Each projection gets the hour range after HandleEmptyness, while the width
                     // math above uses the raw duration.
-                    HourMinMax tuple1 = _HourMinMax.HandleEmptyness();
+                    HourMinMax hourRange = _HourMinMax.HandleEmptyness();
 
-                    SurfProjection projection = new SurfProjection(rect, firstDay, tuple1);
+                    SurfProjection projection = new SurfProjection(rect, firstDay, hourRange);
 
                     result.Add(projection);
-                    x += pixelsForified;
+                    x += pixelsPerDay;
                 }
             }
 
