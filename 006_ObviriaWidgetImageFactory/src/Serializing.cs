@@ -37,18 +37,18 @@ public class SwellJson {
 
         Swell swell = new Swell(DataModelFID, Type, SmoothOrder);
         foreach (string line in Items) {
-            string[] lines2 = line.Split(';');
-            int spotFID = int.Parse(lines2[0], CultureInfo.InvariantCulture);
-            DateTime date = SuperDate.EpochToDateTime(long.Parse(lines2[1], CultureInfo.InvariantCulture));
-            DateTime prod = SuperDate.EpochToDateTime(long.Parse(lines2[2], CultureInfo.InvariantCulture));
-            float hs = float.Parse(lines2[3], CultureInfo.InvariantCulture);
-            float dir = float.Parse(lines2[4], CultureInfo.InvariantCulture);
-            float tp = float.Parse(lines2[5], CultureInfo.InvariantCulture);
-            float dir1 = float.Parse(lines2[6], CultureInfo.InvariantCulture);
-            float tp1 = float.Parse(lines2[7], CultureInfo.InvariantCulture);
+            string[] fields = line.Split(';');
+            int dataModelFID = int.Parse(fields[0], CultureInfo.InvariantCulture);
+            DateTime date = SuperDate.EpochToDateTime(long.Parse(fields[1], CultureInfo.InvariantCulture));
+            DateTime prod = SuperDate.EpochToDateTime(long.Parse(fields[2], CultureInfo.InvariantCulture));
+            float hs = float.Parse(fields[3], CultureInfo.InvariantCulture);
+            float dir = float.Parse(fields[4], CultureInfo.InvariantCulture);
+            float tp = float.Parse(fields[5], CultureInfo.InvariantCulture);
+            float dir1 = float.Parse(fields[6], CultureInfo.InvariantCulture);
+            float tp1 = float.Parse(fields[7], CultureInfo.InvariantCulture);
             // The constants passed here are always the same for every item, because the string has
             // no field for them.
-            SwellItem item = new SwellItem(hs, dir, tp, 1, 0, dir1, tp1, 1, prod, date, spotFID);
+            SwellItem item = new SwellItem(hs, dir, tp, 1, 0, dir1, tp1, 1, prod, date, dataModelFID);
             swell.Add(item);
         }
 
@@ -73,10 +73,10 @@ public class WeatherItemFlowJSon {
     public WeatherItemFlow ToBO() {
         WeatherItemFlow flow = new WeatherItemFlow(DataModelFID);
         foreach (string line in Items) {
-            string[] lines = line.Split(';');
+            string[] fields = line.Split(';');
             // Fields 10 to 14 are optional. Shorter lines, with ten fields, still parse, and the
             // missing values become DataMatrix.NoData. Fields 0 to 9 are always required.
-            var item = new WeatherItem() { Date = SuperDate.EpochToDateTime(long.Parse(lines[0], CultureInfo.InvariantCulture)), SpotFID = int.Parse(lines[1], CultureInfo.InvariantCulture), DataModelFID = int.Parse(lines[2], CultureInfo.InvariantCulture), Production = SuperDate.EpochToDateTime(long.Parse(lines[3], CultureInfo.InvariantCulture)), VentU = float.Parse(lines[4], CultureInfo.InvariantCulture), VentV = float.Parse(lines[5], CultureInfo.InvariantCulture), CloudCover = float.Parse(lines[6], CultureInfo.InvariantCulture), Precipitation = float.Parse(lines[7], CultureInfo.InvariantCulture), TemperatureMin = float.Parse(lines[8], CultureInfo.InvariantCulture), TemperatureMax = float.Parse(lines[9], CultureInfo.InvariantCulture), Temperature = lines.Length > 10 ? float.Parse(lines[10], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudLow = lines.Length > 11 ? float.Parse(lines[11], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudMiddle = lines.Length > 12 ? float.Parse(lines[12], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudHigh = lines.Length > 13 ? float.Parse(lines[13], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudConvective = lines.Length > 14 ? float.Parse(lines[14], CultureInfo.InvariantCulture) : DataMatrix.NoData };
+            var item = new WeatherItem() { Date = SuperDate.EpochToDateTime(long.Parse(fields[0], CultureInfo.InvariantCulture)), SpotFID = int.Parse(fields[1], CultureInfo.InvariantCulture), DataModelFID = int.Parse(fields[2], CultureInfo.InvariantCulture), Production = SuperDate.EpochToDateTime(long.Parse(fields[3], CultureInfo.InvariantCulture)), VentU = float.Parse(fields[4], CultureInfo.InvariantCulture), VentV = float.Parse(fields[5], CultureInfo.InvariantCulture), CloudCover = float.Parse(fields[6], CultureInfo.InvariantCulture), Precipitation = float.Parse(fields[7], CultureInfo.InvariantCulture), TemperatureMin = float.Parse(fields[8], CultureInfo.InvariantCulture), TemperatureMax = float.Parse(fields[9], CultureInfo.InvariantCulture), Temperature = fields.Length > 10 ? float.Parse(fields[10], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudLow = fields.Length > 11 ? float.Parse(fields[11], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudMiddle = fields.Length > 12 ? float.Parse(fields[12], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudHigh = fields.Length > 13 ? float.Parse(fields[13], CultureInfo.InvariantCulture) : DataMatrix.NoData, CloudConvective = fields.Length > 14 ? float.Parse(fields[14], CultureInfo.InvariantCulture) : DataMatrix.NoData };
             flow.Add(item);
         }
         return flow;
@@ -178,7 +178,7 @@ public class SurfSpotDataJson {
         SwellList swells = new SwellList();
         foreach (var swellParsed in Swells)
             swells.Add(swellParsed.ToBO());
-        var mixremix = MixedSwellCorrected?.ToBO();
+        var mixedSwellCorrected = MixedSwellCorrected?.ToBO();
         MultiWeatherItemFlow multiWeatherItemFlow = new MultiWeatherItemFlow();
         foreach (WeatherItemFlowJSon item in MultiWeatherFlow)
             multiWeatherItemFlow.Add(item.ToBO());
@@ -355,9 +355,9 @@ public static class SurfSpotDataSerializer2000 {
         // reading it back gives reference plus 3 hours, so minutes and seconds are not kept.
         int diffBetwenDateProd = (int)(item.Date - referenceDate).TotalHours;
         int DiffReferencePup = (int)(item.Production - referenceDate).TotalHours;
-        // Cloud fields use zero decimals, so they are truncated by the int cast in Pr (for
+        // Cloud fields use zero decimals, so they are truncated by the int cast in FormatField (for
         // example, 37.8 becomes 37). Precipitation keeps five decimals.
-        string value = $"{diffBetwenDateProd};{DiffReferencePup};{item.DataModelFID};{item.SpotFID};{Pr(item.CloudCover, 0)};{Pr(item.CloudLow, 0)};{Pr(item.CloudMiddle, 0)};{Pr(item.CloudHigh, 0)};{Pr(item.CloudConvective, 0)};{ Pr(item.Precipitation, 5)};{ Pr(item.TemperatureMax, 2)};{ Pr(item.TemperatureMin, 2)};{ Pr(item.Temperature, 2)};{ Pr(item.VentU, 3)};{ Pr(item.VentV, 3)}";
+        string value = $"{diffBetwenDateProd};{DiffReferencePup};{item.DataModelFID};{item.SpotFID};{FormatField(item.CloudCover, 0)};{FormatField(item.CloudLow, 0)};{FormatField(item.CloudMiddle, 0)};{FormatField(item.CloudHigh, 0)};{FormatField(item.CloudConvective, 0)};{ FormatField(item.Precipitation, 5)};{ FormatField(item.TemperatureMax, 2)};{ FormatField(item.TemperatureMin, 2)};{ FormatField(item.Temperature, 2)};{ FormatField(item.VentU, 3)};{ FormatField(item.VentV, 3)}";
         return value;
     }
 
@@ -370,8 +370,8 @@ public static class SurfSpotDataSerializer2000 {
         int dataModelFID = int.Parse(strs[0], CultureInfo.InvariantCulture);
         referenceDate = DateTimeFormatter.DateTimeFromDigits(strs[1]);
         numberOfItems = int.Parse(strs[2], CultureInfo.InvariantCulture);
-        WeatherItemFlow swell = new WeatherItemFlow(dataModelFID);
-        return swell;
+        WeatherItemFlow flow = new WeatherItemFlow(dataModelFID);
+        return flow;
     }
 
     public static string WriteWeatherLine(WeatherItemFlow item, DateTime referenceDate) {
@@ -390,18 +390,18 @@ public static class SurfSpotDataSerializer2000 {
         int diffWithDateProd = int.Parse(strs[1], CultureInfo.InvariantCulture);
         DateTime prodDate = referenceDate.AddHours(diffWithDateProd);
         int dataModelFID = int.Parse(strs[2], CultureInfo.InvariantCulture);
-        SwellItem swell = new SwellItem(prodDate, date, dataModelFID) {
+        SwellItem item = new SwellItem(prodDate, date, dataModelFID) {
             Hs = ReadFloat(strs[3]), Dir = ReadFloat(strs[4]), Tp = ReadFloat(strs[5]),
             Hs1 = ReadFloat(strs[6]), Dir1 = ReadFloat(strs[7]), Tp1 = ReadFloat(strs[8]),
             Hs2 = ReadFloat(strs[9]), Dir2 = ReadFloat(strs[10]), Tp2 = ReadFloat(strs[11]),
             HsW = ReadFloat(strs[12]), DirW = ReadFloat(strs[13]), TpW = ReadFloat(strs[14])};
 
-        return swell;
+        return item;
     }
     public static string WriteSwellItemLine(SwellItem item, DateTime referenceDate) {
         int diffBetwenDateProd = (int)(item.Date - referenceDate).TotalHours;
         int DiffReferencePup = (int)(item.ProductionDate - referenceDate).TotalHours;
-        string value = $"{diffBetwenDateProd};{DiffReferencePup};{item.DataModelFID};{Pr(item.Hs, 2)};{Pr(item.Dir, 2)};{ Pr(item.Tp, 2)};{Pr(item.Hs1, 2)};{Pr(item.Dir1, 2)};{ Pr(item.Tp1, 2)};{ Pr(item.Hs2, 2)};{ Pr(item.Dir2, 2)};{ Pr(item.Tp2, 2)};{ Pr(item.HsW, 2)};{ Pr(item.DirW, 2)};{ Pr(item.TpW, 2)}";
+        string value = $"{diffBetwenDateProd};{DiffReferencePup};{item.DataModelFID};{FormatField(item.Hs, 2)};{FormatField(item.Dir, 2)};{ FormatField(item.Tp, 2)};{FormatField(item.Hs1, 2)};{FormatField(item.Dir1, 2)};{ FormatField(item.Tp1, 2)};{ FormatField(item.Hs2, 2)};{ FormatField(item.Dir2, 2)};{ FormatField(item.Tp2, 2)};{ FormatField(item.HsW, 2)};{ FormatField(item.DirW, 2)};{ FormatField(item.TpW, 2)}";
         return value;
     }
 
@@ -410,8 +410,8 @@ public static class SurfSpotDataSerializer2000 {
     /// back into 9999. This keeps missing values through a round trip. Only 0 to 6 decimals are
     /// supported. Trailing zeros are dropped, so 1.50 with two decimals is written as "1.5".
     /// </summary>
-    static string Pr(double value, int decimals = 2) {
-        if (value == 9999) return "";
+    static string FormatField(double value, int decimals = 2) {
+        if (value == NODATA) return "";
         if (decimals == 0) return $"{(int)value}";
         if (decimals == 1) return value.ToString("0.#", CultureInfo.InvariantCulture);
         if (decimals == 2) return value.ToString("0.##", CultureInfo.InvariantCulture);
