@@ -24,11 +24,11 @@ namespace Obviria.WidgetImageFactory
         {
             var Marquesdesign = _SurfoLayerGraphics.BratavanMarquesDesign;
 
-            bool kfixedWhiteHoursBar = ((Obviria.Core.OptionSet)_SurfoLayerGraphics.Options).GetCheckedAsBool(SurfometerOptions.FIXED_WHITE_HOURS_BAR);
+            bool fixedWhiteHoursBar = _SurfoLayerGraphics.Options.GetCheckedAsBool(SurfometerOptions.FIXED_WHITE_HOURS_BAR);
 
             // In legend mode this layer only matters when the fixed white hours bar is enabled;
             // only the bar is drawn, with no numbers.
-            if (this.IsLegend && !kfixedWhiteHoursBar)
+            if (this.IsLegend && !fixedWhiteHoursBar)
                 return;
 
             string font = "Arial";
@@ -41,7 +41,7 @@ namespace Obviria.WidgetImageFactory
             // and including LastDate.
             SuperDate t = projection.FirstDate.MakeHourPile();
 
-            if (kfixedWhiteHoursBar)
+            if (fixedWhiteHoursBar)
             {
                 Rectangle2D rect = projection.ClientRectangle;
                 Rectangle2D fixedWhiteHoursBarRect = new Rectangle2D(0, rect.Bottom - HoursBarHeight, rect.Width, HoursBarHeight);
@@ -60,27 +60,27 @@ namespace Obviria.WidgetImageFactory
                         float opacity = LayerWind.ComputeOpacityDependingOnHour(tLocal.Hour, this.ZoomX);
                         if (opacity > 0)
                         {
-                            Point2DF e = new Point2DF(projection.ToScreenX(t), r.Bottom);
+                            Point2DF tickBottom = new Point2DF(projection.ToScreenX(t), r.Bottom);
 
-                            Point2DF f = e + new Size2DF(0, -3);
+                            Point2DF tickTop = tickBottom + new Size2DF(0, -3);
                             string text = tLocal.Hour.ToString();
 
                             Size2DF size = g.MeasureString(text, font, fontsize, false);
                             Size2DF halfSize = size / 2;
                             // Drops labels whose right half would pass the client width.
-                            if (f.X + halfSize.Width <= r.Width)
+                            if (tickTop.X + halfSize.Width <= r.Width)
                             {
-                                if (kfixedWhiteHoursBar)
+                                if (fixedWhiteHoursBar)
                                 {
                                     Color col = FadeColorDueToSmallWidth(Color.Black, true);
                                     col = col.Fade(opacity);
-                                    g.DrawText(text, font, fontsize, col, f, false, GenStringAlignment.Center, GenStringAlignment.Far);
+                                    g.DrawText(text, font, fontsize, col, tickTop, false, GenStringAlignment.Center, GenStringAlignment.Far);
                                 }
                                 else if (Marquesdesign)
                                 {
                                     Color col = FadeColorDueToSmallWidth(Color.White, true);
                                     col = col.Fade(opacity);
-                                    g.DrawText(text, font, fontsize, col, f, false, GenStringAlignment.Center, GenStringAlignment.Far);
+                                    g.DrawText(text, font, fontsize, col, tickTop, false, GenStringAlignment.Center, GenStringAlignment.Far);
                                 }
                                 else
                                 {
@@ -88,8 +88,8 @@ namespace Obviria.WidgetImageFactory
                                     // Fade's return value is ignored here, and col is never used;
                                     // the default style draws in full opacity.
                                     col.Fade(opacity);
-                                    g.DrawLine(e, f, TICK_AND_VALUE_COLOR_NON_MARQUES, 1, false, false);
-                                    g.DrawText(text, font, fontsize, TICK_AND_VALUE_COLOR_NON_MARQUES, f, false, GenStringAlignment.Center, GenStringAlignment.Far);
+                                    g.DrawLine(tickBottom, tickTop, TICK_AND_VALUE_COLOR_NON_MARQUES, 1, false, false);
+                                    g.DrawText(text, font, fontsize, TICK_AND_VALUE_COLOR_NON_MARQUES, tickTop, false, GenStringAlignment.Center, GenStringAlignment.Far);
                                 }
                             }
                         }
