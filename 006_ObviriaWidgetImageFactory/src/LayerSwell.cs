@@ -30,43 +30,43 @@ public class LayerSwell : SurfoLayer
             try
             {
                 var index = 0;
-                var fromInfiniteIndex = -1;
-                var toInfiniteIndex = -1;
+                var firstIndex = -1;
+                var lastIndex = -1;
                 var rectangle = projection.ClientRectangle;
                 var leftX = (float)rectangle.Left;
                 var rightX = (float)rectangle.Right;
                 // Counts consecutive samples that lie right of the client area. Two in a row end
                 // the scan, so later samples are not projected.
-                var counterHowManyMVProxTooFarTheRight = 0;
+                var consecutivePastRight = 0;
                 foreach (var item in swell)
                 {
                     var date = SuperDate.FromUtcDate(projection.TimeZoneInfo, item.Date);
                     var x = projection.ToScreenX(date);
                     if (x > rightX)
-                        counterHowManyMVProxTooFarTheRight++;
+                        consecutivePastRight++;
                     else
-                        counterHowManyMVProxTooFarTheRight *= 0;
+                        consecutivePastRight *= 0;
                     // A single sample past the right edge is still tolerated. The scan only stops
                     // on the second consecutive one.
-                    if (counterHowManyMVProxTooFarTheRight > 1)
+                    if (consecutivePastRight > 1)
                         break;
                     if (x > leftX && x < rightX)
                     {
                         // One sample before the first visible one is kept, so the line enters from
                         // the left edge instead of starting inside the chart.
-                        if (fromInfiniteIndex == -1)
+                        if (firstIndex == -1)
                         {
-                            fromInfiniteIndex = index;
+                            firstIndex = index;
                             if (index > 0)
-                                fromInfiniteIndex = index - 1;
+                                firstIndex = index - 1;
                         }
-                        toInfiniteIndex = index;
+                        lastIndex = index;
                     }
 
                     ++index;
                 }
 
-                if (fromInfiniteIndex == -1)
+                if (firstIndex == -1)
                 {
                     result = null;
                 }
@@ -74,22 +74,22 @@ public class LayerSwell : SurfoLayer
                 {
                     // This branch is reached only after a visible sample has set both indexes. The
                     // fallback to the last sample only matters if that ever changes.
-                    if (toInfiniteIndex == -1)
-                        toInfiniteIndex = swell.Count - 1;
+                    if (lastIndex == -1)
+                        lastIndex = swell.Count - 1;
                     // Adds one sample past the last visible one so the line leaves through the
                     // right edge. With 10 samples and the last visible at index 8, index 9 is
                     // added. At index 9 nothing is added.
-                    if (toInfiniteIndex < swell.Count - 1)
-                        ++toInfiniteIndex;
-                    index = fromInfiniteIndex;
-                    while (index <= toInfiniteIndex)
+                    if (lastIndex < swell.Count - 1)
+                        ++lastIndex;
+                    index = firstIndex;
+                    while (index <= lastIndex)
                     {
-                        var singleSwell3 = swell[index];
-                        var date2 = SuperDate.FromUtcDate(projection.TimeZoneInfo, singleSwell3.Date);
-                        var num = singleSwell3.Hs;
-                        var num2 = projection.ToScreenX(date2);
-                        var item2 = (new DatedPoint(singleSwell3.Date, num), singleSwell3.Tp);
-                        result.Add(item2);
+                        var sample = swell[index];
+                        var date2 = SuperDate.FromUtcDate(projection.TimeZoneInfo, sample.Date);
+                        var hs = sample.Hs;
+                        var screenX = projection.ToScreenX(date2);
+                        var pointAndPeriod = (new DatedPoint(sample.Date, hs), sample.Tp);
+                        result.Add(pointAndPeriod);
                         ++index;
                     }
                 }
@@ -111,21 +111,21 @@ public class LayerSwell : SurfoLayer
         {
             if (points == null || points.Count <= 1)
                 return;
-            var array = projection.ToScreen(points);
-            var array2 = new Point2DF[array.Length + 2];
-            array.CopyTo(array2, 0);
+            var curve = projection.ToScreen(points);
+            var polygon = new Point2DF[curve.Length + 2];
+            curve.CopyTo(polygon, 0);
             // Closes the polygon by dropping from the last and first curve X down to the client
             // bottom. That turns the line into a filled area.
-            array2[array.Length] = new Point2DF(array[array.Length - 1].X,
+            polygon[curve.Length] = new Point2DF(curve[curve.Length - 1].X,
                 (float)projection.ClientRectangle.Bottom);
-            array2[array.Length + 1] = new Point2DF(array[0].X, (float)projection.ClientRectangle.Bottom);
+            polygon[curve.Length + 1] = new Point2DF(curve[0].X, (float)projection.ClientRectangle.Bottom);
             // The shader is static. It is built from the first bitmap passed and then reused by
             // every later call and every instance.
             if (_OceanBackgroundSkShaderCache == null)
             {
                 _OceanBackgroundSkShaderCache = genGraphics.CreateSKShaderBitmap(bmp);
             }
-            genGraphics.FillPolygon(array2, _OceanBackgroundSkShaderCache);
+            genGraphics.FillPolygon(polygon, _OceanBackgroundSkShaderCache);
         }
 
         /// <summary>
@@ -137,13 +137,13 @@ public class LayerSwell : SurfoLayer
         {
             if (points == null || points.Count <= 1)
                 return;
-            var array = projection.ToScreen(points);
-            var array2 = new Point2DF[array.Length + 2];
-            array.CopyTo(array2, 0);
-            array2[array.Length] = new Point2DF(array[array.Length - 1].X,
+            var curve = projection.ToScreen(points);
+            var polygon = new Point2DF[curve.Length + 2];
+            curve.CopyTo(polygon, 0);
+            polygon[curve.Length] = new Point2DF(curve[curve.Length - 1].X,
                 (float)projection.ClientRectangle.Bottom);
-            array2[array.Length + 1] = new Point2DF(array[0].X, (float)projection.ClientRectangle.Bottom);
-            genGraphics.FillPolygonWithLinearGradient(array2, new Point2DF(0f, yTop), color,
+            polygon[curve.Length + 1] = new Point2DF(curve[0].X, (float)projection.ClientRectangle.Bottom);
+            genGraphics.FillPolygonWithLinearGradient(polygon, new Point2DF(0f, yTop), color,
                 new Point2DF(0f, yBottom), color2);
         }
 
@@ -154,26 +154,26 @@ public class LayerSwell : SurfoLayer
         /// </summary>
         private static float PeriodToFadeCoef(float period, float meanPeriod = 10f)
         {
-            var num = 0.4f;
-            var num2 = period - meanPeriod;
-            if (num2 < 0f)
+            var tolerance = 0.4f;
+            var coef = period - meanPeriod;
+            if (coef < 0f)
             {
-                num2 += num;
-                if (num2 > 0f)
-                    num2 = 0f;
-                num2 /= -10f;
+                coef += tolerance;
+                if (coef > 0f)
+                    coef = 0f;
+                coef /= -10f;
             }
             else
             {
-                num2 -= num;
-                if (num2 < 0f)
-                    num2 = 0f;
-                num2 /= -8f;
-                if (num2 < -0.7f)
-                    num2 = -0.7f;
+                coef -= tolerance;
+                if (coef < 0f)
+                    coef = 0f;
+                coef /= -8f;
+                if (coef < -0.7f)
+                    coef = -0.7f;
             }
 
-            return num2;
+            return coef;
         }
 
         /// <summary>
@@ -187,28 +187,28 @@ public class LayerSwell : SurfoLayer
             var count = points.Count;
             if (count == 0)
                 return;
-            var array = new Point2DF[count * 2];
-            var array2 = new GenColor[count * 2];
+            var vertices = new Point2DF[count * 2];
+            var vertexColors = new GenColor[count * 2];
             _ = new Point2DF[4];
             for (var i = 0; i < count; i++)
             {
                 var tuple = points[i];
-                var (datedPoint, num) = tuple;
+                var (datedPoint, period) = tuple;
                 // Even indexes are top vertices and odd indexes are bottom vertices. DrawStrip
                 // relies on this alternation.
-                array[i * 2] = projection.ToScreen(datedPoint.Date, datedPoint.Y);
-                array[i * 2 + 1] = projection.ToScreen(datedPoint.Date, 0f);
-                var num2 = num;
+                vertices[i * 2] = projection.ToScreen(datedPoint.Date, datedPoint.Y);
+                vertices[i * 2 + 1] = projection.ToScreen(datedPoint.Date, 0f);
+                var periodForFade = period;
                 if (meanPeriod == -1f)
-                    num2 = meanPeriod;
-                var num3 = PeriodToFadeCoef(num2, meanPeriod);
-                var num4 = datedPoint.Y / (float)yBottom;
-                var color = GenColor.Interpolate(colorTop, colorBottom, num4);
-                array2[i * 2] = colorTop.FadeOrAmplifyLuminance(num3);
-                array2[i * 2 + 1] = colorBottom.FadeOrAmplifyLuminance(num3);
+                    periodForFade = meanPeriod;
+                var fadeCoef = PeriodToFadeCoef(periodForFade, meanPeriod);
+                var gradientRatio = datedPoint.Y / (float)yBottom;
+                var color = GenColor.Interpolate(colorTop, colorBottom, gradientRatio);
+                vertexColors[i * 2] = colorTop.FadeOrAmplifyLuminance(fadeCoef);
+                vertexColors[i * 2 + 1] = colorBottom.FadeOrAmplifyLuminance(fadeCoef);
             }
 
-            genGraphics.DrawStrip(array, array2);
+            genGraphics.DrawStrip(vertices, vertexColors);
         }
 
         public static void DrawLines(GenGraphics genGraphics, List<DatedPoint> points, SurfProjection projection, float width,
@@ -295,16 +295,16 @@ public class LayerSwell : SurfoLayer
     private static GenGraphics.GenPath GenerateArrowPath(float startRadius, float endRadius, float widthInDegree)
     {
         var list = new List<Point2DF>();
-        var num = 90f - widthInDegree / 2f;
-        var num2 = 90f + widthInDegree / 2f;
-        for (var i = num; i < num2; i++)
+        var startAngle = 90f - widthInDegree / 2f;
+        var endAngle = 90f + widthInDegree / 2f;
+        for (var i = startAngle; i < endAngle; i++)
         {
             var angleInRadian = (double)i * Math.PI / 180.0;
             list.Add(new Point2DF((float)Math.Cos(angleInRadian) * startRadius,
                 (float)Math.Sin(angleInRadian) * startRadius));
         }
 
-        var angleInRadian2 = (double)num2 * Math.PI / 180.0;
+        var angleInRadian2 = (double)endAngle * Math.PI / 180.0;
         list.Add(new Point2DF((float)Math.Cos(angleInRadian2) * startRadius,
             (float)Math.Sin(angleInRadian2) * startRadius));
         list.Add(new Point2DF(0f, endRadius));
@@ -324,13 +324,13 @@ public class LayerSwell : SurfoLayer
             if (list == null)
                 return;
             var listOfPoints = list.Select(item => item.Item1).ToList();
-            var num = _SW.ElapsedMilliseconds / 1000f;
+            var heightScale = _SW.ElapsedMilliseconds / 1000f;
             // The elapsed-time factor is overwritten, so heights are always scaled by 1.
-            num = 1f;
-            if (num > 1f)
-                num = 1f;
-            foreach (var item2 in list)
-                item2.Item1.Y *= num;
+            heightScale = 1f;
+            if (heightScale > 1f)
+                heightScale = 1f;
+            foreach (var sample in list)
+                sample.Item1.Y *= heightScale;
             if (_SurfoLayerGraphics.MeldeTiaDesign)
             {
                 var bottom = Projection.ClientRectangle.Bottom;
@@ -374,11 +374,11 @@ public class LayerSwell : SurfoLayer
         }
         var multiModels = _SurfoLayerGraphics.Options.Has(SurfometerOptions.MULTI_MODELS);
         var rawSwells = _SurfoLayerGraphics.Options.Has(SurfometerOptions.RAW_SWELLS);
-        var grayColor = GenColor.Blue;
-        if (_SurfoLayerGraphics.MeldeTiaDesign) grayColor = GenColor.White;
-        DrawSwellGraphLine(_MixedSwellFiltered, grayColor);
+        var lineColor = GenColor.Blue;
+        if (_SurfoLayerGraphics.MeldeTiaDesign) lineColor = GenColor.White;
+        DrawSwellGraphLine(_MixedSwellFiltered, lineColor);
         if (rawSwells)
-            DrawSwellGraphLine(_MixedSwellRaw, grayColor);
+            DrawSwellGraphLine(_MixedSwellRaw, lineColor);
         DrawSeveralSwellHeightLabels(_MixedSwellFiltered);
         DrawSwellPeriodAndDirection(_MixedSwellFiltered);
         // * on trace en blanc les autres swells
@@ -415,8 +415,8 @@ public class LayerSwell : SurfoLayer
     {
         if (ZoomX > 1f && swell != null)
         {
-            var num = (ZoomX - 1f) / 2f;
-            var alpha = (byte)(num * 255f);
+            var labelOpacity = (ZoomX - 1f) / 2f;
+            var alpha = (byte)(labelOpacity * 255f);
             foreach (var item in swell)
                 if (item.Date.Hour % 2 == 0)
                 {
@@ -425,13 +425,13 @@ public class LayerSwell : SurfoLayer
                     {
                         // The height is split into an integer part and one truncated decimal,
                         // drawn as separate texts around a dot. Hs 2.37 gives "2" and "3".
-                        var num2 = (int)item.Hs;
-                        var num3 = (int)((item.Hs - (float)num2) * 10f);
+                        var integerPart = (int)item.Hs;
+                        var firstDecimal = (int)((item.Hs - (float)integerPart) * 10f);
                         GenColor.FromArgb(alpha, GenColor.White);
                         var height = 7f;
-                        var num4 = 6f;
-                        var num5 = num4;
-                        var color = GenColor.FromArgb((byte)((double)num * 50.0), GenColor.Black);
+                        var fontSize = 6f;
+                        var num5 = fontSize;
+                        var color = GenColor.FromArgb((byte)((double)labelOpacity * 50.0), GenColor.Black);
                         _SurfoLayerGraphics.GenGraphics.DrawCircle(point2DF, height, color);
                         var color2 = GenColor.FromArgb(alpha, GenColor.White);
                         _SurfoLayerGraphics.GenGraphics.FillCircle(point2DF, height, color2);
@@ -442,16 +442,16 @@ public class LayerSwell : SurfoLayer
                         var location = new Point2DF(point2DF.X + 1f, point2DF.Y + 0f);
 
                         _SurfoLayerGraphics.GenGraphics.DrawText(
-                            num2.ToString(),
+                            integerPart.ToString(),
                             CharteGraphique.FontName,
-                            num4,
+                            fontSize,
                             color3,
                             point2DF,
                             bold: false,
                             GenStringAlignment.Far,
                             GenStringAlignment.Center);
                         _SurfoLayerGraphics.GenGraphics.DrawText(
-                            num3.ToString(),
+                            firstDecimal.ToString(),
                             CharteGraphique.FontName,
                             num5,
                             color3,
@@ -462,13 +462,13 @@ public class LayerSwell : SurfoLayer
                         _SurfoLayerGraphics.GenGraphics.DrawText(
                             ".",
                             CharteGraphique.FontName,
-                            num4,
+                            fontSize,
                             color3,
                             point2DF,
                             bold: false,
                             GenStringAlignment.Center,
                             GenStringAlignment.Center);
-                        var text = $"{num2}.{num3}";
+                        var text = $"{integerPart}.{firstDecimal}";
                     }
                 }
         }
@@ -540,16 +540,15 @@ public class LayerSwell : SurfoLayer
                     {
                         var date2 = SuperDate.FromUtcDate(Projection.TimeZoneInfo, b2.Date);
                         var point2DF2 = Projection.ToScreen(date2, b2.Hs);
-                        point2DF2 = new Point2DF(point2DF2.X, point2DF2.Y);
-                        var num = point2DF2.X;
-                        var num2 = (double)b2.Dir * Math.PI / 180.0;
-                        var d = Math.PI / 2.0 - num2;
+                        var tailX = point2DF2.X;
+                        var dirRadians = (double)b2.Dir * Math.PI / 180.0;
+                        var d = Math.PI / 2.0 - dirRadians;
                         if (Math.Cos(d) < 0.0)
-                            num -= (float)(-Math.Cos(d) * 14.0);
-                        var num3 = 6;
+                            tailX -= (float)(-Math.Cos(d) * 14.0);
+                        var leftMargin = 6;
                         if (_SurfoLayerGraphics.MeldeTiaDesign)
-                            num3 = 12;
-                        if (num > (float)(num3 + Projection.ClientRectangle.Left))
+                            leftMargin = 12;
+                        if (tailX > (float)(leftMargin + Projection.ClientRectangle.Left))
                         {
                             DrawFlecheVague(Graphics, point2DF2, b2.Dir, b2.Tp, 0.9f, newWaveArrows,
                                 _SurfoLayerGraphics.MeldeTiaDesign);
@@ -560,15 +559,15 @@ public class LayerSwell : SurfoLayer
                 }
                 else
                 {
-                    float num4;
+                    float offsetPixels;
                     if (_SurfoLayerGraphics.MeldeTiaDesign)
-                        num4 = 15f + LeftDeadBandWidth;
+                        offsetPixels = 15f + LeftDeadBandWidth;
                     else
-                        num4 = 6f;
+                        offsetPixels = 6f;
 
-                    // Picks the date num4 pixels after the chart start and draws one arrow at half
+                    // Picks the date offsetPixels after the chart start and draws one arrow at half
                     // the interpolated height. No arrow is drawn if interpolation yields null.
-                    var utcDate = Projection.FirstDate + TimeSpan.FromSeconds(Projection.PixelSpan.TotalSeconds * num4);
+                    var utcDate = Projection.FirstDate + TimeSpan.FromSeconds(Projection.PixelSpan.TotalSeconds * offsetPixels);
                     var interpolated = topSwellSmooth.GetInterpolated(utcDate.UtcDate);
 
                     if (interpolated != null)
@@ -587,14 +586,14 @@ public class LayerSwell : SurfoLayer
     }
 
     /// <summary>
-    /// Draws one direction arrow with the period as text. A period of -1 suppresses the text. num
-    /// ends up as the text font size.
+    /// Draws one direction arrow with the period as text. A period of -1 suppresses the text. In the
+    /// designer style fontSize first holds the disc radius.
     /// </summary>
     public void DrawFlecheVague(GenGraphics genGraphics, Point2DF position, float angleDeg, float period, float ratio,
         bool nouvellesFlechesDeVague, bool meldeTiaDesign,
         bool periodWithDecimal = false)
     {
-        float num;
+        float fontSize;
         GenColor color = GenColor.Black;
         // The arrow is kept 4 px above the zero-height line. Without a projection, the huge value
         // means no lift ever applies.
@@ -607,27 +606,27 @@ public class LayerSwell : SurfoLayer
             var endRadius = 1.3f;
             var widthInDegree = 30f;
             var genPath = GenerateArrowPath(startRadius, endRadius, widthInDegree);
-            var genColor2 = GenColor.FromArgb(0, 116, 191);
-            genColor2 = FadeColorDueToSmallWidth(genColor2, true);
+            var discColor = GenColor.FromArgb(0, 116, 191);
+            discColor = FadeColorDueToSmallWidth(discColor, true);
             var rectangle = new Rectangle2DF(position.X, position.Y, 0f, 0f);
-            num = 13f * ratio;
-            rectangle.Inflate(num, num);
-            var num2 = rectangle.Bottom;
+            fontSize = 13f * ratio;
+            rectangle.Inflate(fontSize, fontSize);
+            var discBottom = rectangle.Bottom;
             // When the disc would cross that line, both the disc and the arrow centre move up by
             // the overflow.
-            if (num2 > screenYCalibration)
+            if (discBottom > screenYCalibration)
             {
-                rectangle.Y -= num2 - screenYCalibration;
-                position.Y -= num2 - screenYCalibration;
+                rectangle.Y -= discBottom - screenYCalibration;
+                position.Y -= discBottom - screenYCalibration;
             }
-            var flecheArrowTemplateRadius = num;
+            var flecheArrowTemplateRadius = fontSize;
             var offset = new Point2DF(flecheArrowTemplateRadius * 1.1f, flecheArrowTemplateRadius * 1.1f);
-            genGraphics.FillEllipse(rectangle, genColor2);
+            genGraphics.FillEllipse(rectangle, discColor);
             // The arrow path is rotated by the direction plus 180°.
             genGraphics.PushTransformTranslateRotateScale(position, angleDeg + 180f, offset);
-            genGraphics.FillPolygon(genPath, genColor2, GenGraphics.FillType.Windings);
+            genGraphics.FillPolygon(genPath, discColor, GenGraphics.FillType.Windings);
             genGraphics.PopTransform();
-            num = (int)(9f * ratio);
+            fontSize = (int)(9f * ratio);
             color = GenColor.White;
             color = FadeColorDueToSmallWidth(color, true);
         }
@@ -638,12 +637,12 @@ public class LayerSwell : SurfoLayer
             {
                 ratio = 0.9f;
                 genBitmap = ResourceBitmaps.Get("flèche_vague_2.png");
-                num = 6f;
+                fontSize = 6f;
             }
             else
             {
                 genBitmap = ResourceBitmaps.Get("flèche_vague.png");
-                num = (int)(9f * ratio);
+                fontSize = (int)(9f * ratio);
             }
 
             // The bitmap arrow is drawn centred on the position, rotated and scaled inside a saved
@@ -677,7 +676,7 @@ public class LayerSwell : SurfoLayer
             genGraphics.DrawText(
                 text,
                 "Arial",
-                num,
+                fontSize,
                 color,
                 position,
                 false,
