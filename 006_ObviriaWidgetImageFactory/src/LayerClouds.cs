@@ -59,15 +59,15 @@ class LayerClouds : SurfoLayer
             foreach (var item in _Weather.Items)
             {
                 var date = SuperDate.FromUtcDate(_SurfoLayerGraphics.SurfProjection.TimeZoneInfo, item.Date);
-                float valeurPluie = (float)item.Precipitation;
-                float nuages = (float)(item.CloudCover);
+                float valeurPluie = item.Precipitation;
+                float nuages = item.CloudCover;
 
                 // Both paths take cloud cover in percent and precipitation as a flux convertible
                 // from kg/m²/s.
                 if (NouvelAlgo)
-                    DrawCouldOneDateNouvelAlgo((float)(nuages), valeurPluie, date);
+                    DrawCloudsOneDateNouvelAlgo(nuages, valeurPluie, date);
                 else
-                    DrawCouldOneDate((float)(nuages), valeurPluie, date);
+                    DrawCloudsOneDate(nuages, valeurPluie, date);
             }
         }
         catch
@@ -78,7 +78,7 @@ class LayerClouds : SurfoLayer
     /// <summary>
     /// Draws up to NB_MAX_CLOUDS clouds stacked down the screen at the x of one forecast date.
     /// </summary>
-    void DrawCouldOneDate(float pourcentNuagesTotal, float valeurPluie, SuperDate date)
+    void DrawCloudsOneDate(float pourcentNuagesTotal, float valeurPluie, SuperDate date)
     {
         float alpha;
         // Three-hourly dates are fully opaque; the others fade in with zoom, e.g. ZoomX 2 gives
@@ -97,7 +97,7 @@ class LayerClouds : SurfoLayer
         if (DataMatrix.IsNoData(valeurPluie)) valeurPluie = 0f;
         var pluieIntensity = ReefExplorer.PrecipitationRate.FromKgPerM2PerS(valeurPluie);
 
-        float xEcran = (float)_SurfoLayerGraphics.SurfProjection.ToScreenX(date);
+        float xEcran = _SurfoLayerGraphics.SurfProjection.ToScreenX(date);
         // A 100 px margin lets clouds centred just off screen still show their visible half.
         if (xEcran < _SurfoLayerGraphics.SurfProjection.ClientRectangle.Left - 100) return;
         if (xEcran > _SurfoLayerGraphics.SurfProjection.ClientRectangle.Right + 100) return;
@@ -156,7 +156,7 @@ class LayerClouds : SurfoLayer
                 float yEcran = _SurfoLayerGraphics.SurfProjection.ToScreenX(date);
                 // Screen height is split into nbClouds equal bands; each cloud sits at a random
                 // offset inside its band.
-                float height = yMax / (float)nbClouds;
+                float height = yMax / nbClouds;
                 var delta = _Ran.NextDouble();
                 float y = height * i + (float)(delta * height);
                 float scale = SIZE_MIN + (float)(_Ran.NextDouble() * DELTA_SIZE);
@@ -167,7 +167,7 @@ class LayerClouds : SurfoLayer
                 // Epoch scaled down gives a per-date phase so neighbouring columns do not sway in
                 // step.
                 x2 = (float)((double)date.ToEpoch() / 1e6f);
-                float anim1 = 1423.145f * x2 + 164.64f * (float)(y);
+                float anim1 = 1423.145f * x2 + 164.64f * y;
                 // Clouds drift by at most ANIM_SCALE pixels, on periods set by the tick count over
                 // ANIM_INV_SPEED and ANIM_INV_SPEED2.
                 float deltaX = ANIM_SCALE * (float)(Math.Cos(anim1 + (millis) / (double)ANIM_INV_SPEED));
@@ -195,10 +195,10 @@ class LayerClouds : SurfoLayer
                 // each later cloud, each with its own phase x.
                 int ct = 0;
                 float x = 1423.145f * x2 + 164.64f * y;
-                foreach (var alea in origPluie)
+                foreach (var dropOrigin in origPluie)
                 {
                     x += ct * 1523.42f; ct++;
-                    DrawSinglePluie(_SurfoLayerGraphics.GenGraphics, alea, typeNuage, new Point2DF(scale, scale), x, pluieIntensity, alpha);
+                    DrawSinglePluie(_SurfoLayerGraphics.GenGraphics, dropOrigin, typeNuage, new Point2DF(scale, scale), x, pluieIntensity, alpha);
 
                 }
             }
@@ -212,13 +212,13 @@ class LayerClouds : SurfoLayer
     /// Builds the column from a numbered bitmap picked by cover in 12% steps, then ramps alpha from
     /// 0 to 255 across the left half of the mask width.
     /// </summary>
-    unsafe void DrawCouldOneDateNouvelAlgo(float pourcentNuagesTotal, float valeurPluie, SuperDate date)
+    unsafe void DrawCloudsOneDateNouvelAlgo(float pourcentNuagesTotal, float valeurPluie, SuperDate date)
     {
-        float xEcran = (float)_SurfoLayerGraphics.SurfProjection.ToScreenX(date);
+        float xEcran = _SurfoLayerGraphics.SurfProjection.ToScreenX(date);
         if (xEcran < _SurfoLayerGraphics.SurfProjection.ClientRectangle.Left - 100) return;
         if (xEcran > _SurfoLayerGraphics.SurfProjection.ClientRectangle.Right + 100) return;
 
-        float xEcranlogo = (float)_SurfoLayerGraphics.SurfProjection.ToScreenX(date);
+        float xEcranlogo = _SurfoLayerGraphics.SurfProjection.ToScreenX(date);
         try
         {
             int indValeurNuage = (int)(pourcentNuagesTotal / 12.0f);
@@ -350,7 +350,7 @@ class LayerClouds : SurfoLayer
     public void DrawSinglePluie(GenGraphics genGraphics, Point2DF positionInitial, TypeNuage typeNuage, Point2DF scaling, 
         float cloudConstant, ReefExplorer.PrecipitationRate pluieIntensity, float cloudsOpacityDueToZooming)
     {
-        // Callers must pass only nonzero rain; the throw lands in DrawCouldOneDate's catch and
+        // Callers must pass only nonzero rain; the throw lands in DrawCloudsOneDate's catch and
         // ends that column.
         if (pluieIntensity.MillimeterPerHour == 0)
             throw new Exception("Inutile : dessiner de la pluie nulle");
@@ -368,9 +368,9 @@ class LayerClouds : SurfoLayer
             t += 1;
         float distTombee = t * t * hauteurTombee;
         float distHorizontale = distTombee * pente;
-        float round = (float)(Math.Cos(cloudConstant) * 20);
-        float round2 = (float)(Math.Cos(cloudConstant * 543242.23) * 20);
-        Point2DF xyTarget = new Point2DF(positionInitial.X + round + distHorizontale, positionInitial.Y + distTombee + round2);
+        float jitterX = (float)(Math.Cos(cloudConstant) * 20);
+        float jitterY = (float)(Math.Cos(cloudConstant * 543242.23) * 20);
+        Point2DF xyTarget = new Point2DF(positionInitial.X + jitterX + distHorizontale, positionInitial.Y + distTombee + jitterY);
 
         try
         {
