@@ -45,7 +45,7 @@ namespace Obviria.WidgetImageFactory
             }
 
             Rectangle2D local_ClientRectangle = this.ClientRectangle;
-            Size2D windDecaleft2d = new Size2D(local_ClientRectangle.Left, local_ClientRectangle.Top);
+            Size2D clientOffset = new Size2D(local_ClientRectangle.Left, local_ClientRectangle.Top);
 
             var measureseVent = Graphics.MeasureString("Vent", "Arial", 10, false);
             // The "Vent" label is skipped when the legend strip is narrower than the text measured
@@ -63,19 +63,19 @@ namespace Obviria.WidgetImageFactory
             Point2DF loc = new Point2DF(35, locy + (this.ClientRectangle.Height - locy) / 2);
             loc.Y = (int)loc.Y;
             var im = ResourceBitmaps.Get("text_SwellM.png");
-            var im2 = loc - new Size2DF(im.Size.Width / 2, im.Size.Height / 2);
+            var swellLabelPos = loc - new Size2DF(im.Size.Width / 2, im.Size.Height / 2);
 
-            if (im2.X < this.ClientRectangle.Width - 16)
+            if (swellLabelPos.X < this.ClientRectangle.Width - 16)
             {
                 // Keeps the swell label from running past the bottom of the projection.
-                if (im2.Y + im.Size.Height > Projection.ClientRectangle.Bottom)
+                if (swellLabelPos.Y + im.Size.Height > Projection.ClientRectangle.Bottom)
                 {
-                    im2.Y = Projection.ClientRectangle.Height - im.Size.Height;
+                    swellLabelPos.Y = Projection.ClientRectangle.Height - im.Size.Height;
                 }
 
-                im2 += windDecaleft2d;
+                swellLabelPos += clientOffset;
 
-                Graphics.DrawImage(im, im2);
+                Graphics.DrawImage(im, swellLabelPos);
 
                 float windTop = WindBarTop + WindBarHeight;
                 // The weather label sits halfway between the maximum swell line and the bottom of
@@ -85,7 +85,7 @@ namespace Obviria.WidgetImageFactory
                 Point2DF loc2 = new Point2DF(35, yTextMid);
                 loc2.Y = (int)loc2.Y;
                 im = ResourceBitmaps.Get("Text_Meteo.png");
-                Graphics.DrawImage(im, loc2 - new Size2DF(im.Size.Width / 2, im.Size.Height / 2) + windDecaleft2d);
+                Graphics.DrawImage(im, loc2 - new Size2DF(im.Size.Width / 2, im.Size.Height / 2) + clientOffset);
             }
         }
 
