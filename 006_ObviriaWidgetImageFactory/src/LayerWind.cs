@@ -57,7 +57,7 @@ namespace Obviria.WidgetImageFactory
 
             g.ClearTransparent();
 
-            bool bratavanMarquesDesign = ((Obviria.Core.OptionSet)_SurfoLayerGraphics.Options).Has(Obviria.BusinessObjects.SurfometerOptions.BRATAVAN_MARQUES_DESIGN);
+            bool bratavanMarquesDesign = _SurfoLayerGraphics.Options.Has(Obviria.BusinessObjects.SurfometerOptions.BRATAVAN_MARQUES_DESIGN);
             bool webSite = _SurfoLayerGraphics.Options.Site == Obviria.BusinessObjects.SurfometerOptions.SiteKinds.WebSite;
 
             DrawFlecheVent(g, new Point2DF(512, 512), 
@@ -89,13 +89,13 @@ namespace Obviria.WidgetImageFactory
                     items?.MakeOnly3Hours();
 
                 WindItem first = items.First();
-                float pixelsBetween3H;
+                float pixelsPerHour;
                 {
                     DateTime utcDate1 = first.ForecastTime;
-                    // Despite the name, this is the pixel width of one hour measured at the first
-                    // item's time; it drives the arrow size.
+                    // The pixel width of one hour, measured at the first item's time; it drives
+                    // the arrow size.
                     DateTime utcDate2 = first.ForecastTime + new TimeSpan(1, 0, 0);
-                    pixelsBetween3H = projection.ToScreenX(SuperDate.FromUtcDate(timeZone, utcDate2)) -
+                    pixelsPerHour = projection.ToScreenX(SuperDate.FromUtcDate(timeZone, utcDate2)) -
                         projection.ToScreenX(SuperDate.FromUtcDate(timeZone, utcDate1));
                 }
 
@@ -110,10 +110,10 @@ namespace Obviria.WidgetImageFactory
                     {
                         // The Marques design flag is read from the options here, not from
                         // BratavanMarquesDesign as other layers do.
-                        bool bratavanMarquesDesign = ((Obviria.Core.OptionSet)_SurfoLayerGraphics.Options).Has(Obviria.BusinessObjects.SurfometerOptions.BRATAVAN_MARQUES_DESIGN);
+                        bool bratavanMarquesDesign = _SurfoLayerGraphics.Options.Has(Obviria.BusinessObjects.SurfometerOptions.BRATAVAN_MARQUES_DESIGN);
                         bool webSite = Canvas.Options.Site == Obviria.BusinessObjects.SurfometerOptions.SiteKinds.WebSite;
                         DrawFlecheVent(Graphics, new Point2DF(pos.X, pos.Y), _OffshoreWindHeading, item,
-                            pixelsBetween3H, r.Left, r.Right, opacity, bratavanMarquesDesign, webSite);
+                            pixelsPerHour, r.Left, r.Right, opacity, bratavanMarquesDesign, webSite);
                     }
                 }
             }
@@ -154,7 +154,7 @@ namespace Obviria.WidgetImageFactory
         {
             WindSpeed ventForce = WindSpeed.FromMeterPerSecond(item.Force);
 
-            float vitesseForce = ComputeWindArrowScaling(ventForce);
+            float arrowScale = ComputeWindArrowScaling(ventForce);
 
             // The size factor is pixels per hour over 25, clamped to 0.85–2. For example, 30
             // pixels gives 1.2, then it is multiplied by scaling.
@@ -206,7 +206,7 @@ namespace Obviria.WidgetImageFactory
             Color colorWind = VentCalculateur.WindColorToWindColor(color);
             colorWind = Color.FromArgb((byte)(opacity * 255), colorWind);
 
-            float scale = vitesseForce * zoomMini;
+            float scale = arrowScale * zoomMini;
 
             // Skips arrows whose scaled half-width (30 units times scale) lies fully outside the
             // canvas horizontally.
@@ -261,9 +261,9 @@ namespace Obviria.WidgetImageFactory
                 {
                     string wVitesseS = ventForce.Beaufort.ToString();
 
-                    byte l = 150;
+                    byte textAlpha = 150;
 
-                    graphics.DrawText(wVitesseS, "Arial", 8 * zoomMini, GenColor.FromArgb((byte)(l * opacity), 0, 0, 0), positionPixel, false,
+                    graphics.DrawText(wVitesseS, "Arial", 8 * zoomMini, GenColor.FromArgb((byte)(textAlpha * opacity), 0, 0, 0), positionPixel, false,
                         GenStringAlignment.Center, GenStringAlignment.Center);
                 }
             }
