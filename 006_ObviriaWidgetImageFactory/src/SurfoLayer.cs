@@ -99,22 +99,22 @@ namespace Obviria.WidgetImageFactory
                 return 1f;
 
             // Time covered by the left dead band, subtracted from the visible span below.
-            TimeSpan s = Projection.GetSpan(LeftDeadBandWidth);
+            TimeSpan deadBandSpan = Projection.GetSpan(LeftDeadBandWidth);
 
-            TimeSpan d = Projection.LastDate.UtcDate - Projection.FirstDate.UtcDate - s;
+            TimeSpan visibleSpan = Projection.LastDate.UtcDate - Projection.FirstDate.UtcDate - deadBandSpan;
 
-            TimeSpan semiHourHoraireReference = new TimeSpan(14, 0, 0);
+            TimeSpan referenceSpan = new TimeSpan(14, 0, 0);
 
             // Fade starts when the visible span falls below 0.3 × 14 h = 4.2 h and is fully opaque
             // at 0.5 × 14 h = 7 h; e.g. 5.6 h gives (0.4 − 0.3) × 5 = 0.5.
-            float coef = ((float)(d.TotalSeconds / semiHourHoraireReference.TotalSeconds) - 0.3f) * 5;
+            float coef = ((float)(visibleSpan.TotalSeconds / referenceSpan.TotalSeconds) - 0.3f) * 5;
 
             if (coef <0)
                 coef = 0;
             if (coef >  1)
                 coef = 1;
 
-            return (float)coef;
+            return coef;
 		}
 
 
