@@ -35,23 +35,23 @@ namespace Obviria.WidgetImageFactoryDNS
                 }
                 // Centres the square horizontally and places its top just below the wind bar.
                 float delta = (Projection.ClientRectangle.Width - rectHeight) / 2;
-                Rectangle2DF baseLineMapRect = new Rectangle2DF(Projection.ClientRectangle.Left + delta, Projection.ClientRectangle.Top + WindBarTop + WindBarHeight, rectHeight, rectHeight);
+                Rectangle2DF sunRect = new Rectangle2DF(Projection.ClientRectangle.Left + delta, Projection.ClientRectangle.Top + WindBarTop + WindBarHeight, rectHeight, rectHeight);
 
                 if (_SurfoLayerGraphics.MeldeTiaDesign)
                 {
-                    var grow = (int)(baseLineMapRect.Width);
+                    var grow = (int)(sunRect.Width);
                     // Shrinks the disc by a fifth of its width on each side, so a 100-pixel square
                     // gives a 60-pixel disc.
-                    baseLineMapRect.Inflate(-grow / 5, -grow / 5);
+                    sunRect.Inflate(-grow / 5, -grow / 5);
                     var color = GenColor.FromArgb(255, 238, 153);
                     var fadedColor = FadeColorDueToSmallWidth(color, false);
-                    Graphics.FillEllipse(baseLineMapRect, fadedColor);
+                    Graphics.FillEllipse(sunRect, fadedColor);
 
                 }
                 else
                 {
                     var bitSun = ResourceBitmaps.Get("soleil.png");
-                    Graphics.DrawImage(bitSun, baseLineMapRect);
+                    Graphics.DrawImage(bitSun, sunRect);
                 }
 
             }
