@@ -18,35 +18,35 @@ namespace Obviria.WidgetImageFactory
         public GenBitmap CreateSwellAnalysisImage(SurfSpot spot, SwellAnalysis swellAnalysis)
         {
 
-            GeoView GeoView1 = new GeoView();
+            GeoView geoView = new GeoView();
              
-            GeoView1.Center = spot.Position;
-            GeoView1.Level = 4;
-            GeoView1.CanvasSize = new Size2D(1024,1024);
-            GeoView1.DrawDebugInfos = false;
+            geoView.Center = spot.Position;
+            geoView.Level = 4;
+            geoView.CanvasSize = new Size2D(1024,1024);
+            geoView.DrawDebugInfos = false;
 
         
-            var ff = swellAnalysis.SwanRuns.GroupBy(sr => sr.Zone);
+            var runsByZone = swellAnalysis.SwanRuns.GroupBy(sr => sr.Zone);
 
             var allBb = new List<BoundingBox>();
-            foreach (var f in ff)
+            foreach (var zoneRuns in runsByZone)
             {
              
-               allBb.Add( f.FirstOrDefault().BoudingBox);
+               allBb.Add( zoneRuns.FirstOrDefault().BoudingBox);
             }
              allBb = allBb.OrderBy(bb => bb.SizeLongitude).ToList();
 
 
             var bb = allBb.LastOrDefault();
-            GeoView1.CenterOnFitX(bb);
+            geoView.CenterOnFitX(bb);
 
             GeoLayerCollection lc = new GeoLayerCollection();
-            var cs = MelnerioNinject.Get<IGeoLayerFactory>();
-            var chart = cs.CreateChartLayer(ChartSource.None, true, true);
+            var layerFactory = MelnerioNinject.Get<IGeoLayerFactory>();
+            var chart = layerFactory.CreateChartLayer(ChartSource.None, true, true);
             chart.Visible = true;
             lc.Add(chart);
             var ls = new List<GeoLayer>();
-            ls.AddRange(cs.CreateSwellAnalysisLayers(swellAnalysis, true));
+            ls.AddRange(layerFactory.CreateSwellAnalysisLayers(swellAnalysis, true));
 
             ls.Add(new SwellPolarLayer(swellAnalysis.ComputePolar(LatLon.Empty, (int) swellAnalysis.SpotFID, 2, null, -1.0f)));
             foreach (var l in ls)
@@ -54,11 +54,11 @@ namespace Obviria.WidgetImageFactory
                 lc.Add(l);
                 l.Visible = true;
             }
-            GeoView1.SetLayers(lc);
-            var bitmap = GenBitmap.FromSize(GeoView1.CanvasSize, GenPixelFormat.Format32bppArgb);
+            geoView.SetLayers(lc);
+            var bitmap = GenBitmap.FromSize(geoView.CanvasSize, GenPixelFormat.Format32bppArgb);
             using ( GenGraphics  gr = GenGraphics.FromImage(bitmap))
             {
-                GeoView1.Draw(gr);
+                geoView.Draw(gr);
             }
 
             return bitmap;
@@ -116,18 +116,18 @@ namespace Obviria.WidgetImageFactory
                 maxValue = dataMatrix.MinMax.Max;
             var minMax = new MinMax(minValue, maxValue);
 
-            GeoView GeoView1 = new GeoView();
-            GeoView1.Center = bb.Center;
-            GeoView1.Level = 4;
-            GeoView1.CanvasSize = canvasSize;
-            GeoView1.DrawDebugInfos = false;
+            GeoView geoView = new GeoView();
+            geoView.Center = bb.Center;
+            geoView.Level = 4;
+            geoView.CanvasSize = canvasSize;
+            geoView.DrawDebugInfos = false;
 
-            GeoView1.CenterOnFitXY(bb, GeoView.ZoomType.ScaleToFit);
+            geoView.CenterOnFitXY(bb, GeoView.ZoomType.ScaleToFit);
 
             GeoLayerCollection lc = new GeoLayerCollection();
-            var cs = MelnerioNinject.Get<IGeoLayerFactory>();
+            var layerFactory = MelnerioNinject.Get<IGeoLayerFactory>();
 
-            var chart = cs.CreateChartLayer(chartSource, true, true);
+            var chart = layerFactory.CreateChartLayer(chartSource, true, true);
             chart.Visible = true;
             lc.Add(chart);
 
@@ -152,13 +152,13 @@ namespace Obviria.WidgetImageFactory
                 dataShape.MaximalColor = colorWhenOver;
 
 
-                var l3 = new GenericGeoLayer(dataShape, "Test Wave", null);
-                l3.Visible = true;
+                var matrixLayer = new GenericGeoLayer(dataShape, "Test Wave", null);
+                matrixLayer.Visible = true;
                 if (matrixUnderChart)
                 {
-                    l3.Priority = ChartLayerPriority.VeryOver;
+                    matrixLayer.Priority = ChartLayerPriority.VeryOver;
                 }
-                lc.Add(l3);
+                lc.Add(matrixLayer);
                  
             }   
 
@@ -167,12 +167,12 @@ namespace Obviria.WidgetImageFactory
 
 
             
-            GeoView1.SetLayers(lc);
-            var bitmap = GenBitmap.FromSize(GeoView1.CanvasSize, GenPixelFormat.Format32bppArgb);
+            geoView.SetLayers(lc);
+            var bitmap = GenBitmap.FromSize(geoView.CanvasSize, GenPixelFormat.Format32bppArgb);
             using (var gr = GenGraphics.FromImage(bitmap))
             {
                 gr.Clear(GenColor.Green);
-                GeoView1.Draw(gr);
+                geoView.Draw(gr);
             }
             foreach (var shape in shapes)
             {
@@ -200,18 +200,18 @@ namespace Obviria.WidgetImageFactory
             bool addLegend = false)
         {
          var   waveHeightMatrix = waveHeightMatrixIn.FillHoles().FillHoles();
-           GeoView GeoView1 = new GeoView();
-            GeoView1.Center = bb.Center;
-            GeoView1.Level = 4;
-            GeoView1.CanvasSize = canvasSize;
-            GeoView1.DrawDebugInfos = false;
+           GeoView geoView = new GeoView();
+            geoView.Center = bb.Center;
+            geoView.Level = 4;
+            geoView.CanvasSize = canvasSize;
+            geoView.DrawDebugInfos = false;
 
-            GeoView1.CenterOnFitXY(bb, GeoView.ZoomType.ScaleToFit);
+            geoView.CenterOnFitXY(bb, GeoView.ZoomType.ScaleToFit);
 
             GeoLayerCollection lc = new GeoLayerCollection();
-            var cs = MelnerioNinject.Get<IGeoLayerFactory>();
+            var layerFactory = MelnerioNinject.Get<IGeoLayerFactory>();
 
-            var chart = cs.CreateChartLayer(chartSource, true, true);
+            var chart = layerFactory.CreateChartLayer(chartSource, true, true);
             chart.Visible = true;
             lc.Add(chart);
 
@@ -223,19 +223,19 @@ namespace Obviria.WidgetImageFactory
             var shape = new DataMatrixGradientShape(
                 waveHeightMatrix,
                      layerGradient, true);
-            var l3 = new GenericGeoLayer(shape, "Test Wave", null);
-            l3.Priority = ChartLayerPriority.VeryOver;
-            l3.Visible = true;
-            lc.Add(l3);
+            var matrixLayer = new GenericGeoLayer(shape, "Test Wave", null);
+            matrixLayer.Priority = ChartLayerPriority.VeryOver;
+            matrixLayer.Visible = true;
+            lc.Add(matrixLayer);
 
      
 
 
-            GeoView1.SetLayers(lc);
-            var bitmap = GenBitmap.FromSize(GeoView1.CanvasSize, GenPixelFormat.Format32bppArgb);
+            geoView.SetLayers(lc);
+            var bitmap = GenBitmap.FromSize(geoView.CanvasSize, GenPixelFormat.Format32bppArgb);
             using (var gr = GenGraphics.FromImage(bitmap))
             {
-                GeoView1.Draw(gr);
+                geoView.Draw(gr);
             }
             shape.Dispose();
             shape = null;
