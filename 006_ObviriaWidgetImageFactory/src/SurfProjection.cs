@@ -114,7 +114,7 @@ namespace Obviria.WidgetImageFactory
 			public float YPix; // en pixels
 		}
 
-		static List<ProjPos> pp = new List<ProjPos>();
+		static List<ProjPos> heightScaleBreakpoints = new List<ProjPos>();
 
 		/// <summary>
 		/// Piecewise-linear height scale: heights are in metres and Y is in percent of the graph
@@ -122,11 +122,11 @@ namespace Obviria.WidgetImageFactory
 		/// </summary>
 		static SurfProjection()
 		{
-			pp.Add(new ProjPos(0.0f, 0));
-			pp.Add(new ProjPos(2.5f, 66.66f));
-			pp.Add(new ProjPos(4.0f, 88.88f));
-			pp.Add(new ProjPos(8.0f, 100));
-            pp.Add(new ProjPos(12.0f , 111f));
+			heightScaleBreakpoints.Add(new ProjPos(0.0f, 0));
+			heightScaleBreakpoints.Add(new ProjPos(2.5f, 66.66f));
+			heightScaleBreakpoints.Add(new ProjPos(4.0f, 88.88f));
+			heightScaleBreakpoints.Add(new ProjPos(8.0f, 100));
+            heightScaleBreakpoints.Add(new ProjPos(12.0f , 111f));
             
         }
 
@@ -176,23 +176,23 @@ namespace Obviria.WidgetImageFactory
 		public float ToScreenY(float swellHeight)
 		{
 			// On regarde de/à combien de bases, haut et bas, on se situe
-			int iHigh = pp.Count - 1;
+			int iHigh = heightScaleBreakpoints.Count - 1;
 			for (; iHigh >= 0; iHigh--)
 			{
-				if (swellHeight >= pp[iHigh].H)
+				if (swellHeight >= heightScaleBreakpoints[iHigh].H)
 					break;
 			}
 
 			// Step up to the upper bound of the segment; above 12 m the last segment is
-			// extrapolated, and heights below 0 give iHigh −1 then 0, making pp[iHigh - 1] out of
-			// range.
-			if (iHigh < pp.Count - 1)
+			// extrapolated, and heights below 0 give iHigh −1 then 0, making
+			// heightScaleBreakpoints[iHigh - 1] out of range.
+			if (iHigh < heightScaleBreakpoints.Count - 1)
 				iHigh++;
 
 			// Ensuite, on fait une interpolation linéaire dans le cadre de ces deux bases
-			float coef = pp[iHigh].H - pp[iHigh - 1].H > 0 ? (swellHeight - pp[iHigh - 1].H) / (pp[iHigh].H - pp[iHigh - 1].H) : 0;
+			float coef = heightScaleBreakpoints[iHigh].H - heightScaleBreakpoints[iHigh - 1].H > 0 ? (swellHeight - heightScaleBreakpoints[iHigh - 1].H) / (heightScaleBreakpoints[iHigh].H - heightScaleBreakpoints[iHigh - 1].H) : 0;
 
-			float yPix = pp[iHigh - 1].YPix + coef * (pp[iHigh].YPix - pp[iHigh - 1].YPix);
+			float yPix = heightScaleBreakpoints[iHigh - 1].YPix + coef * (heightScaleBreakpoints[iHigh].YPix - heightScaleBreakpoints[iHigh - 1].YPix);
 
 			// Y grows downward, so the height is subtracted from the bottom after removing the
 			// footer; 100 % reaches the bottom of the header.
