@@ -48,7 +48,7 @@ namespace Obviria.WidgetImageFactory
 
             // The dead band is given in pixels and stored in logical units, like the rectangle
             // below.
-            _LeftDeadBandWidth = (float)leftDeadBandWidth / _ScaleRatio;
+            _LeftDeadBandWidth = leftDeadBandWidth / _ScaleRatio;
 			Rectangle2DF r2 = new Rectangle2DF(
 					 (float)clientRectangle.X / _ScaleRatio,
 					 (float)clientRectangle.Y / _ScaleRatio,
