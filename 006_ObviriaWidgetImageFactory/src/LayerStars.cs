@@ -83,7 +83,7 @@ namespace Obviria.WidgetImageFactory
                             {
                                 float scale = rect.Height / img.Height;
 
-                                float newSizeW = (float)(img.Width * scale);
+                                float newSizeW = img.Width * scale;
 
 
                                 float x = (rect.Width - newSizeW) / 2;
@@ -97,7 +97,7 @@ namespace Obviria.WidgetImageFactory
                                     float sizeH = sizeW * img.Height / img.Width;
                                     if (sizeH > _StarBarHeight)
                                     {
-                                        sizeW *= _StarBarHeight / (float)sizeH;
+                                        sizeW *= _StarBarHeight / sizeH;
                                         sizeH = _StarBarHeight;
                                     }
                                     x = (Projection.ClientRectangle.Width - sizeW) / 2;
