@@ -32,7 +32,7 @@ namespace Obviria.WidgetImageFactory
 
                 // Math.Round defaults to rounding halves to even, so a product of exactly 2.5
                 // picks index 2, not 3.
-                int indRatio = (int)Math.Round((float)(ratio * (_AirColorTable.Count() - 1)));
+                int indRatio = (int)Math.Round(ratio * (_AirColorTable.Count() - 1));
 
                 ret = _AirColorTable[indRatio];
                 // Only R, G and B are taken from the table, and the caller's alpha replaces the
@@ -116,7 +116,7 @@ namespace Obviria.WidgetImageFactory
 
                 // The index must stay within the air table's count, so the table can be resized
                 // without changing this line.
-                int indRatio = (int)Math.Round((float)(ratio * (_AirColorTable.Count() - 1)));
+                int indRatio = (int)Math.Round(ratio * (_AirColorTable.Count() - 1));
 
                 ret = _AirColorTable[indRatio];
                 ret = GenColor.FromArgb(alpha, ret.R, ret.G, ret.B);
