@@ -242,7 +242,7 @@ namespace Obviria.WidgetImageFactory
 			///////////////////////////////////////////////
 			///Separators
 			foreach (int x in separatorsX)
-				gr.DrawLine(new Point2DF(x, 0), new Point2DF(x, bitmapSize.Height), GenColor.FromArgb(100, (GenColor)GenColor.Black), 1,false , false);
+				gr.DrawLine(new Point2DF(x, 0), new Point2DF(x, bitmapSize.Height), GenColor.FromArgb(100, GenColor.Black), 1,false , false);
 
 			gr.Dispose();
 			return superBitmap;
