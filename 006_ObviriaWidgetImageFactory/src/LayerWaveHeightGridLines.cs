@@ -45,7 +45,7 @@ namespace Obviria.WidgetImageFactory
                 float width = 1;
                 if (bratavanMarquesDesign)
                 {
-                    colorGrid = GenColor.FromArgb(100, GenColor.White); ;
+                    colorGrid = GenColor.FromArgb(100, GenColor.White);
                     width = 0.5f;
                 }
 
