@@ -228,11 +228,11 @@ namespace GenDrawing
 
         public GenBitmap SnapShot(Rectangle2D rect)
         {
-            var _ScreenshotBitmapx0y0 = GenBitmap.FromSize(rect.Size, false);
+            var screenshot = GenBitmap.FromSize(rect.Size, false);
 
-            using (var dest = GenGraphics.FromBitmap(_ScreenshotBitmapx0y0))
+            using (var dest = GenGraphics.FromBitmap(screenshot))
                 dest.DrawOtherGraphics(this, new Point2D(-rect.X, -rect.Y)); // avec rectangle
-            return _ScreenshotBitmapx0y0;
+            return screenshot;
         }
 
         // GenGraphics.SnapShot
@@ -259,12 +259,12 @@ namespace GenDrawing
             // field stops Dispose from freeing a bitmap the caller now holds.
             if (_Bitmap != null)
             {
-                var boar = new GenBitmap(_Bitmap);
+                var bitmap = new GenBitmap(_Bitmap);
 
                 _OwnsBitmap = false;
                 _Bitmap = null;
 
-                return boar;
+                return bitmap;
             }
             else if (_Surface != null)
             {
@@ -274,12 +274,12 @@ namespace GenDrawing
                 var surfaceBitmap = SurfaceToBitmap(_Surface);
 
                 // _Surface free memory
-                var boar = new GenBitmap(surfaceBitmap);
+                var bitmap = new GenBitmap(surfaceBitmap);
                 if (_OwnsSurface)
                     _Surface.Dispose();
                 _OwnsSurface = false;
                 _Surface = null;
-                return boar;
+                return bitmap;
             }
             else
                 throw new Exception();
@@ -974,8 +974,7 @@ namespace GenDrawing
 
         public void DrawImage(GenImage image, Point2DF point)
         {
-            var f = image.Image;
-            _Canvas.DrawImage(f, Convert(point), PrecomputedBitmapPaint);
+            _Canvas.DrawImage(image.Image, Convert(point), PrecomputedBitmapPaint);
         }
 
         // avec opacité
@@ -1037,9 +1036,9 @@ namespace GenDrawing
         {
             // The blur sigma is maskSize in both directions, and Clamp repeats the edge pixels for
             // the blur.
-            using (var r = new SKPaint() { ImageFilter = SKImageFilter.CreateBlur(maskSize, maskSize, SKShaderTileMode.Clamp) })
+            using (var blurPaint = new SKPaint() { ImageFilter = SKImageFilter.CreateBlur(maskSize, maskSize, SKShaderTileMode.Clamp) })
             {
-                _Canvas.DrawSurface(surface, new SKPoint(pt.X, pt.Y), r);
+                _Canvas.DrawSurface(surface, new SKPoint(pt.X, pt.Y), blurPaint);
             }
         }
 
@@ -1091,12 +1090,12 @@ namespace GenDrawing
 
         internal static SKPoint Convert(Point2DF pt)
         {
-            return new SKPoint((float)pt.X, (float)pt.Y);
+            return new SKPoint(pt.X, pt.Y);
         }
 
         internal static SKPointI Convert(Point2D pt)
         {
-            return new SKPointI((int)pt.X, (int)pt.Y);
+            return new SKPointI(pt.X, pt.Y);
         }
 
         internal static SKRectI Convert(Rectangle2D rect)
