@@ -81,17 +81,17 @@ namespace GenDrawing
 				// Positive coefficients move each channel toward 255 by that fraction of the
 				// remaining gap: R=100 with coef 0.5 gives 1-100/255=0.608, halved to 0.304, so
 				// (1-0.304)*255 gives 177. A coefficient of 1 gives white.
-				float t = 1 - (R / 255f);
-				float b = 1 - (G / 255f);
-				float w = 1 - (B / 255f);
+				float redGap = 1 - (R / 255f);
+				float greenGap = 1 - (G / 255f);
+				float blueGap = 1 - (B / 255f);
 				float v = 1 - coef01;
-				t *= v;
-				b *= v;
-				w *= v;
-				byte r = (byte) ((1 - t) * 255);
-				byte g = (byte) ((1 - b) * 255);
-				byte bl = (byte) ((1 - w) * 255);
-				return FromArgb(A, r, g, bl);
+				redGap *= v;
+				greenGap *= v;
+				blueGap *= v;
+				byte r = (byte) ((1 - redGap) * 255);
+				byte g = (byte) ((1 - greenGap) * 255);
+				byte blue = (byte) ((1 - blueGap) * 255);
+				return FromArgb(A, r, g, blue);
 			}
 		}	
 
