@@ -58,18 +58,18 @@ namespace GenDrawing
             bool[] matrice = CreateMatrix(new Size2D(sizePixel, sizePixel), true);
 
             int count = sizePixel * sizePixel;
-            int covertCount = 0;
+            int coveredCount = 0;
             for (int i = 0; i < count; i++)
             {
                 if (matrice[i])
                 {
-                    covertCount++;
+                    coveredCount++;
                 }
             }
 
             // Worked example: 25 covered cells on a 10 by 10 grid gives 25 percent. A zero size
             // divides 0 by 0 and gives NaN.
-            return 100.0f * covertCount / count;
+            return 100.0f * coveredCount / count;
         }
 
         static void InsertXInScan(Dictionary<long, List<float>> ys, IntPoint pt2)
