@@ -75,7 +75,7 @@ namespace GenDrawing
 		public GenColor GetPixel(int x, int y)
 		{
 			SKColor color = _Image.GetPixel(x, y);
-			return GenColor.FromArgb(color.Alpha, color.Red, color.Green, color.Blue); ;
+			return GenColor.FromArgb(color.Alpha, color.Red, color.Green, color.Blue);
 		}
 
 		public void SetPixel(int x, int y, GenColor color)
