@@ -306,8 +306,8 @@ namespace GenDrawing
         /// </summary>
         public void DrawLegend()
         {
-            float expensionCoef = GetExtensionCoef();
-            float fontSize = 7 * expensionCoef * 1.25f;
+            float extensionCoef = GetExtensionCoef();
+            float fontSize = 7 * extensionCoef * 1.25f;
 
             GenColor color = GenColor.FromArgb(0x66, 0x00, 0x00, 0x00);
 
@@ -353,7 +353,7 @@ namespace GenDrawing
                     Point2DF pt1 = new Point2DF(x, bottomY);
                     Point2DF pt2 = new Point2DF(x, bottomY - 5);
 
-                    _Graphics.DrawLine(pt1, pt2, this.TextDiscreteColor, 1 * expensionCoef, false);
+                    _Graphics.DrawLine(pt1, pt2, this.TextDiscreteColor, 1 * extensionCoef, false);
                 }
             }
 
@@ -362,7 +362,7 @@ namespace GenDrawing
 
             // A is the value span covered by 16 scaled pixels. It picks a scale step of 0.1, 0.5
             // or 1 so labels don't crowd.
-            double A = (max - cur) / _OrthoGraphics.Projector.ClientRectangle.Height * 16 * expensionCoef;
+            double A = (max - cur) / _OrthoGraphics.Projector.ClientRectangle.Height * 16 * extensionCoef;
 
             double delta;
             if (A < 0.1)
@@ -404,9 +404,9 @@ namespace GenDrawing
 
                         float ratio = pt.Y / _OrthoGraphics.ClientRectangle.Height;
 
-                        Point2DF pt1 = new Point2DF(10 * expensionCoef, pt.Y + 0.5f);
+                        Point2DF pt1 = new Point2DF(10 * extensionCoef, pt.Y + 0.5f);
                         if (depart)
-                            pt1.X = 15 * expensionCoef;
+                            pt1.X = 15 * extensionCoef;
 
                         Point2DF pt2 = new Point2DF(_OrthoGraphics.ClientRectangle.BottomRight.X, pt.Y + 0.5f);
 
@@ -421,7 +421,7 @@ namespace GenDrawing
                         // Labels are shown only up to 5, and 2.5, 3.5 and 4.5 are left out.
                         if (cur <= 5 && cur != 2.5 && cur != 3.5 && cur != 4.5)
                         {
-                            Point2DF origin2 = new Point2DF(2 * expensionCoef, pt.Y);
+                            Point2DF origin2 = new Point2DF(2 * extensionCoef, pt.Y);
 
                             _Graphics.DrawText(val, "Arial", fontSize, color, origin2, false, GenStringAlignment.Near, GenStringAlignment.Center);
                         }
@@ -435,7 +435,7 @@ namespace GenDrawing
                         Point2DF pt1 = new Point2DF(0, pt.Y);
                         Point2DF pt2 = new Point2DF(3, pt.Y);
 
-                        _Graphics.DrawLine(pt1, pt2, this.TextDiscreteColor, 1 * expensionCoef, false);
+                        _Graphics.DrawLine(pt1, pt2, this.TextDiscreteColor, 1 * extensionCoef, false);
 
                         string val = cur.ToString() + " ";
 
