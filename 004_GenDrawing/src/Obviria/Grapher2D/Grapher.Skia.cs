@@ -317,20 +317,20 @@ public class Grapher
 
         Rectangle2DF coordinates = _Projection.ViewBounds;
 
-        // The Y step is sized from the height (minXPixelStep = Height / 50) despite its name; it
+        // The Y step is sized from the height (minPixelStep = Height / 50); it
         // is reused later for X.
-        int minXPixelStep = r.Height / 50;
+        int minPixelStep = r.Height / 50;
         double[] values = new double[] { .01, .02, .05, .1, .2, .25, .5, 1, 2, 2.5, 5, 10, 20, 25, 50, 100, 200, 250, 500, 1000, 2000, 2500, 5000, 10000 };
 
         if (!options.YValuesColor.IsEmpty)
         {
             double yValue = 1;
             // The loop scans from the largest candidate step down and keeps the first one where
-            // minXPixelStep * step fits within the view span. If none fits, it ends on 0.01.
+            // minPixelStep * step fits within the view span. If none fits, it ends on 0.01.
             for (int i = (values.Length - 1); i >= 0; i--)
             {
                 yValue = values[i];
-                if ((minXPixelStep * yValue) <= coordinates.Height)
+                if ((minPixelStep * yValue) <= coordinates.Height)
                     break;
             }
 
@@ -372,15 +372,15 @@ public class Grapher
         if (!options.XValuesColor.IsEmpty)
         {
             double xValue = 1;
-            minXPixelStep = r.Width / 50;
+            minPixelStep = r.Width / 50;
             for (int i = (values.Length - 1); i >= 0; i--)
             {
                 xValue = values[i];
-                if ((minXPixelStep * xValue) <= coordinates.Width)
+                if ((minPixelStep * xValue) <= coordinates.Width)
                     break;
             }
 
-            double xCurVal = coordinates.X - (coordinates.X % (double)xValue);
+            double xCurVal = coordinates.X - (coordinates.X % xValue);
 
             while (xCurVal <= coordinates.X + coordinates.Width)
             {
