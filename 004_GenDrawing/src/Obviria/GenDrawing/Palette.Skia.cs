@@ -122,7 +122,7 @@ public static class PalettesManager
         var array = _Bitmap.GetBytesBGRA(onePixelLine);
         var type = _Bitmap.ColorType;
 
-        GenColor[] _colors = new GenColor[380];
+        GenColor[] colors = new GenColor[380];
         int index = 0;
         for (int i = 0; i < 380; i++)
         {
@@ -142,10 +142,10 @@ public static class PalettesManager
                 b = t;
             }
 
-            _colors[i] = GenColor.FromArgb(a, r, g, b);
+            colors[i] = GenColor.FromArgb(a, r, g, b);
         }
 
-        Palette p = new Palette { Colors = _colors };
+        Palette p = new Palette { Colors = colors };
         return p;
     }
 }
