@@ -137,7 +137,7 @@ namespace ReefExplorer
         private Angle(double angleRad)
         {
             if (angleRad != 666.666)
-                angleRad = MakeCool(angleRad);
+                angleRad = WrapToMinusPiPi(angleRad);
 
             this.AngleRad = angleRad;
         }
@@ -255,7 +255,7 @@ namespace ReefExplorer
         /// The loops step one turn at a time, so the cost grows with how many turns the input is
         /// away from (-π, π].
         /// </summary>
-        static double MakeCool(double angleRad)
+        static double WrapToMinusPiPi(double angleRad)
         {
 
             while (angleRad <= -Math.PI)
@@ -286,9 +286,9 @@ namespace ReefExplorer
             return new Angle(a.AngleRad / divider);
         }
 
-        public static Angle operator *(Angle a, double divider)
+        public static Angle operator *(Angle a, double factor)
         {
-            return new Angle(a.AngleRad * divider);
+            return new Angle(a.AngleRad * factor);
         }
 
         public Angle Abs()
