@@ -59,12 +59,12 @@ namespace ReefExplorer
         public static Distance FromSpeed(Speed speed, TimeSpan span)
         {
             // durée en millisecondes, convertie en heures par la division par 3600000
-            double heureDouble = (double)span.Milliseconds + (double)span.Seconds * 1000 +
+            double durationMs = (double)span.Milliseconds + (double)span.Seconds * 1000 +
                                  (double)span.Minutes * 60000 + (double)span.Hours * 3600000 +
                                  (double)span.Days * 86400000;
             // Time is summed from TimeSpan components, so ticks below a millisecond are dropped.
             // For example, 10 km/h for 1 h 30 gives 15,000 m.
-            return Distance.FromMeter((double)speed.SpeedKmH * 1000 / 3600000 * heureDouble);
+            return Distance.FromMeter(speed.SpeedKmH * 1000 / 3600000 * durationMs);
         }
 
         private Distance(double meter)
