@@ -56,7 +56,7 @@ namespace ReefExplorer
             if (this.Height == 9999f || other.Height == 9999f)
             {
                 distance = 9999f;
-                return new SwellDefinition(1, 1, Angle.Empty); ;
+                return new SwellDefinition(1, 1, Angle.Empty);
             }
 
 
