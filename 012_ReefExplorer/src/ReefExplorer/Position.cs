@@ -15,7 +15,7 @@ namespace ReefExplorer
 		/// X and Y are meters. Y is latitude in radians times this, and X is longitude in radians
 		/// times this times the cosine of latitude.
 		/// </summary>
-		const double MeterPerRad = 6366707.019493707;
+		const double MeterPerRad = FastMath.RadToMeter;
 
 		public double X;
 		public double Y;
