@@ -39,16 +39,16 @@ namespace Obviria.Core
                 return null;
             try
             {
-                IntList ildr = new IntList();
+                IntList list = new IntList();
                 str = str.Trim('{', '}');
                 if (str.Trim().Length == 0)
-                    return ildr;
+                    return list;
                 string[] spl = str.Split(';');
                 foreach (string s in spl)
                 {
-                    ildr.Add(int.Parse(s));
+                    list.Add(int.Parse(s));
                 }
-                return ildr;
+                return list;
             }
             catch (Exception ex)
             {
