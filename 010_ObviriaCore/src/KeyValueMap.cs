@@ -31,14 +31,14 @@ namespace Obviria.Core
 
             try
             {
-                foreach (var casu in serialized.Split(sep))
+                foreach (var entry in serialized.Split(sep))
                 {
                     try
                     {
-                        var sp2 = casu.Split(sep2);
-                        if (sp2.Count() == 2)
+                        var parts = entry.Split(sep2);
+                        if (parts.Count() == 2)
                         {
-                            Map.Add(sp2[0], sp2[1]);
+                            Map.Add(parts[0], parts[1]);
                         }
                     }
                     catch { }
