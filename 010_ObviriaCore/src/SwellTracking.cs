@@ -43,13 +43,13 @@ namespace Obviria.Core
         public void Correlate()
         {
             Stopwatch sw = Stopwatch.StartNew();
-            int count = 1;
-            int count2 = 1;
+            int nextMajorId = 1;
+            int nextMinorId = 1;
 
             EcheanceSwellEyes previousSwellEyes = null;
 
             var idsCount = new Dictionary<SwellEyeId, int>();
-            var idsLast = new Dictionary<int, int>();
+            var maxAgeByMajorId = new Dictionary<int, int>();
             foreach (EcheanceSwellEyes swellEyes in AllEcheances)
             {
                 if (previousSwellEyes == null)
@@ -57,9 +57,9 @@ namespace Obviria.Core
                     for (int i = 0; i < swellEyes.SwellEyeList.Count; i++)
                     {
                         // Eyes at the first step get Age 6 rather than 0.
-                        swellEyes.SwellEyeList[i].Id = new SwellEyeId { MajorId = count++, MinorId = 0 };
+                        swellEyes.SwellEyeList[i].Id = new SwellEyeId { MajorId = nextMajorId++, MinorId = 0 };
                         idsCount[swellEyes.SwellEyeList[i].Id] = 0;
-                        idsLast[swellEyes.SwellEyeList[i].Id.MajorId] = 0;
+                        maxAgeByMajorId[swellEyes.SwellEyeList[i].Id.MajorId] = 0;
                         swellEyes.SwellEyeList[i].Age = 6;
                     }
                     previousSwellEyes = swellEyes;
@@ -67,8 +67,8 @@ namespace Obviria.Core
                 }
 
 
-                int toItNb = swellEyes.SwellEyeList.Count;
-                for (int i = 0; i < toItNb; i++)
+                int eyeCount = swellEyes.SwellEyeList.Count;
+                for (int i = 0; i < eyeCount; i++)
                 {
                     var swellEye = swellEyes.SwellEyeList[i];
                     // A score of 20 or more means no match, which starts a new MajorId.
@@ -95,26 +95,26 @@ namespace Obviria.Core
                         {
                             if (swellEyes.SwellEyeList[j].Id == swellEye.Id)
                             {
-                                swellEye.Id.MinorId = count2++;
+                                swellEye.Id.MinorId = nextMinorId++;
                             }
                         }
                     }
                     else
                     {
-                        swellEye.Id = new SwellEyeId { MajorId = count++, MinorId = 0 };
+                        swellEye.Id = new SwellEyeId { MajorId = nextMajorId++, MinorId = 0 };
                         swellEye.Age = 0;
                     }
 
                     int prevAge;
-                    if (!idsLast.TryGetValue(swellEye.Id.MajorId, out prevAge))
+                    if (!maxAgeByMajorId.TryGetValue(swellEye.Id.MajorId, out prevAge))
                     {
-                        idsLast[swellEye.Id.MajorId] = swellEye.Age;
+                        maxAgeByMajorId[swellEye.Id.MajorId] = swellEye.Age;
                     }
                     else
                     {
                         if (prevAge < swellEye.Age)
                         {
-                            idsLast[swellEye.Id.MajorId] = swellEye.Age;
+                            maxAgeByMajorId[swellEye.Id.MajorId] = swellEye.Age;
                         }
                     }
                 }
@@ -127,7 +127,7 @@ namespace Obviria.Core
                 {
                     // LifeTime is the highest age any eye with this MajorId reached, shared by the
                     // whole family.
-                    swellEyes.SwellEyeList[i].LifeTime = idsLast[swellEyes.SwellEyeList[i].Id.MajorId];
+                    swellEyes.SwellEyeList[i].LifeTime = maxAgeByMajorId[swellEyes.SwellEyeList[i].Id.MajorId];
                 }
             }
 
