@@ -19,9 +19,9 @@ namespace Obviria.Core
         {
             try
             {
-                string prospectInfo = @"{}";
+                string emptyJson = @"{}";
 
-                Deserialize<T>(prospectInfo);
+                Deserialize<T>(emptyJson);
             }
             catch
             {
@@ -38,11 +38,11 @@ namespace Obviria.Core
                 // Only already-loaded assemblies are searched, by simple name. The resource name
                 // is "assemblyName.fileName". A missing assembly or resource raises inside the
                 // try, so the method returns false.
-                System.Reflection.Assembly assMe = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.GetName().Name == assemblyName).FirstOrDefault();
+                System.Reflection.Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.GetName().Name == assemblyName).FirstOrDefault();
 
                 string resourceName = assemblyName + "." + fileName;
 
-                using (Stream stream = assMe.GetManifestResourceStream(resourceName))
+                using (Stream stream = assembly.GetManifestResourceStream(resourceName))
                 {
                     using (var reader = new StreamReader(stream))
                     {
