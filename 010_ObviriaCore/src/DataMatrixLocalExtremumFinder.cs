@@ -12,7 +12,7 @@ namespace Obviria.Core
     {
         public static List<ExtremumPoint> Find(DataMatrix matrix, int neighboorhoodWatch = 10)
         {
-            bool worldigrah = matrix.IsFullWorldInLongitude;
+            bool isFullWorld = matrix.IsFullWorldInLongitude;
             int width = matrix.Size.Width;
             int height = matrix.Size.Height;
             float[] data = matrix.Data;
@@ -28,10 +28,10 @@ namespace Obviria.Core
                     if (value != DataMatrix.NoData)
                     {
                         bool isExtremum = true;
-                        List<float> nien = matrix.GetNeighboors(new Point2D(x, y), 1);
-                        foreach (float oi in nien)
+                        List<float> neighbours = matrix.GetNeighboors(new Point2D(x, y), 1);
+                        foreach (float neighbourValue in neighbours)
                         {
-                            if (oi > value)
+                            if (neighbourValue > value)
                             {
                                 isExtremum = false;
                                 break;
@@ -58,9 +58,9 @@ namespace Obviria.Core
                         float value = data[x + y * width];
                         List<float> neighboors = matrix.GetNeighboors(new Point2D(x, y), neighboorhoodWatch);
                         bool isExtremum = true;
-                        foreach (float oi in neighboors)
+                        foreach (float neighbourValue in neighboors)
                         {
-                            if (oi > value)
+                            if (neighbourValue > value)
                             {
                                 isExtremum = false;
                                 break;
