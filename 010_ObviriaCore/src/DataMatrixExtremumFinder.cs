@@ -32,9 +32,9 @@ namespace Obviria.Core
             // matrix.
             DataMatrix dtmodifiee2 = dataMatrix.Clone();
             ModifyValuesToMakeThemDifferent(dtmodifiee2);
-            DataMatrixExtremumFinder finfin = new DataMatrixExtremumFinder(dataMatrix);
-            List<Point2D> xtremums = finfin.FindExtremumsNewAge(maskSize);
-            return finfin.FixCentroids(xtremums);
+            DataMatrixExtremumFinder finder = new DataMatrixExtremumFinder(dataMatrix);
+            List<Point2D> xtremums = finder.FindExtremumsNewAge(maskSize);
+            return finder.FixCentroids(xtremums);
         }
 
         /// <summary>
@@ -196,9 +196,9 @@ namespace Obviria.Core
         /// </summary>
         public List<Point2D> FindExtremumsNewAge(int maskSize = 4)
         {
-            List<Point2D> pts = InnerTruc(maskSize, true, false, false);
-            pts = InnerTruc(maskSize, false, true, true);
-            return InnerTruc(maskSize, true, true, true);
+            List<Point2D> pts = MarkWindowMaxima(maskSize, true, false, false);
+            pts = MarkWindowMaxima(maskSize, false, true, true);
+            return MarkWindowMaxima(maskSize, true, true, true);
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace Obviria.Core
                 List<Point2D> found = new List<Point2D>();
                 if (!_Extremum[pt.X + pt.Y * width])
                 {
-                    Iterative(pt.X, pt.Y, value, found, ref nbCalls, zeDepth, ref maxDepth);
+                    FloodFillEqualValue(pt.X, pt.Y, value, found, ref nbCalls, zeDepth, ref maxDepth);
                     if (found.Count != 0)
                     {
                         Point2D cg = new Point2D(0, 0);
@@ -248,14 +248,14 @@ namespace Obviria.Core
         /// Flood fill over 8-neighbours with exactly the same value; depth is capped at 10 to bound
         /// recursion, so large patches are only partly collected.
         /// </summary>
-        private void Iterative(int xToCheck, int yToCheck, float expectedValue, List<Point2D> found, ref int countForFebug, int depth, ref int maxDepth)
+        private void FloodFillEqualValue(int xToCheck, int yToCheck, float expectedValue, List<Point2D> found, ref int countForDebug, int depth, ref int maxDepth)
         {
             int width = _DataMatrix.Size.Width;
             int height = _DataMatrix.Size.Height;
             depth++;
             if (depth > maxDepth) maxDepth = depth;
             if (depth > 10) return;
-            countForFebug++;
+            countForDebug++;
             if (xToCheck < 0) return;
             if (xToCheck >= width) return;
             if (yToCheck < 0) return;
@@ -269,7 +269,7 @@ namespace Obviria.Core
                 for (int x = -1; x <= 1; x++)
                 {
                     if (x == 0 && y == 0) continue;
-                    Iterative(x + xToCheck, y + yToCheck, expectedValue, found, ref countForFebug, depth, ref maxDepth);
+                    FloodFillEqualValue(x + xToCheck, y + yToCheck, expectedValue, found, ref countForDebug, depth, ref maxDepth);
                 }
             }
         }
@@ -278,7 +278,7 @@ namespace Obviria.Core
         /// Marks a cell as a peak when no cell in its window (row, column or box) is higher and it
         /// exceeds the window mean; values above 254 are skipped as no-data.
         /// </summary>
-        private List<Point2D> InnerTruc(int maskSize, bool horiz, bool verti, bool checkOnlyExtremum)
+        private List<Point2D> MarkWindowMaxima(int maskSize, bool horiz, bool verti, bool checkOnlyExtremum)
         {
             int width = _DataMatrix.Size.Width;
             int height = _DataMatrix.Size.Height;
