@@ -76,48 +76,48 @@ namespace Obviria.Core.Data
             // stored as is rather than as a difference.
             for (int x = 1; x < width; x++)
             {
-                short qMatrixOfTho = qMatrix[x];
-                short qMatrixOfThw = qMatrix[x - 1];
-                short qMatrixOfThThoOThw;
+                short current = qMatrix[x];
+                short west = qMatrix[x - 1];
+                short diffFromWest;
 
-                if (qMatrixOfTho != NoDataQuantized)
+                if (current != NoDataQuantized)
                 {
-                    if (qMatrixOfThw != NoDataQuantized)
-                        qMatrixOfThThoOThw = (short)(qMatrixOfTho - qMatrixOfThw);
+                    if (west != NoDataQuantized)
+                        diffFromWest = (short)(current - west);
                     else
-                        qMatrixOfThThoOThw = qMatrixOfTho;
+                        diffFromWest = current;
                 }
                 else
                 {
-                    qMatrixOfThThoOThw = NoDataQuantized;
+                    diffFromWest = NoDataQuantized;
                 }
 
-                diffsMatrix[x] = qMatrixOfThThoOThw;
+                diffsMatrix[x] = diffFromWest;
             }
 
             for (int y = 1; y < matrixSize.Height; y++)
             {
-                int kOfTho = y * matrixSize.Width;
+                int index = y * matrixSize.Width;
                 // The first cell of each row stores its difference from the cell above.
-                diffsMatrix[kOfTho] = (short)(qMatrix[kOfTho] - qMatrix[kOfTho - width]);
-                kOfTho++;
+                diffsMatrix[index] = (short)(qMatrix[index] - qMatrix[index - width]);
+                index++;
 
                 for (int x = 1; x < width; x++)
                 {
-                    short qMatrixOfThn = qMatrix[kOfTho - width];
-                    short qMatrixOfThnw = qMatrix[kOfTho - width - 1];
-                    short qMatrixOfTw = qMatrix[kOfTho - 1];
+                    short north = qMatrix[index - width];
+                    short northWest = qMatrix[index - width - 1];
+                    short west = qMatrix[index - 1];
 
-                    short qMatrixOfThnOThnwDiffs = (short)(qMatrixOfThn - qMatrixOfThnw);
-                    short qMatrixOfTwOThnwDiffs = (short)(qMatrixOfTw - qMatrixOfThnw);
+                    short northMinusNorthWest = (short)(north - northWest);
+                    short westMinusNorthWest = (short)(west - northWest);
                     // NW + (N - NW) + (W - NW) = N + W - NW. Example: N=10, W=12, NW=9 gives 13.
-                    short qMatrixOfThnwdif = (short)(qMatrixOfThnw + qMatrixOfThnOThnwDiffs + qMatrixOfTwOThnwDiffs);
-                    short qMatrixOfTho = qMatrix[kOfTho];
-                    short qMatrixOfThnwdifOTho = (short)(qMatrixOfThnwdif - qMatrixOfTho);
+                    short prediction = (short)(northWest + northMinusNorthWest + westMinusNorthWest);
+                    short current = qMatrix[index];
+                    short residual = (short)(prediction - current);
 
-                    diffsMatrix[kOfTho] = qMatrixOfThnwdifOTho;
+                    diffsMatrix[index] = residual;
 
-                    kOfTho++;
+                    index++;
                 }
             }
 
@@ -138,52 +138,52 @@ namespace Obviria.Core.Data
             //first line is a special case
             unPredicted[0] = compressed[0];
 
-            short qMatrixOfThw = unPredicted[0];
+            short previous = unPredicted[0];
             for (int x = 1; x < matrixSize.Width; x++)
             {
                 short unCompressedVal = compressed[x];
-                short qMatrixOfTho;
+                short current;
 
                 if (unCompressedVal != NoDataQuantized)
                 {
-                    if (qMatrixOfThw != NoDataQuantized)
-                        qMatrixOfTho = (short)(qMatrixOfThw + unCompressedVal);
+                    if (previous != NoDataQuantized)
+                        current = (short)(previous + unCompressedVal);
                     else
-                        qMatrixOfTho = unCompressedVal;
+                        current = unCompressedVal;
                 }
                 else
                 {
-                    qMatrixOfTho = NoDataQuantized;
+                    current = NoDataQuantized;
                 }
 
-                unPredicted[x] = qMatrixOfTho;
+                unPredicted[x] = current;
 
-                qMatrixOfThw = qMatrixOfTho;
+                previous = current;
             }
 
             //the rest of the lines
             for (int y = 1; y < matrixSize.Height; y++)
             {
-                int kOfTho = y * matrixSize.Width;
+                int index = y * matrixSize.Width;
                 // Inverts the first-column step: the cell above plus the stored difference.
-                unPredicted[kOfTho] = (short)(unPredicted[kOfTho - width] + compressed[kOfTho]);
-                kOfTho++;
+                unPredicted[index] = (short)(unPredicted[index - width] + compressed[index]);
+                index++;
                 for (int x = 1; x < width; x++)
                 {
-                    short qMatrixOfThn = unPredicted[kOfTho - width];
-                    short qMatrixOfThnw = unPredicted[kOfTho - width - 1];
-                    short qMatrixOfTw = unPredicted[kOfTho - 1];
+                    short north = unPredicted[index - width];
+                    short northWest = unPredicted[index - width - 1];
+                    short west = unPredicted[index - 1];
 
-                    short qMatrixOfThnOThnwDiffs = (short)(qMatrixOfThn - qMatrixOfThnw);
-                    short qMatrixOfTwOThnwDiffs = (short)(qMatrixOfTw - qMatrixOfThnw);
-                    short qMatrixOfThnwdif = (short)(qMatrixOfThnw + qMatrixOfThnOThnwDiffs + qMatrixOfTwOThnwDiffs);
-                    short qMatrixOfThnwdifOTho = compressed[kOfTho];
+                    short northMinusNorthWest = (short)(north - northWest);
+                    short westMinusNorthWest = (short)(west - northWest);
+                    short prediction = (short)(northWest + northMinusNorthWest + westMinusNorthWest);
+                    short residual = compressed[index];
                     // Inverts the Compress residual: the prediction minus the stored residual.
-                    short qMatrixOfTho = (short)(qMatrixOfThnwdif - qMatrixOfThnwdifOTho);
+                    short current = (short)(prediction - residual);
 
-                    unPredicted[kOfTho] = qMatrixOfTho;
+                    unPredicted[index] = current;
 
-                    kOfTho++;
+                    index++;
                 }
             }
 
