@@ -20,18 +20,17 @@ namespace Obviria.Core
                 {
                     bool keepIt = true;
                     // A cell is kept only if a negative matrix.Data value (taken as land) lies in
-                    // the window from offset -5 to +4 on each axis, clipped at the borders. Here
-                    // xd walks rows and yd columns.
+                    // the window from offset -5 to +4 on each axis, clipped at the borders.
                     if (onlyNearLand)
                     {
                         bool foundLand = false;
-                        for (int xd = y - 5; xd < y + 5; xd++)
+                        for (int yd = y - 5; yd < y + 5; yd++)
                         {
-                            for (int yd = x - 5; yd < x + 5; yd++)
+                            for (int xd = x - 5; xd < x + 5; xd++)
                             {
-                                if (yd >= 0 && xd >= 0 && yd < matrix.Size.Width && xd < matrix.Size.Height)
+                                if (xd >= 0 && yd >= 0 && xd < matrix.Size.Width && yd < matrix.Size.Height)
                                 {
-                                    var alt = datas[yd + xd * matrix.Size.Width];
+                                    var alt = datas[xd + yd * matrix.Size.Width];
                                     if (alt < 0)
                                     {
                                         foundLand = true;
