@@ -116,10 +116,10 @@ namespace Obviria.Core
         public double GetDistanceKmMinable(LatLon other)
         {
             var dlon = other.Longitude - this.Longitude;
-            if (dlon > 180)
-                dlon -= 360;
-            if (dlon < -180)
-                dlon += 360;
+            if (dlon > SemiWorldLongitude)
+                dlon -= WorldLongitude;
+            if (dlon < -SemiWorldLongitude)
+                dlon += WorldLongitude;
             dlon *= Math.Cos(this.Latitude * Math.PI / 180.0);
             var dlat = other.Latitude - this.Latitude;
             double d = Math.Pow(dlon * dlon + dlat * dlat, 0.5) * 60 * 1.852;
@@ -128,13 +128,13 @@ namespace Obviria.Core
 
         public LatLon EstimatePosition(double directionDegree, double distanceMeter)
         {
-             double north = 90 - directionDegree;
-                north = north*Math.PI/180.0;
-            double northMetter = distanceMeter * Math.Cos(north);
-            double esthMetter = distanceMeter * Math.Sin(north);
+             double trigoAngleRad = 90 - directionDegree;
+                trigoAngleRad = trigoAngleRad*Math.PI/180.0;
+            double eastMeter = distanceMeter * Math.Cos(trigoAngleRad);
+            double northMeter = distanceMeter * Math.Sin(trigoAngleRad);
             // 111120 m is one degree: 60 nautical miles of 1852 m.
-            double deltaLongitude = (northMetter / 111120.0) / Math.Cos(this.Latitude * (Math.PI / 180));
-            double deltaLattitude = (esthMetter / 111120.0);
+            double deltaLongitude = (eastMeter / 111120.0) / Math.Cos(this.Latitude * (Math.PI / 180));
+            double deltaLattitude = (northMeter / 111120.0);
             return new LatLon(this.Latitude + deltaLattitude, this.Longitude + deltaLongitude);
         }
 
