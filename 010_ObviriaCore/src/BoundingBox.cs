@@ -178,7 +178,7 @@ namespace Obviria.Core
         right = right - LatLon.WorldLongitude;
 
       // normalizing es single longitudes overflows!
-      if( left >= 180 )
+      if( left >= LatLon.SemiWorldLongitude )
       {
         // Both edges move by one world together, which keeps the width and brings left below 180.
         left = left - LatLon.WorldLongitude;
@@ -190,7 +190,7 @@ namespace Obviria.Core
     /// <summary>
     /// This bounding box crosses the antimeridian
     /// </summary>
-    public bool IsAntimeridien { get => _BottomRight.Longitude > 180; }
+    public bool IsAntimeridien { get => _BottomRight.Longitude > LatLon.SemiWorldLongitude; }
 
     /// <summary>
     /// This bounding box crosses the prime meridian
