@@ -20,15 +20,15 @@ namespace Obviria.Core
         {
             // The steps divide by size minus 1, because the corners are the centres of the first
             // and last cells. For example, longitude 0 to 10 over 11 columns gives a step of 1.
-            double x1 = (bb.BottomRight.Longitude - bb.TopLeft.Longitude) / (matrixSize.Width - 1);
-            double y1 = (bb.TopLeft.Latitude - bb.BottomRight.Latitude) / (matrixSize.Height - 1);
+            double lonStep = (bb.BottomRight.Longitude - bb.TopLeft.Longitude) / (matrixSize.Width - 1);
+            double latStep = (bb.TopLeft.Latitude - bb.BottomRight.Latitude) / (matrixSize.Height - 1);
 
             // By default row 0 is the northern edge with a negative latitude step. With southUp,
             // row 0 is the southern edge with a positive step.
             if (!southUp)
-                return new AffineProjection(new double[] { bb.TopLeft.Longitude, x1, 0, bb.TopLeft.Latitude, 0, -y1 });
+                return new AffineProjection(new double[] { bb.TopLeft.Longitude, lonStep, 0, bb.TopLeft.Latitude, 0, -latStep });
             else
-                return new AffineProjection(new double[] { bb.TopLeft.Longitude, x1, 0, bb.BottomRight.Latitude, 0, y1 });
+                return new AffineProjection(new double[] { bb.TopLeft.Longitude, lonStep, 0, bb.BottomRight.Latitude, 0, latStep });
         }
 
         public static AffineProjection FromGeoGrid(GeoGrid grid, bool southUp = false)
