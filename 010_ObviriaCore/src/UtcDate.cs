@@ -90,8 +90,8 @@ namespace Obviria.Core
 
         public UtcDate Add(System.TimeSpan value)
         {
-            long delta = this._Tick + value.Ticks;
-            return new UtcDate(delta);
+            long newTicks = this._Tick + value.Ticks;
+            return new UtcDate(newTicks);
         }
 
         public UtcDate AddDays(int nbDays)
