@@ -109,11 +109,11 @@ namespace Obviria.Core
             DateTime d = localDate.ToUniversalTime();
             // Integer division floors the UTC hour to its 6-hour slot, e.g. 17h gives 2, so the
             // cycle hour is 12.
-            var reste = d.Hour / 6;
+            var slotIndex = d.Hour / 6;
 
             // Minutes and seconds are dropped, so the result is always 00, 06, 12 or 18 h UTC on
             // the same UTC day.
-            d = new DateTime(d.Year, d.Month, d.Day, (reste) * 6, 0, 0, DateTimeKind.Utc);
+            d = new DateTime(d.Year, d.Month, d.Day, (slotIndex) * 6, 0, 0, DateTimeKind.Utc);
 
             return new ProductionDate(d);
         }
