@@ -198,17 +198,17 @@ namespace Obviria.Core
             DataMatrix cloudConvective = matrices.GetMatrix(DataTypeAlternatives.CloudConvective);
             DataMatrix snowPrecipitation = matrices.GetMatrix(DataTypeAlternatives.SnowPrecipitation);
             DataMatrix snowDepth = matrices.GetMatrix(DataTypeAlternatives.SnowDepth);
-            DataMatrix visibilty = matrices.GetMatrix(DataTypeAlternatives.Visibility);
+            DataMatrix visibility = matrices.GetMatrix(DataTypeAlternatives.Visibility);
             // Arguments are positional and follow the constructor order, which differs from the
             // field order: precipitation comes before temperature, and snowDepth before
             // snowPrecipitation.
-            WeatherMatrix demoMatrix = new WeatherMatrix(wind, totalCloud, temperatureMin, temperatureMax, precipitation, temperature, cloudLow, cloudMiddle, cloudHigh, cloudConvective, snowDepth, snowPrecipitation, visibilty);
+            WeatherMatrix weatherMatrix = new WeatherMatrix(wind, totalCloud, temperatureMin, temperatureMax, precipitation, temperature, cloudLow, cloudMiddle, cloudHigh, cloudConvective, snowDepth, snowPrecipitation, visibility);
             // Set before the check so that Isotherm0's date is validated too.
-            demoMatrix.Isotherm0 = matrices.GetMatrix(DataTypeAlternatives.Isotherm0);
+            weatherMatrix.Isotherm0 = matrices.GetMatrix(DataTypeAlternatives.Isotherm0);
             // Throws when wind is incomplete or any present grid has another date, so no
             // mixed-date matrix is returned.
-            demoMatrix.ThrowIfNotConsistent();
-            return demoMatrix;
+            weatherMatrix.ThrowIfNotConsistent();
+            return weatherMatrix;
         }
     }
 }
