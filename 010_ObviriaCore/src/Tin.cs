@@ -104,7 +104,7 @@ namespace Obviria.Core
         /// </summary>
         public void Rasterize(DataMatrix matrix)
         {
-            var lstPoints = new List<TrianglePix>();
+            var pixelTriangles = new List<TrianglePix>();
 
             foreach (var t in Triangles)
             {
@@ -113,14 +113,14 @@ namespace Obviria.Core
                 var pixPointC = new TrianglePixPoint(matrix.PosToPointF(t.C.LatLon), t.C.Altitude);
 
                 var tpix = new TrianglePix(pixPointA, pixPointB, pixPointC);
-                lstPoints.Add(tpix);
+                pixelTriangles.Add(tpix);
             }
 
             var width = matrix.Width;
             var height = matrix.Height;
             var data = matrix.Data;
 
-            foreach (var t in lstPoints)
+            foreach (var t in pixelTriangles)
             {
                 if (t.MaxX < 0)
                 {
