@@ -81,7 +81,7 @@ namespace Obviria.Core.Data
                             int sizeIndex = index + 3;
                             int monthIndex = index + 4;
                             int numDayIndex = index + 5;
-                            int dayIndex = index + 6;
+                            int timeIndex = index + 6;
                             int filenameIndex = index + 7;
 
                             bool isDirectory = false;
@@ -102,7 +102,7 @@ namespace Obviria.Core.Data
 
                             int numDay = Int32.Parse(parts[numDayIndex]);
 
-                            string[] timeElements = parts[dayIndex].Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] timeElements = parts[timeIndex].Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
                             // The last field is either a year or hh:mm; one element means a year.
                             if (timeElements.Count() == 1)
                             {
