@@ -64,9 +64,7 @@ namespace Obviria.Core
                 AddEcheance(echeanceSwellEyes, res, currentSwellTracks, count);
             }
 
-            var res2 = Finalize(sw, res, currentSwellTracks);
-
-            SwellTracks = res2;
+            SwellTracks = Finalize(sw, res, currentSwellTracks);
         }
 
         private static HashSet<SwellTrack> Finalize(Stopwatch sw, List<SwellTrack> res, HashSet<SwellTrack> currentSwellTracks)
@@ -153,13 +151,13 @@ namespace Obviria.Core
             {
                 SwellTrack foundCurrentSwellTrack = null;
                 var minScore = 10000.0;
-                foreach (var item4 in currentSwellTracks)
+                foreach (var previousTrack in currentSwellTracks)
                 {
-                    var score = currentSwellTrack.LastSwellEye.GetMatchingScore(item4.LastSwellEye);
+                    var score = currentSwellTrack.LastSwellEye.GetMatchingScore(previousTrack.LastSwellEye);
                     if (score < minScore)
                     {
                         minScore = score;
-                        foundCurrentSwellTrack = item4;
+                        foundCurrentSwellTrack = previousTrack;
                     }
                 }
                 if (foundCurrentSwellTrack != null && minScore < 20)
@@ -218,20 +216,20 @@ namespace Obviria.Core
 
                 // set / remove final tracks
 
-                foreach (var item4 in currentSwellTracks)
+                foreach (var previousTrack in currentSwellTracks)
                 {
                     // Previous tracks not carried on end here; with no children and a lineage
                     // longer than MIN_CONSECUTIVE they become final.
-                    if (!nextSoloTracks.Contains(item4))
+                    if (!nextSoloTracks.Contains(previousTrack))
                     {
-                        if (item4.NextSwellTracks != null && item4.NextSwellTracks.Count == 1)
+                        if (previousTrack.NextSwellTracks != null && previousTrack.NextSwellTracks.Count == 1)
                         {
                             System.Diagnostics.Debugger.Break();
                         }
 
-                        if (!item4.HasChildren && item4.CumulativeLifeTime > MIN_CONSECUTIVE)
+                        if (!previousTrack.HasChildren && previousTrack.CumulativeLifeTime > MIN_CONSECUTIVE)
                         {
-                            finalTracks.Add(item4);
+                            finalTracks.Add(previousTrack);
                         }
                     }
                 }
@@ -242,9 +240,9 @@ namespace Obviria.Core
 
                 // Tracks left out of currentSwellTracks take no further part in matching.
                 currentSwellTracks.Clear();
-                foreach (var item3 in nextSoloTracks)
+                foreach (var track in nextSoloTracks)
                 {
-                    currentSwellTracks.Add(item3);
+                    currentSwellTracks.Add(track);
                 }
             }
         }
@@ -252,9 +250,9 @@ namespace Obviria.Core
         private void PrintSwellTracksHigherThan(string prefix, DateTime date, HashSet<SwellTrack> swellTracks, float minHeight = 12)
         {
             bool first = true;
-            foreach (var item5 in swellTracks)
+            foreach (var track in swellTracks)
             {
-                if (item5.MaxHeight > minHeight)
+                if (track.MaxHeight > minHeight)
                 {
                     first = false;
                 }
