@@ -384,8 +384,8 @@ namespace Obviria.Core
             double latitude, longitude;
             // Half the tile count moves X to the centre origin that PixelXYToLatLong uses here.
             // For example, with 512 tiles, TileX 253 gives (253-256)*256 = -768.
-            int mapTileSize = VirtualEarthTileSystem.TileMapSize(tileKey.Level) / 2;
-            VirtualEarthTileSystem.PixelXYToLatLong((tileKey.TileX - mapTileSize) * 256f, (tileKey.TileY) * 256f, tileKey.Level, out latitude, out longitude);
+            int halfTileMapSize = VirtualEarthTileSystem.TileMapSize(tileKey.Level) / 2;
+            VirtualEarthTileSystem.PixelXYToLatLong((tileKey.TileX - halfTileMapSize) * 256f, (tileKey.TileY) * 256f, tileKey.Level, out latitude, out longitude);
             return LatLon.FromLatLonDegree(latitude, longitude);
         }
 
