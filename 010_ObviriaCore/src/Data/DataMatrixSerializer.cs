@@ -260,17 +260,17 @@ namespace Obviria.Core.Data
                 // is read
 
                 MemoryStream stream2 = new MemoryStream();
-                int buff = 1;
+                int readByte = 1;
                 byte[] buffer = new byte[1];
                 int j = 0;
                 // Stops at the zero separator or at the end of the stream; the separator itself is
                 // copied too.
-                while (buff != 0)
+                while (readByte != 0)
                 {
-                    buff = stream.ReadByte();
-                    if (buff == -1)
+                    readByte = stream.ReadByte();
+                    if (readByte == -1)
                         break;
-                    buffer[0] = (byte)buff;
+                    buffer[0] = (byte)readByte;
                     stream2.Write(buffer, 0, 1);
                     string str = ASCIIEncoding.ASCII.GetString(buffer);
                     j++;
@@ -278,17 +278,17 @@ namespace Obviria.Core.Data
 
                 stream2.Flush();
                 stream2.Position = 0;
-                byte[] buffert = stream2.ToArray();
-                string parseMeTest = ASCIIEncoding.ASCII.GetString(buffert);
+                byte[] headerBytes = stream2.ToArray();
+                string parseMeTest = ASCIIEncoding.ASCII.GetString(headerBytes);
                 stream2.Position = 0;
 
 
                 // reading the header
-                Size2D _Size = Size2D.Empty;
-                double[] _Coef = null;
-                DataTypeAlternatives _DataType = DataTypeAlternatives.Unknown;
-                DateTime _Date = DateTime.MinValue;
-                Dictionary<String, String> _Metadata = new Dictionary<string, string>();
+                Size2D size = Size2D.Empty;
+                double[] coefs = null;
+                DataTypeAlternatives dataType = DataTypeAlternatives.Unknown;
+                DateTime date = DateTime.MinValue;
+                Dictionary<String, String> metadata = new Dictionary<string, string>();
                 string nomCompressor = "";
                 float compressionFactor = -1;
                 
@@ -311,10 +311,10 @@ namespace Obviria.Core.Data
                                 switch (key)
                                 {
                                     case "Version": break; //nothing for now
-                                    case "GridSize": _Size = ReadSize(value); break;
-                                    case "Projection": _Coef = ReadCoefs(value); break;
-                                    case "DataType": _DataType = DataTypeAlternatives.FromVariableName(value); break;
-                                    case "Date": _Date = ReadDate(value); break;
+                                    case "GridSize": size = ReadSize(value); break;
+                                    case "Projection": coefs = ReadCoefs(value); break;
+                                    case "DataType": dataType = DataTypeAlternatives.FromVariableName(value); break;
+                                    case "Date": date = ReadDate(value); break;
                                     case "Compression": nomCompressor = value; break;
                                     case "CompressionInfo":
                                          if(!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out compressionFactor))
@@ -323,12 +323,12 @@ namespace Obviria.Core.Data
                                     case "MetaData":
                                         string keyMD;string valueMD;
                                         ReadMetadata(value, out keyMD, out valueMD);
-                                        _Metadata[keyMD] = valueMD;
+                                        metadata[keyMD] = valueMD;
                                         break;
                                     case "End":
                                         foundEnd = true;
                                         break;
-                                };
+                                }
 
                             // Reaching the end of the copy before "[End]" makes ReadHeaderLine
                             // fail on a null line and throw.
@@ -340,18 +340,18 @@ namespace Obviria.Core.Data
                     else
                     {
                         // old parsing
-                        _Coef = ReadCoefs(line);
-                        _Size = ReadSize(sr.ReadLine());
-                        _DataType = DataTypeAlternatives.FromVariableName(sr.ReadLine());
-                        _Date = ReadDate(sr.ReadLine());
+                        coefs = ReadCoefs(line);
+                        size = ReadSize(sr.ReadLine());
+                        dataType = DataTypeAlternatives.FromVariableName(sr.ReadLine());
+                        date = ReadDate(sr.ReadLine());
                     }
                 }
 
                 // he recreates the matrix from the coefficient
-                AffineProjection projection = new AffineProjection(_Coef);
+                AffineProjection projection = new AffineProjection(coefs);
                 // checked keeps a huge width*height from overflowing into a small or negative
                 // array size.
-                float[] matrix = new float[checked(_Size.Width * _Size.Height)];
+                float[] matrix = new float[checked(size.Width * size.Height)];
 
                 // and we load from the stream the corresponding data
                 // here we know the size of the header, so we process only it
@@ -379,13 +379,13 @@ namespace Obviria.Core.Data
                 
                 // The payload is read from the original stream, which is positioned right after
                 // the zero separator.
-                matrixCompressor.Decompress(stream, matrix, _Size);
+                matrixCompressor.Decompress(stream, matrix, size);
 
                 // we build the matrix, that's done!
-                res = new DataMatrix(projection, matrix, _Size, _Date, _DataType);
-                foreach (String key in _Metadata.Keys)
+                res = new DataMatrix(projection, matrix, size, date, dataType);
+                foreach (String key in metadata.Keys)
                 {
-                    res.SetMetadata(key, _Metadata[key]);
+                    res.SetMetadata(key, metadata[key]);
                 }
             }
             catch (Exception ex)
@@ -438,11 +438,11 @@ namespace Obviria.Core.Data
             {
                 // "[Key] value" splits into "", "Key", " value"; any other number of brackets
                 // means the line is not a header line.
-                string[] res2 = line.Split(new char[] { '[', ']' }, StringSplitOptions.None);
-                if (res2.Length == 3)
+                string[] parts = line.Split(new char[] { '[', ']' }, StringSplitOptions.None);
+                if (parts.Length == 3)
                 {
-                    key = res2[1];
-                    value = res2[2].Trim();
+                    key = parts[1];
+                    value = parts[2].Trim();
                     res = true;
                 }
             }
@@ -479,11 +479,11 @@ namespace Obviria.Core.Data
             {
                 // Lines that do not split into exactly two words leave the key and value as empty
                 // strings, and the caller still stores them.
-                string[] res2 = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                if (res2.Length == 2)
+                string[] parts = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length == 2)
                 {
-                    key = res2[0];
-                    value = res2[1];
+                    key = parts[0];
+                    value = parts[1];
                     res = true;
                 }
             }
