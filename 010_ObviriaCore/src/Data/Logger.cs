@@ -298,28 +298,28 @@ namespace Obviria.Core.Data
                     }
                 }
 
-                StringBuilder item = new StringBuilder();
-                item.Append("ERROR: ");
+                StringBuilder message = new StringBuilder();
+                message.Append("ERROR: ");
                 
                 // Both branches leave a trailing space, so the optional "where" part is always
                 // separated from the text.
                 if (!string.IsNullOrEmpty(text))
                 {
-                    item.Append(text);
-                    item.Append(" ");
+                    message.Append(text);
+                    message.Append(" ");
                 }
                 else
                 {
-                    item.Append("[Error text not specified]");
-                    item.Append(" ");
+                    message.Append("[Error text not specified]");
+                    message.Append(" ");
                 }
 
                 if (!string.IsNullOrEmpty(where))
                 {
-                    item.Append(where);
+                    message.Append(where);
                 }
 
-                Logger.Log(new LoggerItem(item.ToString(), LoggerItem.LoggerType.Error));
+                Logger.Log(new LoggerItem(message.ToString(), LoggerItem.LoggerType.Error));
                 if (e!=null)
                 Logger.Log(new LoggerItem(e.Message, LoggerItem.LoggerType.Error));
 
@@ -733,7 +733,7 @@ namespace Obviria.Core.Data
         public static void CleanOld(string folder, int nbDays)
         {
             int total = -1;
-            int erased = 0;
+            int parsedCount = 0;
             int couldNotErase = 0;
             try
             {
@@ -757,7 +757,7 @@ namespace Obviria.Core.Data
                             File.Delete(f);
                         }
                         // This counts every file that parsed, whether or not it was deleted.
-                        erased++;
+                        parsedCount++;
                     }
                     catch
                     {
@@ -773,11 +773,11 @@ namespace Obviria.Core.Data
 
             if (couldNotErase > 0)
             {
-                Logger.Error($"Cleaning Logs : {couldNotErase} could not be erased. {erased} were erased for a total of {total} files.");
+                Logger.Error($"Cleaning Logs : {couldNotErase} could not be erased. {parsedCount} were erased for a total of {total} files.");
             }
             else
             {
-                Logger.Info($"Cleaning Logs : {erased} were erased for a total of {total} files.");
+                Logger.Info($"Cleaning Logs : {parsedCount} were erased for a total of {total} files.");
             }
         }
         #endregion FILE DUMPING
