@@ -215,9 +215,8 @@ namespace Obviria.Core
         {
             double longMin = boundingBox.TopLeft.Longitude;
             double longMax = boundingBox.BottomRight.Longitude;
-            // latMin holds the top-left latitude and latMax the bottom-right one.
-            double latMin = boundingBox.TopLeft.Latitude;
-            double latMax = boundingBox.BottomRight.Latitude;
+            double latTop = boundingBox.TopLeft.Latitude;
+            double latBottom = boundingBox.BottomRight.Latitude;
 
             float[] data = new float[size.Width * size.Height];
             for (int i = 0; i < data.Length; i++)
@@ -227,10 +226,10 @@ namespace Obviria.Core
 
             double deltaLon = (longMax - longMin) / (size.Width - 1);
             // It is passed negated to the projection.
-            double deltaLat = (latMin - latMax) / (size.Height - 1);
+            double deltaLat = (latTop - latBottom) / (size.Height - 1);
 
             AffineProjection projection =
-                new AffineProjection(latMin, longMin, -deltaLat, deltaLon);
+                new AffineProjection(latTop, longMin, -deltaLat, deltaLon);
 
             DataMatrix dm = new DataMatrix(projection, data, size, date, dta);
 
@@ -1072,24 +1071,24 @@ namespace Obviria.Core
                         // The int and float reads below step 4 bytes at a time through the pinned
                         // array, in the machine's own byte order.
                         int* blobInt = (int*)(blob);
-                        int type1 = *blobInt;
+                        int widthOrVersionMarker = *blobInt;
                         blobInt++;
 
                         int version;
-                        if (type1 > 0)
+                        if (widthOrVersionMarker > 0)
                         {
                             version = 0;
                         }
                         else
                         {
-                            version = -type1;
+                            version = -widthOrVersionMarker;
                         }
 
                         // Version 0 layout: width, height, two origin ints, item count, then that
                         // many raw floats. The header is 5 ints, 20 bytes.
                         if (version == 0 && blobManaged.Length >= 5 * sizeof(int))
                         {
-                            size.Width = type1;
+                            size.Width = widthOrVersionMarker;
                             size.Height = *blobInt; blobInt++;
                             originPx.X = *blobInt; blobInt++;
                             originPx.Y = *blobInt; blobInt++;
@@ -2143,8 +2142,8 @@ namespace Obviria.Core
 
 
             // Must run before Projection is replaced, since it reads the old mapping.
-            double y00 = this.PointToPos(new Point2D(0, Height - 1)).Latitude;
-            p.Coefficients[3] = y00;
+            double lastRowLatitude = this.PointToPos(new Point2D(0, Height - 1)).Latitude;
+            p.Coefficients[3] = lastRowLatitude;
             p.Coefficients[5] = -p.Coefficients[5];
             Projection = p;
 
