@@ -10,8 +10,7 @@ namespace Obviria.Core
         {
             int count = 0;
             // A missing key leaves count at 0, so the first increase stores nbToIncrease.
-            if (this.TryGetValue(item, out count))
-                count = (int)count;
+            this.TryGetValue(item, out count);
 
             // Negative amounts decrease the counter and may leave it below zero.
             count += nbToIncrease;
