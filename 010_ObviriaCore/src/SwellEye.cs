@@ -71,7 +71,7 @@ namespace Obviria.Core
         {
             double newX = Pt.X * (1 - coef01) + other.Pt.X * (coef01);
             double newY = Pt.Y * (1 - coef01) + other.Pt.Y * (coef01);
-            float newVaue = (float)(Value * (1 - coef01) + other.Value * (coef01));
+            float newValue = (float)(Value * (1 - coef01) + other.Value * (coef01));
             Point2DF newPoint = new Point2DF((float)newX, (float)newY);
             float newPeak = (float)(this.Peak * (1 - coef01) + other.Peak * (coef01));
 
@@ -80,7 +80,7 @@ namespace Obviria.Core
             // The time step is cast to int milliseconds, so a gap over about 24.8 days overflows.
             var newTime = this.Date + new TimeSpan(0, 0, 0, 0, (int)(deltaTimeMS * coef01));
 
-            return new SwellEye(newPoint, newVaue, Rect, newPeak, newTime) { Id = Id, Age = Age, LifeTime = LifeTime };
+            return new SwellEye(newPoint, newValue, Rect, newPeak, newTime) { Id = Id, Age = Age, LifeTime = LifeTime };
         }
     }
 
