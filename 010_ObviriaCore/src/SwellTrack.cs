@@ -55,14 +55,14 @@ namespace Obviria.Core
                 }
 
                 SwellTrack bestTrack = null;
-                int oldestAge = -1;
+                int mostAncestors = -1;
 
                 foreach (var previousSwellTrack in PreviousSwellTracks)
                 {
                     var nbAncestors = previousSwellTrack.NbAncestors;
-                    if (nbAncestors > oldestAge)
+                    if (nbAncestors > mostAncestors)
                     {
-                        oldestAge = nbAncestors;
+                        mostAncestors = nbAncestors;
                         bestTrack = previousSwellTrack;
                     }
                 }
