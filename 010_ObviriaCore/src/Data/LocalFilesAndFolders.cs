@@ -99,12 +99,12 @@ namespace Obviria.Core.Data
             try
             {
                 Logger.Info(@"LocalFileAndFolders : Will test ChartingApplicationCache (" + LocalFilesAndFolders.ChartingApplicationCache + ")");
-                string ss = Path.Combine(LocalFilesAndFolders.ChartingApplicationCache, "Test.txt");
-                File.WriteAllText(ss, "Test");
-                string r = File.ReadAllText(ss);
+                string testFilePath = Path.Combine(LocalFilesAndFolders.ChartingApplicationCache, "Test.txt");
+                File.WriteAllText(testFilePath, "Test");
+                string r = File.ReadAllText(testFilePath);
                 if (r != "Test")
                     throw new Exception();
-                File.Delete(ss);
+                File.Delete(testFilePath);
                 Logger.Info(@"LocalFileAndFolders : Test OK!");
             }
             catch
