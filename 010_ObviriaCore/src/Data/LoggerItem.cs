@@ -38,10 +38,10 @@ namespace Obviria.Core.Data
             // negative and the printed time is then wrong.
             var nbMs = Tick - Logger.TickAtStart;
             var span = new TimeSpan(nbMs * TimeSpan.TicksPerMillisecond);
-            var tick = $"{span.Minutes:00}:{span.Seconds:00}:{span.Milliseconds:000}";
+            var elapsedText = $"{span.Minutes:00}:{span.Seconds:00}:{span.Milliseconds:000}";
             // Hours are printed only past one hour. Minutes wrap at 60 within the hour part.
             if (span.TotalHours >= 1)
-                tick = ((int)span.TotalHours) + " " + tick;
+                elapsedText = ((int)span.TotalHours) + " " + elapsedText;
 
             var text = Text;
             // The progress '#' is stripped, and padding is added so that a shorter line fully
@@ -49,7 +49,7 @@ namespace Obviria.Core.Data
             if (text.Length > 1 && text[0] == '#')
                 text = text.Substring(1, text.Length - 1) + "    ";
 
-            var res = String.Format("{0} {1}", tick, text);
+            var res = String.Format("{0} {1}", elapsedText, text);
             return res;
         }
     }
