@@ -95,8 +95,8 @@ namespace Obviria.SwellTracking
         /// </summary>
         public SwellEye GetLastValidPoint(out int index)
         {
-            int x = _Points.Count;
-            index = x - 1;
+            int count = _Points.Count;
+            index = count - 1;
             while (index >= 0)
             {
                 SwellEye pt = _Points[index];
