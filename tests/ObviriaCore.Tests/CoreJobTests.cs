@@ -18,7 +18,7 @@ using Xunit;
 namespace ObviriaCore.Tests
 {
     /// <summary>
-    /// One test per Core job C1–C11 (shared/JOBS.md).
+    /// One test per Core job, C1 to C11.
     /// </summary>
     public class CoreJobTests
     {
