@@ -89,13 +89,11 @@ namespace Obviria.Charting
                     int minYl = minY >> downLevelsCount;
                     int maxYl = maxY >> downLevelsCount;
 
-                    // yi walks the X range and xi the Y range, and they are passed to the key in
-                    // that order, so the names are swapped but the keys are right.
-                    for (int yi = minXl; yi <= maxXl; yi++)
+                    for (int tileX = minXl; tileX <= maxXl; tileX++)
                     {
-                        for (int xi = minYl; xi <= maxYl; xi++)
+                        for (int tileY = minYl; tileY <= maxYl; tileY++)
                         {
-                            VirtualEarthTileKey tileKey = new VirtualEarthTileKey(yi, xi, l);
+                            VirtualEarthTileKey tileKey = new VirtualEarthTileKey(tileX, tileY, l);
                             keys.Add(tileKey);
                         }
                     }
@@ -119,9 +117,9 @@ namespace Obviria.Charting
                     Console.WriteLine(url);
                     using (WebClient webClient = new WebClient())
                     {
-                        Stream stream = webClient.OpenRead(url);
                         MemoryStream memoryStream = new MemoryStream();
-                        stream.CopyTo(memoryStream);
+                        using (Stream stream = webClient.OpenRead(url))
+                            stream.CopyTo(memoryStream);
                         memoryStream.Position = 0;
                         // The non-short-circuit & makes sure SetExpiration runs even if the insert
                         // reports failure; either failure aborts the whole run.
@@ -211,6 +209,7 @@ namespace Obviria.Charting
                                         using (var bmp = ChartTileGeneratorAndDownloaderTools.GenerateTileBitmap(chartTileId, _ChartLandMasker))
                                         {
                                             string filePath = "c:\\removeme\\TILES\\" + _ChartTileAzureDAL.ParametersToPath(chartTileId.Source, clipSea, chartTileId.Key);
+                                            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                                             bmp.Save(filePath, GenImageFormat.Jpeg);
 
                                             if (!_ChartTileAzureDAL.InsertOrUpdate(chartTileId.Source, clipSea, chartTileId.Key, bmp))

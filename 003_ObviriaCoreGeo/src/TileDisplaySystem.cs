@@ -68,10 +68,10 @@ namespace Obviria.CoreGeo
             List<VirtualEarthTileKey> toBeReturned = new List<VirtualEarthTileKey>();
             foreach (VirtualEarthTileKey baseKey in baseKeys)
                 this.RecursiveGetTilesToDraw(baseKey, toBeReturned);
-            List<IndexedTileData> reallyTbr = new List<IndexedTileData>();
+            List<IndexedTileData> tilesToDraw = new List<IndexedTileData>();
             foreach (var key in toBeReturned)
-                reallyTbr.Add(this.TileCache[key]);
-            return reallyTbr;
+                tilesToDraw.Add(this.TileCache[key]);
+            return tilesToDraw;
         }
 
         public void LoadNext()
@@ -159,7 +159,11 @@ namespace Obviria.CoreGeo
                         tilesToDispose.RemoveAt(0);
                     }
                     else
+                    {
+                        // Another thread already took it out of the cache.
                         Debugger.Break();
+                        tilesToDispose.RemoveAt(0);
+                    }
                 }
             }
             catch (Exception ex)

@@ -57,7 +57,7 @@ namespace Obviria.BusinessObjects
             int dataModelFID, long spotFID, LatLon position, Angle swellDirectionIncrement, List<SwanRun> swanRuns,
             Dictionary<SwanZoneLevel, DataMatrix> bottomMatrices)
         {
-            var parameters = new SwellAnalysis
+            var analysis = new SwellAnalysis
                              {Name = name, DateOfProduction = dateOfProduction,
                                  DataModelFID = dataModelFID,
                                  DirectionIncrementFor360 = swellDirectionIncrement,
@@ -68,12 +68,12 @@ namespace Obviria.BusinessObjects
 
             // Guarantees a non-null run list for the loops that follow. BottomMatrices gets no
             // such guard.
-            if (parameters.SwanRuns == null)
+            if (analysis.SwanRuns == null)
             {
-                parameters.SwanRuns = new List<SwanRun>();
+                analysis.SwanRuns = new List<SwanRun>();
             }
 
-            return parameters;
+            return analysis;
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace Obviria.BusinessObjects
 
             // Sorts by ascending angle
             directions =
-                directions.Distinct().OrderBy(x => x.Degree360).ToList().ToList();
+                directions.Distinct().OrderBy(x => x.Degree360).ToList();
             return directions;
         }
 
@@ -240,9 +240,8 @@ namespace Obviria.BusinessObjects
             // MOST ACCURATE FIRST
             if (retval != null && retval.Count > 0)
             {
-                // Sorted by descending zone value. Whether that puts the finest grid first depends
-                // on how SwanZoneLevel is ordered; compare this with GetMostAccurateLevel, which
-                // keeps the smallest value.
+                // Sorted by descending zone value: the coarsest grid first and the finest last, the
+                // order in which the nested swell layer draws them and its cursor looks them up.
                 retval = retval.OrderBy(swanRun => -(int)swanRun.Zone).ToList();
             }
 
@@ -263,7 +262,7 @@ namespace Obviria.BusinessObjects
 
                 // Empty unless this is a 360 run; a non-empty value is what lets a polar be built
                 // further down.
-                Angle retDir = this.DirectionIncrementFor360;
+                Angle directionIncrement = this.DirectionIncrementFor360;
 
                 var polarItems = new List<SwellPolarItem>();
 
@@ -324,7 +323,7 @@ namespace Obviria.BusinessObjects
                 if (dataModel != null) modelFID = dataModel.FID;
 
                 // Only 360 runs give a polar; a single-direction analysis returns null.
-                if (!retDir.IsEmpty)
+                if (!directionIncrement.IsEmpty)
                 {
                     // Height is taken from the first run of the whole list, whatever its zone, so
                     // the list must not be empty here.
@@ -517,7 +516,7 @@ namespace Obviria.BusinessObjects
             // failing.
             if (this.BottomMatrices != null)
             {
-                if (BottomMatrices.Count != other.BottomMatrices.Count)
+                if (other.BottomMatrices == null || BottomMatrices.Count != other.BottomMatrices.Count)
                     return false;
 
                 foreach (SwanZoneLevel level in BottomMatrices.Keys)
@@ -667,13 +666,13 @@ namespace Obviria.BusinessObjects
             try
             {
                 var strArr = str.Split(';');
-                int a;
-                int b;
+                int spotFID;
+                int dataModelFID;
 
-                a = int.Parse(strArr[0], System.Globalization.CultureInfo.InvariantCulture);
-                b = int.Parse(strArr[1], System.Globalization.CultureInfo.InvariantCulture);
+                spotFID = int.Parse(strArr[0], System.Globalization.CultureInfo.InvariantCulture);
+                dataModelFID = int.Parse(strArr[1], System.Globalization.CultureInfo.InvariantCulture);
 
-                ret = new SwellAnalysisKeys(a, b);
+                ret = new SwellAnalysisKeys(spotFID, dataModelFID);
             }
             catch
             {

@@ -81,17 +81,17 @@ namespace GenDrawing
 				// Positive coefficients move each channel toward 255 by that fraction of the
 				// remaining gap: R=100 with coef 0.5 gives 1-100/255=0.608, halved to 0.304, so
 				// (1-0.304)*255 gives 177. A coefficient of 1 gives white.
-				float t = 1 - (R / 255f);
-				float b = 1 - (G / 255f);
-				float w = 1 - (B / 255f);
+				float redGap = 1 - (R / 255f);
+				float greenGap = 1 - (G / 255f);
+				float blueGap = 1 - (B / 255f);
 				float v = 1 - coef01;
-				t *= v;
-				b *= v;
-				w *= v;
-				byte r = (byte) ((1 - t) * 255);
-				byte g = (byte) ((1 - b) * 255);
-				byte bl = (byte) ((1 - w) * 255);
-				return FromArgb(A, r, g, bl);
+				redGap *= v;
+				greenGap *= v;
+				blueGap *= v;
+				byte r = (byte) ((1 - redGap) * 255);
+				byte g = (byte) ((1 - greenGap) * 255);
+				byte blue = (byte) ((1 - blueGap) * 255);
+				return FromArgb(A, r, g, blue);
 			}
 		}	
 
@@ -116,7 +116,9 @@ namespace GenDrawing
 
 		public static GenColor Random(RandomColorType randomColorType)
 		{
-			return new GenColor { A = 255, R = (byte)(_StaticRandom.NextDouble() * 255), G = (byte)(_StaticRandom.NextDouble() * 255), B = (byte)(_StaticRandom.NextDouble() * 255) };
+			double lo = randomColorType == RandomColorType.Bright ? 128 : 0;
+			double span = randomColorType == RandomColorType.FullRandom ? 255 : 128;
+			return new GenColor { A = 255, R = (byte)(lo + _StaticRandom.NextDouble() * span), G = (byte)(lo + _StaticRandom.NextDouble() * span), B = (byte)(lo + _StaticRandom.NextDouble() * span) };
 		}
 
 		public static GenColor FromArgb(byte a, byte r, byte g, byte b)
@@ -180,7 +182,7 @@ namespace GenDrawing
 
 		public bool Equals(GenColor p)
 		{
-			return R == p.R && G == p.G && B == p.B;
+			return A == p.A && R == p.R && G == p.G && B == p.B;
 		}
 
 		public override int GetHashCode()

@@ -228,11 +228,11 @@ namespace GenDrawing
 
         public GenBitmap SnapShot(Rectangle2D rect)
         {
-            var _ScreenshotBitmapx0y0 = GenBitmap.FromSize(rect.Size, false);
+            var screenshot = GenBitmap.FromSize(rect.Size, false);
 
-            using (var dest = GenGraphics.FromBitmap(_ScreenshotBitmapx0y0))
-                dest.DrawOtherGraphics(this, rect.Location); // avec rectangle
-            return _ScreenshotBitmapx0y0;
+            using (var dest = GenGraphics.FromBitmap(screenshot))
+                dest.DrawOtherGraphics(this, new Point2D(-rect.X, -rect.Y)); // avec rectangle
+            return screenshot;
         }
 
         // GenGraphics.SnapShot
@@ -259,26 +259,27 @@ namespace GenDrawing
             // field stops Dispose from freeing a bitmap the caller now holds.
             if (_Bitmap != null)
             {
-                var boar = new GenBitmap(_Bitmap);
+                var bitmap = new GenBitmap(_Bitmap);
 
                 _OwnsBitmap = false;
                 _Bitmap = null;
 
-                return boar;
+                return bitmap;
             }
             else if (_Surface != null)
             {
                 // A surface has no backing bitmap, so its pixels are encoded to PNG, written to
-                // disk and decoded again. The surface is then disposed whether or not this
-                // instance owned it.
+                // disk and decoded again. The surface is then disposed only if this instance
+                // owned it.
                 var surfaceBitmap = SurfaceToBitmap(_Surface);
 
                 // _Surface free memory
-                var boar = new GenBitmap(surfaceBitmap);
-                _Surface.Dispose();
+                var bitmap = new GenBitmap(surfaceBitmap);
+                if (_OwnsSurface)
+                    _Surface.Dispose();
                 _OwnsSurface = false;
                 _Surface = null;
-                return boar;
+                return bitmap;
             }
             else
                 throw new Exception();
@@ -398,9 +399,6 @@ namespace GenDrawing
         {
             var fontNameStyle = bold ? SKFontStyleWeight.Bold : SKFontStyleWeight.Normal;
 
-            // This overrides the bold choice made just above, so DrawText always asks for the Thin
-            // weight. MeasureString still honours bold, so measured and drawn widths can differ.
-            fontNameStyle = SKFontStyleWeight.Thin;
 
             var typeface = CreateOfGetTypeFace(fontName, fontNameStyle);
             SKTextAlign skTextAlignment = SKTextAlign.Left;
@@ -772,7 +770,12 @@ namespace GenDrawing
             };
             // Only lookups of system families are cached. Lookups of embedded "#" resources load
             // the font stream again on every call, and a missing resource returns null.
-            if (!_TypeFaceCache.TryGetValue(fontNameAndFaceStyle, out cacheTypeface))
+            bool found;
+            lock (_TypeFaceCache)
+            {
+                found = _TypeFaceCache.TryGetValue(fontNameAndFaceStyle, out cacheTypeface);
+            }
+            if (!found)
             {
                 // Création
 
@@ -795,8 +798,7 @@ namespace GenDrawing
                 {
                     cacheTypeface = SKTypeface.FromFamilyName(fontName, weight, width, slant);
 
-                    // Only the write is locked. The TryGetValue above reads without the lock, so
-                    // lookups made at the same time from several threads are not protected.
+                    // The cache is shared by every thread, so its reads and writes are locked.
                     lock (_TypeFaceCache)
                     {
                         _TypeFaceCache[fontNameAndFaceStyle] = cacheTypeface;
@@ -841,11 +843,10 @@ namespace GenDrawing
                 paint.IsAntialias = true;
                 paint.Color = (SKColor)0xFFE6B89C;
                 paint.Typeface = typeface;
-                // This measures the fixed string "Skia Text" and ignores the text argument. The
-                // result is built as (Top, Left, …), the reverse of MeasureStringRect.
-                paint.MeasureText("Skia Text", ref textBounds1);
+                // The result is built as (Left, Top, …), the same as MeasureStringRect.
+                paint.MeasureText(text, ref textBounds1);
             }
-            return new Rectangle2DF(textBounds1.Top, textBounds1.Left, textBounds1.Width, textBounds1.Height); // widtho != width > textes espacés
+            return new Rectangle2DF(textBounds1.Left, textBounds1.Top, textBounds1.Width, textBounds1.Height); // widtho != width > textes espacés
         }
         #endregion
 
@@ -973,8 +974,7 @@ namespace GenDrawing
 
         public void DrawImage(GenImage image, Point2DF point)
         {
-            var f = image.Image;
-            _Canvas.DrawImage(f, Convert(point), PrecomputedBitmapPaint);
+            _Canvas.DrawImage(image.Image, Convert(point), PrecomputedBitmapPaint);
         }
 
         // avec opacité
@@ -1036,9 +1036,9 @@ namespace GenDrawing
         {
             // The blur sigma is maskSize in both directions, and Clamp repeats the edge pixels for
             // the blur.
-            using (var r = new SKPaint() { ImageFilter = SKImageFilter.CreateBlur(maskSize, maskSize, SKShaderTileMode.Clamp) })
+            using (var blurPaint = new SKPaint() { ImageFilter = SKImageFilter.CreateBlur(maskSize, maskSize, SKShaderTileMode.Clamp) })
             {
-                _Canvas.DrawSurface(surface, new SKPoint(pt.X, pt.Y), r);
+                _Canvas.DrawSurface(surface, new SKPoint(pt.X, pt.Y), blurPaint);
             }
         }
 
@@ -1090,12 +1090,12 @@ namespace GenDrawing
 
         internal static SKPoint Convert(Point2DF pt)
         {
-            return new SKPoint((float)pt.X, (float)pt.Y);
+            return new SKPoint(pt.X, pt.Y);
         }
 
         internal static SKPointI Convert(Point2D pt)
         {
-            return new SKPointI((int)pt.X, (int)pt.Y);
+            return new SKPointI(pt.X, pt.Y);
         }
 
         internal static SKRectI Convert(Rectangle2D rect)

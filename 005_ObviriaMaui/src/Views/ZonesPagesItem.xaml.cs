@@ -59,6 +59,7 @@ public partial class ZonesPagesItem : ContentView
 			else if (_ZoneViewModel.Zone != null)
 			{
 				DaActivityIndicator.IsRunning = false;
+				canvasView.IsVisible = true;
 				FavoriteButton.IsVisible = false;
 				_Tile = MELNERIO.Mobile.Business.ZoneThumbnailAccessor.GetZoneThumbnail(_ZoneViewModel.Zone.FID);
 				canvasView.InvalidateSurface();
@@ -67,6 +68,7 @@ public partial class ZonesPagesItem : ContentView
 			{
 				_Tile = _ZoneViewModel.PageZoneItem.Bitmap;
 				DaActivityIndicator.IsRunning = false;
+				canvasView.IsVisible = true;
 				FavoriteButton.IsVisible = false;
 				canvasView.InvalidateSurface();
 			}
@@ -134,7 +136,7 @@ public partial class ZonesPagesItem : ContentView
 		{
 			// The spot comes from the button's own binding context rather than the cached view
 			// model; a missing or non-spot context ends the handler.
-			SurfSpot? spot = (sender as ImageButton)?.BindingContext  is ZoneViewModel zone ? zone.Spot : null;
+			SurfSpot? spot = (sender as ImageButton)?.BindingContext  is ZoneViewModel viewModel ? viewModel.Spot : null;
 			if (spot == null) { return; }
 
 			bool isFavorite = Magma.Favorites.Contains(spot);

@@ -120,8 +120,8 @@ namespace Obviria.WidgetModels
                 TimeSpan Duration_ = TimeSpan.MaxValue;
                 try
                 {
-                    var varmatches = _Root.updated.Split(new string[]{"<b>", "</b>"}, StringSplitOptions.RemoveEmptyEntries);                        
-                    foreach (var itr in varmatches)
+                    var parts = _Root.updated.Split(new string[]{"<b>", "</b>"}, StringSplitOptions.RemoveEmptyEntries);                        
+                    foreach (var itr in parts)
                     {
                         int itrSeconds = 0;
                         if(int.TryParse(itr, out itrSeconds))
@@ -160,8 +160,8 @@ namespace Obviria.WidgetModels
         {
             _Root = root;
             // Date is derived once here from UpdatedAgo; it is not recomputed later.
-            if (UpdatedAgo != TimeSpan.MaxValue)
-                this.Date = DateTime.UtcNow - UpdatedAgo;
+            TimeSpan ago = UpdatedAgo;
+            this.Date = ago == TimeSpan.MaxValue ? DateTime.MinValue : DateTime.UtcNow - ago;
         }
     }
 }

@@ -48,14 +48,15 @@ namespace ReefExplorer
 
         /// <summary>
         /// Tries, in order: "#" for Empty, then a number in degrees (invariant culture, so "." is
-        /// the decimal mark), then a compass label. Any other text returns Empty instead of
+        /// the decimal mark, then the current culture), then a compass label. Any other text returns Empty instead of
         /// throwing.
         /// </summary>
         public static Angle FromText(string text)
         {
             if (text == "#") return Empty;
 
-            if (Double.TryParse(text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double text2Double))
+            if (Double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double text2Double)
+                || Double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out text2Double))
                 return Angle.FromDeg(text2Double);
 
             if (!_WindDirections.TryGetValue(text, out var angle))
@@ -136,7 +137,7 @@ namespace ReefExplorer
         private Angle(double angleRad)
         {
             if (angleRad != 666.666)
-                angleRad = MakeCool(angleRad);
+                angleRad = WrapToMinusPiPi(angleRad);
 
             this.AngleRad = angleRad;
         }
@@ -254,7 +255,7 @@ namespace ReefExplorer
         /// The loops step one turn at a time, so the cost grows with how many turns the input is
         /// away from (-π, π].
         /// </summary>
-        static double MakeCool(double angleRad)
+        static double WrapToMinusPiPi(double angleRad)
         {
 
             while (angleRad <= -Math.PI)
@@ -285,9 +286,9 @@ namespace ReefExplorer
             return new Angle(a.AngleRad / divider);
         }
 
-        public static Angle operator *(Angle a, double divider)
+        public static Angle operator *(Angle a, double factor)
         {
-            return new Angle(a.AngleRad * divider);
+            return new Angle(a.AngleRad * factor);
         }
 
         public Angle Abs()
@@ -315,7 +316,7 @@ namespace ReefExplorer
             string str = "----";
             if (!this.IsEmpty)
             {
-                str = this.Degree.ToString("f1");
+                str = this.Degree360.ToString("f1");
                 while (str.Length < 4)
                     str = " " + str;
             }

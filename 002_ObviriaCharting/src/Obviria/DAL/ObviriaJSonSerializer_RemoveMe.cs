@@ -92,7 +92,7 @@ namespace Obviria.DAL
                 return JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings
                 {
                     ContractResolver = new DynamicContractResolver(excludeList)
-                }); ;
+                });
             }
             catch (Exception)
             {
@@ -105,9 +105,9 @@ namespace Obviria.DAL
         /// </summary>
         public static T Deserialize<T>(string json)
         {
-            // Only the LatLon converter is registered here; TimeZoneInfoConverter is not, so
-            // TimeZoneInfo values are read by the default serializer.
-            return JsonConvert.DeserializeObject<T>(json, new LatLonConverter());
+            // The LatLon and TimeZoneInfo converters are registered here, so TimeZoneInfo values
+            // are rebuilt from their id.
+            return JsonConvert.DeserializeObject<T>(json, new LatLonConverter(), new TimeZoneInfoConverter());
         }
     }
 
@@ -135,11 +135,11 @@ namespace Obviria.DAL
         {
             // Both "Latitude" and "Longitude" must be present; a missing key makes the indexer
             // return null and the conversion throws.
-            double deg1 = jObject["Latitude"].ToObject<double>();
-            double deg2 = jObject["Longitude"].ToObject<double>();
+            double latitudeDeg = jObject["Latitude"].ToObject<double>();
+            double longitudeDeg = jObject["Longitude"].ToObject<double>();
             // Builds the instance from degrees; the serializer then populates the remaining
             // properties from the same JSON.
-            return LatLon.FromLatLonDegree(deg1, deg2);
+            return LatLon.FromLatLonDegree(latitudeDeg, longitudeDeg);
         }
     }
 
@@ -290,14 +290,14 @@ namespace Obviria.DAL
 
             List<MemberInfo> result = new List<MemberInfo>();
 
-            // Read-only properties are dropped because they could not be set back when reading;
-            // fields are always kept.
+            // Read-only properties are dropped because they could not be set back when reading,
+            // except the TimeZoneInfo id, which its converter reads; fields are always kept.
             foreach (var m in toInclude)
             {
                 PropertyInfo pi = m as PropertyInfo;
                 if (pi == null)
                     result.Add(m);
-                else if (pi.CanWrite)
+                else if (pi.CanWrite || objectType.Name == "TimeZoneInfo")
                     result.Add(m);
             }
 
