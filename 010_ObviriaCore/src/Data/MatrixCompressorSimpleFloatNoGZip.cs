@@ -45,16 +45,9 @@ namespace Obviria.Core.Data
             // exactly what Compress wrote.
             int CompressedSize = checked(matrixSize.Width * matrixSize.Height * 4);
             byte[] buffer = new byte[CompressedSize];
-            // A single Read may return fewer bytes than asked for, so keep reading until the
-            // buffer is full.
-            int totalRead = 0;
-            while (totalRead < CompressedSize)
-            {
-                int bytesRead = stream.Read(buffer, totalRead, CompressedSize - totalRead);
-                if (bytesRead <= 0)
-                    throw new EndOfStreamException();
-                totalRead += bytesRead;
-            }
+            // A single Read may return fewer bytes than asked for; ReadExactly reads until the
+            // buffer is full and throws at the end of the stream.
+            stream.ReadExactly(buffer, 0, CompressedSize);
             byte[] src = new byte[4];
             int bufferIndex = 0;
             int matrixIndex = 0;
