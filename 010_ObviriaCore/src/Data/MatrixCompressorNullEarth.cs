@@ -46,7 +46,7 @@ namespace Obviria.Core.Data
         public void Decompress(Stream stream, float[] matrix, Size2D matrixSize)
         {
             byte[] accuracyBytes = new byte[4];
-            stream.Read(accuracyBytes, 0, 4);
+            stream.ReadExactly(accuracyBytes, 0, 4);
             float accuracy = BitConverter.ToSingle(accuracyBytes, 0);
             byte[] quantMatrixBytes = ObviriaGZip.Decompress(stream);
             // Two bytes per short in machine byte order, the same order Compress used.
