@@ -139,11 +139,11 @@ public class SwanRun : System.IEquatable<SwanRun>
 			return false;
 		}
 		// Both matrices are compared exactly, with a tolerance of 0f.
-		if ((object)MatrixSwellHeight != (object)other.MatrixSwellHeight && ((object)MatrixSwellHeight == null || (object)other.MatrixSwellHeight == null || !MatrixSwellHeight.IsSame(other.MatrixSwellHeight, true, 0f)))
+		if ((object)MatrixSwellHeight != (object)other.MatrixSwellHeight && ((object)MatrixSwellHeight == null || !MatrixSwellHeight.IsSame(other.MatrixSwellHeight, true, 0f)))
 		{
 			return false;
 		}
-		if ((object)MatrixSwellDirection != (object)other.MatrixSwellDirection && ((object)MatrixSwellDirection == null || (object)other.MatrixSwellDirection == null || !MatrixSwellDirection.IsSame(other.MatrixSwellDirection, true, 0f)))
+		if ((object)MatrixSwellDirection != (object)other.MatrixSwellDirection && ((object)MatrixSwellDirection == null || !MatrixSwellDirection.IsSame(other.MatrixSwellDirection, true, 0f)))
 		{
 			return false;
 		}
