@@ -81,23 +81,27 @@ namespace Obviria.Core
 
             bg.RunWorkerCompleted += ((object sender, RunWorkerCompletedEventArgs e) =>
                     {
-                        if (e.Error == null && superTask.BackToMainThreadTask != null)
-                        {
-                            superTask.BackToMainThreadTask();
-                        }
+                        RunBackToMainThreadTask(superTask, e.Error);
 
                         // Removal and the Changed event come after BackToMainThreadTask, so an
                         // exception in it leaves the task listed as working.
                         WorkingSuperTasks.Remove(superTask);
                         if (Changed != null) Changed();
                         TryDequeue();
-                        if (e.Error != null)
-                        {
-                            Logger.Error("SuperTask '" + superTask.Name + "' failed.", e.Error);
-                        }
                     });
 
             bg.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// Runs the follow-up of a task whose threaded work succeeded; a failure is logged instead.
+        /// </summary>
+        private static void RunBackToMainThreadTask(SuperTask superTask, Exception error)
+        {
+            if (error != null)
+                Logger.Error("SuperTask '" + superTask.Name + "' failed.", error);
+            else if (superTask.BackToMainThreadTask != null)
+                superTask.BackToMainThreadTask();
         }
 
         private static void TryDequeue()
@@ -137,10 +141,7 @@ namespace Obviria.Core
 
             bg.RunWorkerCompleted += ((object sender, RunWorkerCompletedEventArgs e) =>
                     {
-                        if (e.Error == null && st.BackToMainThreadTask != null)
-                        {
-                            st.BackToMainThreadTask();
-                        }
+                        RunBackToMainThreadTask(st, e.Error);
 
                         WorkingQueuedSuperTasks.Remove(st);
 
@@ -148,10 +149,6 @@ namespace Obviria.Core
                         // Starts at most one pending task per completion, which keeps the queue
                         // moving.
                         TryDequeue();
-                        if (e.Error != null)
-                        {
-                            Logger.Error("SuperTask '" + st.Name + "' failed.", e.Error);
-                        }
                     });
 
             bg.RunWorkerAsync();
