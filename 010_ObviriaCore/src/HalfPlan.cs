@@ -7,22 +7,18 @@ namespace Obviria.Core
     /// </summary>
     public class HalfPlan
     {
-        private double _a;
-        private double _b;
         private Point2DF _P;
         private Point2DF _Dir;
         private int _AheadSign;
 
         /// <summary>
-        /// The line passes through p with direction dirLine, stored as y = a*x + b; a vertical
-        /// direction (X = 0) makes a infinite.
+        /// The line passes through p with direction dirLine, stored as that point and direction, so a
+        /// vertical direction (X = 0) works too.
         /// </summary>
         public HalfPlan(Point2DF p, Point2DF dirLine, Point2DF pointWhichIsInside)
         {
             _P = p;
             _Dir = dirLine;
-            _a = dirLine.Y / dirLine.X;
-            _b = _P.Y - _a * _P.X;
             // The side holding pointWhichIsInside fixes the sign that IsAhead compares against.
             _AheadSign = AheadSign(pointWhichIsInside);
         }
