@@ -22,7 +22,7 @@ namespace Obviria.Core
 		public static List<DataTypeAlternatives> AllGlobalWave;
 		public static List<DataTypeAlternatives> AllPrimaryWave;
 		public static List<DataTypeAlternatives> AllSecondaryWave;
-		private static List<DataTypeAlternatives> _AllTertiaryWave;
+		public static List<DataTypeAlternatives> AllTertiaryWave;
 		public static List<DataTypeAlternatives> AllWindWave;
 		public static List<DataTypeAlternatives> AllWave;
 
@@ -233,7 +233,7 @@ namespace Obviria.Core
 			AllPrimaryWave = new List<DataTypeAlternatives> {Swell1Period, Swell1Height, Swell1Direction};
 			AllGlobalWave = new List<DataTypeAlternatives> { GlobalWavePeriod, GlobalWaveHeight, GlobalWaveDirection};
 			AllSecondaryWave = new List<DataTypeAlternatives> { Swell2Period, Swell2Height,Swell2Direction };
-			_AllTertiaryWave = new List<DataTypeAlternatives> { Swell3Period, Swell3Height, Swell3Direction };
+			AllTertiaryWave = new List<DataTypeAlternatives> { Swell3Period, Swell3Height, Swell3Direction };
 			AllWindWave = new List<DataTypeAlternatives> { WindWavePeriod, WindWaveHeight, WindWaveDirection };
 
 			// Concatenates periods, then heights, then directions. That gives 15 entries: the
