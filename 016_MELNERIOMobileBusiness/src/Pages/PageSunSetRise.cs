@@ -62,9 +62,9 @@ namespace MELNERIO.Mobile.Business.Pages
                             if (Started != null)
                                 Started();
                         }
-                        catch
+                        catch (Exception ex)
                         {
-                            MobileLogger.LogError("PageSurfometer.Start2");
+                            MobileLogger.LogError("PageSunSetRise.Start: " + ex);
                         }
                     });
                 }
