@@ -293,9 +293,9 @@ namespace Obviria.Core
                     int n = 0;
                     float sum = 0;
 
-                    for (int j = -maskSize; j < maskSize; j++)
+                    for (int j = -maskSize; j <= maskSize; j++)
                     {
-                        for (int i = -maskSize; i < maskSize; i++)
+                        for (int i = -maskSize; i <= maskSize; i++)
                         {
                             int tx = x + i;
                             int ty = y + j;
@@ -757,8 +757,8 @@ namespace Obviria.Core
             }
             else
             {
-                y2 = ptTopLeft.Y;
-                y1 = ptBottomRight.Y;
+                y1 = ptTopLeft.Y;
+                y2 = ptBottomRight.Y;
             }
             return new Rectangle2DF(x1, y1, (x2 - x1), (y2 - y1));
         }
@@ -1788,9 +1788,9 @@ namespace Obviria.Core
             {
                 Point2DF mid = new Point2DF(Size.Width / 2f, Size.Height / 2f);
                 LatLon pos1 = Projection.PointToPos(mid);
-                LatLon pos2 = Projection.PointToPos(new Point2DF(mid.X, mid.Y + 1));
+                LatLon pos2 = Projection.PointToPos(new Point2DF(mid.X + 1, mid.Y + 1));
                 double dLat = pos1.Latitude - pos2.Latitude;
-                double dLon = pos1.Longitude - pos2.Longitude;
+                double dLon = pos2.Longitude - pos1.Longitude;
                 return (dLat + dLon) / 2;
             }
         }
@@ -2554,7 +2554,7 @@ namespace Obviria.Core
                 if (Data != null)
                 {
                     errorlabennestring = string.Format("[Values on Labenne column - step {2}, x={1}] ", Data[xl], xl, step);
-                    for (int i = 0; i < 10; i++)
+                    for (int i = 0; i < 10 && i * step < Size.Height; i++)
                     {
                         errorlabennestring += string.Format("{0:0.##} ", Data[xl + (i * step * Size.Width)]);
                     }
@@ -2581,7 +2581,7 @@ namespace Obviria.Core
                 Point2D ptLabenneUnchecked = PosToPointChecked(LatLon.LabenneOcean);
                 float valLabenneUnchecked = GetValue(ptLabenneUnchecked);
 
-                Point2D pt2LabenneUnchecked = PosToPointChecked(LatLon.LabenneOceanLarge);
+                Point2D pt2LabenneUnchecked = PosToPoint(LatLon.LabenneOceanLarge);
                 float val2LabenneUnchecked = GetValue(pt2LabenneUnchecked);
 
                 output.Invoke(string.Format("  Labenne Large: x={0}, y={1} => {2}", ptLabenneUnchecked.X, ptLabenneUnchecked.Y, valLabenneUnchecked));

@@ -147,7 +147,7 @@ namespace Obviria.Core
                         {
                             if (watchArea.Contains(res[j].Pt))
                             {
-                                res[i].Rect = res[i].Rect.Inflate(new Point2D((int)res[j].Pt.X, (int)res[j].Pt.Y));
+                                res[i].Rect = res[i].Rect.Inflate(new Point2D(res[j].Rect.Left, res[j].Rect.Top)).Inflate(new Point2D(res[j].Rect.Right, res[j].Rect.Bottom));
                                 done[j] = true;
                             }
                         }

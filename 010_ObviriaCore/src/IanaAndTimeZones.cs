@@ -239,8 +239,8 @@ namespace Obviria.Core
             return new List<TZMap>()
             {
 
-                new TZMap("AUS Central Standard Time", "001", "Australia"),
-                new TZMap("AUS Central Standard Time", "AU", "Australia"),
+                new TZMap("AUS Central Standard Time", "001", "Australia/Darwin"),
+                new TZMap("AUS Central Standard Time", "AU", "Australia/Darwin"),
                 new TZMap("AUS Eastern Standard Time", "001", "Australia/Sydney"),
                 new TZMap("AUS Eastern Standard Time", "AU", "Australia/Sydney Australia/Melbourne"),
                 new TZMap("AUS Eastern Standard Time", "AU", "Australia/Melbourne"),

@@ -46,6 +46,7 @@ namespace ObviriaCore.Tests
             Assert.Equal(DataMatrix.NoData, v1.GetValue(0, 0));
 
             m.SetMetadata("run", "06");
+            m.SetMetadata("model", "WW3 Europe");
             var compressors = new IMatrixCompressor[] { new MatrixCompressorSimpleFloat(), new MatrixCompressorSimpleFloatNoGZip(),
                 new MatrixCompressorSimpleText(), new MatrixCompressorByteQuantized(), new MatrixCompressorNullEarth(0.01f) };
             var all = new MemoryStream();
@@ -62,6 +63,13 @@ namespace ObviriaCore.Tests
             DataMatrixList many = DataMatrixSerializer.LoadMulti(all);
             Assert.Equal(5, many.Count);
             Assert.All(many, x => Assert.Equal("06", x.Metadata["run"]));
+            Assert.All(many, x => Assert.Equal("WW3 Europe", x.Metadata["model"]));
+
+            // Five rows from Labenne eastwards: the diagnostics sample only the rows that exist,
+            // and the western point outside the grid reads as NoData.
+            var lines = new List<string>();
+            m.DiagnosticStats(lines.Add);
+            Assert.Equal(6, lines.Count);
         }
 
         [Fact]
@@ -72,11 +80,13 @@ namespace ObviriaCore.Tests
             var filled = m.FillHoles(1);
             Assert.Equal(4f, filled.GetValue(4, 4), 3);
 
-            // The 2×2 window (-1..0) averages a cell with its west and north neighbours.
+            // The 3×3 window (-1..1) averages a cell with its neighbours that lie inside the grid.
             var smooth = filled.Smooth(1);
-            Assert.Equal(4.5f, smooth.GetValue(5, 3), 3);
-            Assert.Equal(4.5f, smooth.GetValue(5, 0), 3);
-            Assert.Equal(0f, smooth.GetValue(0, 3), 3);
+            Assert.Equal(5f, smooth.GetValue(5, 3), 3);
+            Assert.Equal(5f, smooth.GetValue(5, 0), 3);
+            Assert.Equal(0.5f, smooth.GetValue(0, 3), 3);
+            Assert.Equal(1, m.PixelDegreeSize, 6);
+            Assert.Equal(new Rectangle2DF(1, 1, 2, 3), m.BoundingBoxToRectangle2D(BoundingBox.CreateFromPositionsAndCheck(new LatLon(49, 1), new LatLon(46, 3))));
 
             var clip = filled.Clip(new Rectangle2D(2, 1, 3, 3));
             Assert.Equal(new Size2D(3, 3), clip.Size);
@@ -143,6 +153,12 @@ namespace ObviriaCore.Tests
 
             var peaks = DataMatrixExtremumFinder.FindExtremums(bumps, 3);
             Assert.Contains(new Point2D(30, 20), peaks);
+
+            // Four 5s in a row, four cells apart, end as one group over all of them.
+            bumps.ModifyValues(v => 0);
+            for (int x = 10; x <= 22; x += 4)
+                bumps.SetValue(new Point2D(x, 10), 5);
+            Assert.Equal(new Point2DF(16, 10), Assert.Single(DataMatrixLocalExtremumFinder.Find(bumps)).Pt);
         }
 
         [Fact]
@@ -158,9 +174,10 @@ namespace ObviriaCore.Tests
                 Assert.Equal(new[] { "1,50,0", "2,49,0" }, coords);
 
                 var builder = new kmlBuilder();
-                builder.Add(new kmlItem { Name = "Hossegor", Latitude = 43.66, Longitude = 358.57, Color = Color.Red });
+                builder.Add(new kmlItem { Name = "Hossegor & Seignosse", Latitude = 43.66, Longitude = 358.57, Color = Color.Red });
                 builder.WriteToFile(file);
                 kml = File.ReadAllText(file);
+                Assert.Equal("Hossegor & Seignosse", XDocument.Parse(kml).Descendants(ns + "name").Single().Value);
                 Assert.Contains("<coordinates>-1.4300000000000068,43.66,0</coordinates>", kml);
                 // KML colours are aabbggrr.
                 Assert.Contains("<color>FF0000FF</color>", kml);
@@ -222,6 +239,11 @@ namespace ObviriaCore.Tests
             Assert.Equal(3.5f, points[1].Value);
             Assert.Equal(Run.AddHours(6), points[1].Date);
             Assert.Single(back.GetTracks(Run.AddHours(3)));
+
+            // A track of one point covers its own date.
+            var lone = new Track3000Collection(collection.Projection, 7);
+            lone.AddTrack(new Track3000(Eye(30, 30, 2, 0)));
+            Assert.Single(lone.GetTracks(Run));
         }
 
         [Fact]
@@ -231,6 +253,7 @@ namespace ObviriaCore.Tests
             Assert.Equal(TimeSpan.FromHours(-10), IanaAndTimeZones.Get("Hawaiian Standard Time").BaseUtcOffset);
             Assert.Equal(TimeSpan.FromHours(-3), IanaAndTimeZones.Get("Argentina Standard Time").BaseUtcOffset);
             Assert.Equal(TimeSpan.FromHours(-10), IanaAndTimeZones.Get("Pacific/Honolulu").BaseUtcOffset);
+            Assert.Equal("Australia/Darwin", IanaAndTimeZones.Get("AUS Central Standard Time").Id);
 
             var d = SuperDate.FromUtcDate(SuperTimeZone.Paris, new DateTime(2024, 7, 14, 10, 40, 0, DateTimeKind.Utc));
             Assert.Equal(12, d.LocalDate.Hour);
@@ -386,8 +409,12 @@ namespace ObviriaCore.Tests
                 Logger.LogFileName = Path.Combine(dir, Logger.GetFileName("ObviRiaLog"));
                 Logger.Info("swell {0} m", 3);
                 Assert.Contains("swell 3 m", File.ReadAllText(Logger.LogFileName));
-                Assert.Equal("swell 3 m", Logger.Items[0].Text);
+                var items = Logger.Items;
+                Assert.Equal("swell 3 m", items[0].Text);
                 Assert.Contains("swell 3 m", heard);
+                // Items is a snapshot: a later entry does not shift it.
+                Logger.Info("tide");
+                Assert.Equal("swell 3 m", items[0].Text);
 
                 string old = Path.Combine(dir, "20200101-0000-ObviRiaLog.txt");
                 File.WriteAllText(old, "old");

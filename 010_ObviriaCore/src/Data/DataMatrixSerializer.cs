@@ -131,8 +131,8 @@ namespace Obviria.Core.Data
             dateStr = String.Format(CultureInfo.InvariantCulture, "[Date] {0}", dateStr);
             headerWriter.WriteLine(dateStr);
 
-            // Keys and values are separated by a single space, so ReadMetadata only recovers them
-            // when neither contains a space.
+            // A single space separates the key from its value, so only the key must not contain a
+            // space.
             foreach (String key in matrix.Metadata.Keys)
             {
                 String value = matrix.Metadata[key];
@@ -322,8 +322,8 @@ namespace Obviria.Core.Data
                                         break;
                                     case "MetaData":
                                         string keyMD;string valueMD;
-                                        ReadMetadata(value, out keyMD, out valueMD);
-                                        metadata[keyMD] = valueMD;
+                                        if (ReadMetadata(value, out keyMD, out valueMD))
+                                            metadata[keyMD] = valueMD;
                                         break;
                                     case "End":
                                         foundEnd = true;
@@ -477,9 +477,9 @@ namespace Obviria.Core.Data
 
             try
             {
-                // Lines that do not split into exactly two words leave the key and value as empty
-                // strings, and the caller still stores them.
-                string[] parts = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                // The first space ends the key; a line without a value leaves both empty and
+                // returns false.
+                string[] parts = line.Split(new char[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                 if (parts.Length == 2)
                 {
                     key = parts[0];

@@ -207,10 +207,11 @@ namespace Obviria.Core.Data
                     {
                         // The timestamp is rebuilt from the start date plus the elapsed ticks
                         // instead of reading the clock. For example, TickAtStart 1000 and tickNow
-                        // 61000 give DateAtStart + 60 s.
+                        // 61000 give DateAtStart + 60 s. The masked difference stays right after
+                        // the tick wraps.
                         var tickNow = Environment.TickCount & int.MaxValue;
 
-                        var nbMs = tickNow - Logger.TickAtStart;
+                        var nbMs = (tickNow - Logger.TickAtStart) & int.MaxValue;
                         var span = new TimeSpan(nbMs * TimeSpan.TicksPerMillisecond);
                         DateTime dt = Logger.DateAtStart + span;
                         Logger.DBStorer.AddToLog(item.Text, item.Type.ToString(), dt);
@@ -228,8 +229,7 @@ namespace Obviria.Core.Data
         }
 
         /// <summary>
-        /// The wrapper is built over the live list, not a copy, so later inserts show through it
-        /// and enumerating it outside the lock can race with Log.
+        /// The wrapper is built over a copy taken under the lock, so Log can go on meanwhile.
         /// </summary>
         public static ReadOnlyCollection<LoggerItem> Items
         {
@@ -240,7 +240,7 @@ namespace Obviria.Core.Data
                 {
                     try
                     {
-                        roc = new ReadOnlyCollection<LoggerItem>(_Items);
+                        roc = new ReadOnlyCollection<LoggerItem>(_Items.ToList());
                     }
                     catch
                     {

@@ -34,9 +34,9 @@ namespace Obviria.Core.Data
         }
         public override string ToString()
         {
-            // This uses the same masked tick as TickAtStart. After a wrap, nbMs can become
-            // negative and the printed time is then wrong.
-            var nbMs = Tick - Logger.TickAtStart;
+            // This uses the same masked tick as TickAtStart; masking the difference keeps it right
+            // after a wrap.
+            var nbMs = (Tick - Logger.TickAtStart) & int.MaxValue;
             var span = new TimeSpan(nbMs * TimeSpan.TicksPerMillisecond);
             var elapsedText = $"{span.Minutes:00}:{span.Seconds:00}:{span.Milliseconds:000}";
             // Hours are printed only past one hour. Minutes wrap at 60 within the hour part.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Globalization;
+using System.Security;
 
 namespace Obviria.Core.Data
 {
@@ -82,10 +83,8 @@ namespace Obviria.Core.Data
             foreach (var item in Items)
             {
                 sw.WriteLine("<Placemark>");
-                // Name and Description are written without escaping, so '<' or '&' in them makes
-                // the XML invalid.
-                sw.WriteLine("<name>" + item.Name + "</name>");
-                sw.WriteLine("<description>" + item.Description + "</description>");
+                sw.WriteLine("<name>" + SecurityElement.Escape(item.Name) + "</name>");
+                sw.WriteLine("<description>" + SecurityElement.Escape(item.Description) + "</description>");
                 sw.WriteLine("<Point>");
                 // KML expects longitude,latitude,altitude in that order; invariant culture keeps
                 // '.' as the decimal separator.

@@ -50,6 +50,7 @@ namespace Obviria.SwellTracking
             _Points.Add(point);
             _Id = _AutoIncId++;
             _FirstDate = point.Date;
+            _LastDate = point.Date;
         }
 
         /// <summary>
