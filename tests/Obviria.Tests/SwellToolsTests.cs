@@ -68,6 +68,11 @@ namespace Obviria.Tests
             // A day-long gap under the delay is refilled; a gap right after a cut cuts again.
             pieces = Series(Item(0, 2), Item(1, 2), Item(28, 2), Item(29, 2), Item(80, 2), Item(200, 2)).CutIntoSeparateSwellsAndFilter(null, TimeSpan.FromHours(30), 1);
             Assert.Equal(new[] { 30, 1, 1 }, pieces.Select(p => p.Count));
+
+            // Split by model: the first model's piece ends on the second model's first item.
+            Swell models = Series(Item(0, 1), Item(1, 1), Item(2, 2));
+            models[2].DataModelFID = 4;
+            Assert.Equal(new[] { 0, 1, 2 }, models.CutAccordingToType()[0].Select(i => (i.Date - T0).Hours));
         }
 
         [Fact]
@@ -79,6 +84,12 @@ namespace Obviria.Tests
             Assert.Equal(T0.AddHours(1), at1.Date, TimeSpan.FromSeconds(1));
             Assert.Null(swell.GetInterpolated(T0.AddHours(-1)));
             Assert.Null(swell.GetInterpolated(T0.AddHours(12)));
+            // Directions blend the short way across north, and a missing sub-swell stays missing.
+            Swell north = Series(Item(0, 1, 12, 350), Item(2, 1, 12, 10));
+            north[1].Hs1 = Obviria.Core.DataMatrix.NoData;
+            SwellItem atNorth = north.GetInterpolated(T0.AddHours(1));
+            Assert.Equal(0f, atNorth.Dir % 360, 3);
+            Assert.Equal(Obviria.Core.DataMatrix.NoData, atNorth.Hs1);
             Assert.Equal(new[] { 4f, 3f }, swell.GetLocalSwellHeightExtremums(1, Obviria.Core.MinOrMax.Maximum).Select(i => i.Hs));
             Assert.Equal(new[] { 1f, 1f, 2f }, swell.GetLocalSwellHeightExtremums(1, Obviria.Core.MinOrMax.Minimum).Select(i => i.Hs));
 

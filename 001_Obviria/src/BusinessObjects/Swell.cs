@@ -427,9 +427,6 @@ namespace Obviria.BusinessObjects {
 
             var swell = new Swell(DataModelFID, Type, SmoothOrder);
 
-            // The first item is added here and again in the loop, so the first piece starts with a
-            // duplicate.
-            swell.Add(last);
             foreach (var item in this) {
 
                 if (item.DataModelFID != last.DataModelFID) {

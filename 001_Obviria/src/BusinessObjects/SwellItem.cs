@@ -105,38 +105,45 @@ namespace Obviria.BusinessObjects
     }
 
     /// <summary>
-    /// Linear blend of this step (coef 0) towards other (coef 1). Directions are blended as plain
-    /// numbers, so 350° and 10° at 0.5 give 180°. NoData values (9999) are mixed into the result
-    /// like any other number. Model id and production date come from this step.
+    /// Linear blend of this step (coef 0) towards other (coef 1). Directions take the shorter way
+    /// round, so 350° and 10° at 0.5 give 0°. A value that is NoData (9999) on either side stays
+    /// NoData. Model id and production date come from this step.
     /// </summary>
     public SwellItem InterpolateWith(SwellItem other, float coef)
     {
-      var o = 1 - coef;
       return new SwellItem() {
         _DataModelFID = _DataModelFID,_ProductionDate = _ProductionDate,
         _Date = _Date + TimeSpan.FromSeconds((other.Date-_Date).TotalSeconds* coef),
-        _Hs = _Hs * o + other.Hs * coef,
-        _Dir = _Dir * o + other.Dir * coef,
-        _Tp = _Tp * o + other.Tp * coef,
-        _Hs1 = _Hs1 * o + other.Hs1 * coef,
-        _Dir1 = _Dir1 * o + other.Dir1 * coef,
-        _Tp1 = _Tp1 * o + other.Tp1 * coef,
-        _Hs2 = _Hs2 * o + other.Hs2 * coef,
-        _Dir2 = _Dir2 * o + other.Dir2 * coef,
-        _Tp2 = _Tp2 * o + other.Tp2 * coef,
-        _Hs3 = _Hs3 * o + other.Hs3 * coef,
-        _Dir3 = _Dir3 * o + other.Dir3 * coef,
-        _Tp3 = _Tp3 * o + other.Tp3 * coef,
-        _HsW = _HsW * o + other.HsW * coef,
-        _DirW = _DirW * o + other.DirW * coef,
-        _TpW = _TpW * o + other.TpW * coef,
-        _Mc = _Mc * o + other.Mc * coef,
-        _Mc1 = _Mc1 * o + other.Mc1 * coef,
-        _Mc2 = _Mc2 * o + other.Mc2 * coef,
-        _Mc3 = _Mc3 * o + other.Mc3 * coef,
-        _McW = _McW * o + other.McW * coef
+        _Hs = Blend(_Hs, other.Hs, coef),
+        _Dir = BlendDirection(_Dir, other.Dir, coef),
+        _Tp = Blend(_Tp, other.Tp, coef),
+        _Hs1 = Blend(_Hs1, other.Hs1, coef),
+        _Dir1 = BlendDirection(_Dir1, other.Dir1, coef),
+        _Tp1 = Blend(_Tp1, other.Tp1, coef),
+        _Hs2 = Blend(_Hs2, other.Hs2, coef),
+        _Dir2 = BlendDirection(_Dir2, other.Dir2, coef),
+        _Tp2 = Blend(_Tp2, other.Tp2, coef),
+        _Hs3 = Blend(_Hs3, other.Hs3, coef),
+        _Dir3 = BlendDirection(_Dir3, other.Dir3, coef),
+        _Tp3 = Blend(_Tp3, other.Tp3, coef),
+        _HsW = Blend(_HsW, other.HsW, coef),
+        _DirW = BlendDirection(_DirW, other.DirW, coef),
+        _TpW = Blend(_TpW, other.TpW, coef),
+        _Mc = Blend(_Mc, other.Mc, coef),
+        _Mc1 = Blend(_Mc1, other.Mc1, coef),
+        _Mc2 = Blend(_Mc2, other.Mc2, coef),
+        _Mc3 = Blend(_Mc3, other.Mc3, coef),
+        _McW = Blend(_McW, other.McW, coef)
     };
     }
+
+    // NoData on either side stays NoData instead of being mixed into the value.
+    static float Blend(float value, float otherValue, float coef) =>
+      value == DataMatrix.NoData || otherValue == DataMatrix.NoData ? DataMatrix.NoData : value * (1 - coef) + otherValue * coef;
+
+    static float BlendDirection(float dir, float otherDir, float coef) =>
+      dir == DataMatrix.NoData || otherDir == DataMatrix.NoData ? DataMatrix.NoData
+        : (float)ReefExplorer.Angle.Interpolate(ReefExplorer.Angle.FromDeg(dir), ReefExplorer.Angle.FromDeg(otherDir), coef).Degree360;
 
 
     /// <summary>

@@ -94,38 +94,36 @@ namespace Obviria.BusinessObjects
         /// </summary>
         public SwellItem InterpolateWith( SwellItem other, float coef)
         {
-            // Directions are blended as plain numbers here, so 350 and 10 at coef 0.5 give 180,
-            // not 0; no-data values are mixed in like any other number.
-            float k = 1.0f - coef;
-
+            // Directions take the shorter way round, so 350 and 10 at coef 0.5 give 0; a no-data
+            // value on either side stays no-data.
             SwellItem item2 = new SwellItem
             {
 
-                _Hs = _Hs * k + other.Hs *coef,
-                _Dir = _Dir * k + other.Dir *coef,
-                _Tp = _Tp * k + other.Tp *coef,
+                _Hs = Blend(_Hs, other.Hs, coef),
+                _Dir = BlendDirection(_Dir, other.Dir, coef),
+                _Tp = Blend(_Tp, other.Tp, coef),
 
-                _Hs1 = _Hs1 * k + other.Hs1 *coef,
-                _Dir1 = _Dir1 * k + other.Dir1 *coef,
-                _Tp1 = _Tp1 * k + other.Tp1 *coef,
+                _Hs1 = Blend(_Hs1, other.Hs1, coef),
+                _Dir1 = BlendDirection(_Dir1, other.Dir1, coef),
+                _Tp1 = Blend(_Tp1, other.Tp1, coef),
 
-                _Hs2 = _Hs2 * k + other.Hs2 *coef,
-                _Dir2 = _Dir2 * k + other.Dir2 *coef,
-                _Tp2 = _Tp2 * k + other.Tp2 *coef,
+                _Hs2 = Blend(_Hs2, other.Hs2, coef),
+                _Dir2 = BlendDirection(_Dir2, other.Dir2, coef),
+                _Tp2 = Blend(_Tp2, other.Tp2, coef),
 
-                _Hs3 = _Hs3 * k + other.Hs3 *coef,
-                _Dir3 = _Dir3 * k + other.Dir3 *coef,
-                _Tp3 = _Tp3 * k + other.Tp3 *coef,
+                _Hs3 = Blend(_Hs3, other.Hs3, coef),
+                _Dir3 = BlendDirection(_Dir3, other.Dir3, coef),
+                _Tp3 = Blend(_Tp3, other.Tp3, coef),
 
-                _HsW = _HsW * k + other.HsW *coef,
-                _DirW = _DirW * k + other.DirW *coef,
-                _TpW = _TpW * k + other.TpW *coef,
+                _HsW = Blend(_HsW, other.HsW, coef),
+                _DirW = BlendDirection(_DirW, other.DirW, coef),
+                _TpW = Blend(_TpW, other.TpW, coef),
 
-                _Mc = _Mc * k + other.Mc *coef,
-                _Mc1 = _Mc1 * k + other.Mc1 *coef,
-                _Mc2 = _Mc2 * k + other.Mc2 *coef,
-                _Mc3 = _Mc3 * k + other.Mc3 *coef,
-                _McW = _McW * k + other.McW *coef,
+                _Mc = Blend(_Mc, other.Mc, coef),
+                _Mc1 = Blend(_Mc1, other.Mc1, coef),
+                _Mc2 = Blend(_Mc2, other.Mc2, coef),
+                _Mc3 = Blend(_Mc3, other.Mc3, coef),
+                _McW = Blend(_McW, other.McW, coef),
 
                 _DataModelFID = _DataModelFID,
                 _ProductionDate = _ProductionDate,
@@ -134,6 +132,18 @@ namespace Obviria.BusinessObjects
             };
 
             return item2;
+        }
+
+        static float Blend(float value, float otherValue, float coef)
+        {
+            if (value == DataMatrix.NoData || otherValue == DataMatrix.NoData) return DataMatrix.NoData;
+            return value * (1 - coef) + otherValue * coef;
+        }
+
+        static float BlendDirection(float dir, float otherDir, float coef)
+        {
+            if (dir == DataMatrix.NoData || otherDir == DataMatrix.NoData) return DataMatrix.NoData;
+            return (float)Angle.Interpolate(Angle.FromDeg(dir), Angle.FromDeg(otherDir), coef).Degree360;
         }
 
         /// <summary>
