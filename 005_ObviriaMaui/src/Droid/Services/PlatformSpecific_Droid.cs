@@ -90,11 +90,10 @@ public class PlatformSpecific_Droid : IPlatformSpecific
         int resourceId = resources!.GetIdentifier("navigation_bar_height", "dimen", "android");
         if (resourceId > 0)
         {
-            resources.GetDimensionPixelSize(resourceId);
+            return resources.GetDimensionPixelSize(resourceId);
         }
 
-        // The returned value is the action bar size from the theme; the navigation bar lookup
-        // above has no effect on it.
+        // Without a navigation bar size resource, the action bar size from the theme is returned.
         var styledAttributes = ActivityStuff.MainActivity.Theme!.ObtainStyledAttributes(new[] { Android.Resource.Attribute.ActionBarSize });
         int actionBarHeight = (int)styledAttributes.GetDimension(0, 0);
         // Styled attribute arrays must be recycled after use.
